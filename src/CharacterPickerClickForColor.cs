@@ -1,0 +1,15 @@
+using UnityEngine;
+using TMPro;
+using MoreMountains.Tools;
+namespace DalviBex.Joggernauts
+{
+	public class CharacterPickerClickForColor : MonoBehaviour
+	{
+		public int memberIndex;
+
+		void OnMouseDown()
+		{
+			Singleton<MenuCharactersManager>.Instance.TeamMemberOnClick(memberIndex);
+		}
+	}
+}

@@ -1,0 +1,11 @@
+namespace DalviBex.Joggernauts
+{
+	public enum CoachEmotion
+	{
+		Default,
+		Annoyed,
+		Surpried,
+		Mad,
+		BSOD,
+	}
+}

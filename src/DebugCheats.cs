@@ -1,0 +1,88 @@
+using UnityEngine;
+using MoreMountains.Tools;
+
+namespace DalviBex.Joggernauts
+{
+	public class DebugCheats : MonoBehaviour
+	{
+
+		public static void MajorlyRigSaveSlot(bool needsToCompleteLastGameLevel, bool needsToGetTwoMoreGold, bool needsToGetOneMoreGlowtonium, bool needsToCompleteOneMoreBonus)
+		{
+			if (!Debug.isDebugBuild)
+				return;
+
+			if (needsToCompleteLastGameLevel && needsToGetOneMoreGlowtonium)
+			{
+				Debug.LogError("It is not possible to get any glowtonium trophies before first beating the last level of the game");
+				return;
+			}
+			if (needsToGetTwoMoreGold && needsToGetOneMoreGlowtonium)
+			{
+				Debug.LogError("It is not possible to get any glowtonium trophies before first getting all gold");
+				return;
+			}
+			if (!PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.hasCreatedSave)
+				return;
+
+			JoggernautsSaveStoryProgressData storyProgressData = PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.storyProgress;
+			JoggernautsLevelSaveData[] levelSaves = storyProgressData.levelSaves;
+
+			LevelID lastLevelOfGame = needsToCompleteLastGameLevel ? LevelID.W3_0207 : LevelID.W1_0101;
+
+			for (int i = 0; i < levelSaves.Length; i++)
+			{
+				if (needsToGetTwoMoreGold && levelSaves[i].identifier == lastLevelOfGame) {
+					continue;
+				}
+
+				Level level = JoggernautsStoryInfo.LevelLookup[levelSaves[i].identifier];
+				bool isBonusLevel = level.trophyStoryLevel;
+				PersistentSingleton<MenuPersistentData>.Instance.SetupLevelSaveDataForLevel(levelSaves[i].identifier);
+				PersistentSingleton<MenuPersistentData>.Instance.CompleteCurrentLevelSave(
+					 isBonusLevel && needsToCompleteOneMoreBonus	? (levelSaves[i].identifier == lastLevelOfGame ? false : true)	: false,
+					0,
+					(isBonusLevel ? (needsToGetTwoMoreGold			? (levelSaves[i].identifier == lastLevelOfGame ? false : true)	: true) : false)		? true	: false,
+					 isBonusLevel																	? true	: false,
+					(isBonusLevel && needsToGetOneMoreGlowtonium	? (levelSaves[i].identifier == lastLevelOfGame ? false : true)	: false)	? true	: false,
+					 isBonusLevel && needsToGetOneMoreGlowtonium										? true	: false,
+					CharacterID.C_None
+				);
+			}
+			PersistentSingleton<MenuPersistentData>.Instance.SetIntroWatched();
+			if (!needsToCompleteLastGameLevel)
+			{
+				PersistentSingleton<MenuPersistentData>.Instance.SetOutroWatched();
+			}
+		}
+
+		public static void SetupToTestWorld2Unlock()
+		{
+			if (!Debug.isDebugBuild)
+				return;
+			if (!PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.hasCreatedSave)
+				return;
+
+			JoggernautsSaveStoryProgressData storyProgressData = PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.storyProgress;
+			JoggernautsLevelSaveData[] levelSaves = storyProgressData.levelSaves;
+
+			for (int i = 0; i < levelSaves.Length; i++)
+			{
+				Level level = JoggernautsStoryInfo.LevelLookup[levelSaves[i].identifier];
+				if (level.worldIdentifier == WorldID.W1 && level.identifier != LevelID.W1_0173)
+				{
+					PersistentSingleton<MenuPersistentData>.Instance.SetupLevelSaveDataForLevel(levelSaves[i].identifier);
+					PersistentSingleton<MenuPersistentData>.Instance.CompleteCurrentLevelSave(
+						false,
+						0,
+						true,
+						true,
+						false,
+						false,
+						CharacterID.C_None
+					);
+				}
+			}
+			PersistentSingleton<MenuPersistentData>.Instance.SetIntroWatched();
+		}
+	}
+}

@@ -1,0 +1,8 @@
+namespace DalviBex.Joggernauts
+{
+	public enum EnableState
+	{
+		Enable,
+		Disable,
+	}
+}

@@ -1,0 +1,13 @@
+namespace DalviBex.Joggernauts
+{
+	public enum GameMode
+	{
+		Story,
+		Party,
+		TeamVersusTeam,
+
+		Options,
+		Attract,
+		None,
+	}
+}

@@ -1,0 +1,8 @@
+namespace DalviBex.Joggernauts
+{
+	public interface IAchievementStore
+	{
+		void GetAchievements();
+		void SaveUnlock(AchName achName);
+	}
+}

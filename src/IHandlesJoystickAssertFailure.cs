@@ -1,0 +1,9 @@
+namespace DalviBex.Joggernauts
+{
+	public interface IHandlesJoystickAssertFailure
+	{
+		void HandleJoystickAssertFailure();
+		void RegisterHandlingOnEnable();
+		void DeregisterHandlingOnDisable();
+	}
+}

@@ -1,0 +1,9 @@
+namespace DalviBex.Joggernauts
+{
+	public interface IManagedOverlaidMenu
+	{
+		SceneName GetSceneName();
+		void GoBack();
+		void Exit();
+	}
+}

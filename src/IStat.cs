@@ -1,0 +1,7 @@
+namespace DalviBex.Joggernauts
+{
+	public interface IStat
+	{
+		string GetKey();
+	}
+}

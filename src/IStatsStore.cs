@@ -1,0 +1,9 @@
+namespace DalviBex.Joggernauts
+{
+	public interface IStatsStore
+	{
+		void GetStats();
+		void CommitStats();
+		void RequestSaveStats();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace DalviBex.Joggernauts
+{
+	public interface ITriggerSpawnCheckable
+	{
+		bool TriggerEnterShouldPreventSpawn(Collider2D collider);
+	}
+}

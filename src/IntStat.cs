@@ -1,0 +1,16 @@
+namespace DalviBex.Joggernauts
+{
+	public class IntStat : IStat {
+		public StatName statName;
+		public int value;
+
+		public IntStat(StatName statName, int value) {
+			this.statName = statName;
+			this.value = value;
+		}
+
+		public string GetKey() {
+			return statName.ToString ();
+		}
+	}
+}

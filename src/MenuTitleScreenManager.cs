@@ -1,0 +1,63 @@
+using Rewired;
+using UnityEngine;
+
+namespace DalviBex.Joggernauts
+{
+    public class MenuTitleScreenManager : ManagedMenu<MenuTitleScreenManager>, IHandlesJoystickAssertFailure, IManagedMenu
+    {
+        // Rewired action ids
+        private const int RwActionStart = 6;
+        private const int RwActionJoinLeft = 21;
+        private const int RwActionJoinRight = 22;
+
+        protected override bool HandlePlayerInput(Player rwPlayer)
+        {
+            if (
+                (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.nintendoSwitch && rwPlayer.GetButton(RwActionJoinLeft) && rwPlayer.GetButton(RwActionJoinRight))
+                || (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.pc && rwPlayer.GetButtonDown(RwActionStart))
+            )
+            {
+                MenuPersistentData.MenuSFXPlayButtonSelectionPressed();
+                ButtonPressedMenuTitleStart();
+                return false;
+            }
+
+            return true;
+        }
+
+        protected override void OnEnable()
+        {
+            if (AttractModeManager.HasInstance)
+            {
+                PersistentSingleton<AttractModeManager>.Instance._ClearAttractModeOnTitleLoad();
+            }
+
+            PersistentSingleton<JoggernautsJoystickManager>.Instance.BeginJoystickEnrollmentPeriod();
+
+            PersistentSingleton<MenuPersistentData>.Instance.currentMode = GameMode.None;
+
+            base.OnEnable();
+        }
+
+        protected override void OnDisable()
+        {
+            PersistentSingleton<JoggernautsJoystickManager>.Instance.EndJoystickEnrollmentPeriod();
+
+            base.OnDisable();
+        }
+
+        public void ButtonPressedMenuTitleStart()
+        {
+            MenuPersistentData.MenuSFXPlayButtonSelectionPressed();
+            JoggernautsSceneManager.TransitionToShipMenuScene(SceneName.Menu020_saveSelect);
+        }
+
+        protected override void Update ()
+        {
+            base.Update();
+            if (Input.GetKey ("escape")) {
+                Application.Quit();
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace DalviBex.Joggernauts
+{
+	public enum PauseType
+	{
+		User,
+		Coach,
+		Controllers,
+	}
+}

@@ -1,0 +1,15 @@
+using TMPro;
+using UnityEngine;
+
+namespace DalviBex.Joggernauts 
+{
+	public enum PindicatorType
+	{
+		Add,
+		Join,
+		Back,
+		Swap,
+		Dead,
+		NoSwap,
+	}
+}

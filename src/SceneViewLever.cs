@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace DalviBex.Joggernauts
+{
+	[ExecuteInEditMode]
+	public class SceneViewLever : MonoBehaviour { }
+}

@@ -1,0 +1,14 @@
+namespace DalviBex.Joggernauts
+{
+	public enum TriggerGameEvent
+	{
+		None,
+
+		ObjectStart,
+		ObjectDestroy,
+		TriggerEnter2D,
+		TriggerExit2D,
+		ObjectEnable,
+		ObjectDisable,
+	}
+}
