@@ -7,7 +7,7 @@ namespace DalviBex.Joggernauts
 		public AchName achName;
 		public bool achieved;
 
-		public Achievement(AchName achName, bool achieved)
+		public Achievement(AchName achName, bool achieved = false)
 		{
 			this.achName = achName;
 			this.achieved = achieved;

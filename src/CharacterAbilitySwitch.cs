@@ -10,9 +10,6 @@
 using MoreMountains.CorgiEngine;
 using UnityEngine;
 using MoreMountains.Tools;
-using MoreMountains.CorgiEngine.Extensions;
-using MoreMountains.Feedbacks;
-using UnityEngine.Rendering;
 using Rewired;
 
 namespace DalviBex.Joggernauts {

@@ -71,7 +71,7 @@ namespace DalviBex.Joggernauts
 		protected virtual void OnTriggerEnter2D (Collider2D collider)
 		{
 			JoggernautsPlayableCharacter character = collider.GetComponent<JoggernautsPlayableCharacter>();
-			if (character == null || character.CharacterType != CharacterType.Player1)
+			if (character == null || character.CharacterType != Character.CharacterTypes.Player)
 				return;
 
 			if (activated)

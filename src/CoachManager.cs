@@ -1,6 +1,5 @@
 using MoreMountains.CorgiEngine;
 using MoreMountains.Tools;
-using RedBlueGames.Tools.TextTyper;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

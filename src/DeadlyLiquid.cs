@@ -6,7 +6,7 @@ namespace DalviBex.Joggernauts {
 
         protected virtual void OnTriggerEnter2D(Collider2D collider) {
             JoggernautsPlayableCharacter player = collider.GetComponent<JoggernautsPlayableCharacter>();
-            if (player == null || player.CharacterType != JoggernautsCharacterTypes.Blue ||
+            if (player == null || player.CharacterType != Character.CharacterTypes.Player ||
                 player.ConditionState.CurrentState == CharacterStates.CharacterConditions.Dead) return;
 
             player.Kill();

@@ -27,7 +27,7 @@ namespace DalviBex.Joggernauts
 			JoggernautsSaveStoryProgressData storyProgressData = PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.storyProgress;
 			JoggernautsLevelSaveData[] levelSaves = storyProgressData.levelSaves;
 
-			LevelID lastLevelOfGame = needsToCompleteLastGameLevel ? LevelID.W3_0207 : LevelID.W1_0101;
+			LevelID lastLevelOfGame = needsToCompleteLastGameLevel ? LevelID.W3_0306 : LevelID.W1_0101;
 
 			for (int i = 0; i < levelSaves.Length; i++)
 			{
@@ -68,7 +68,7 @@ namespace DalviBex.Joggernauts
 			for (int i = 0; i < levelSaves.Length; i++)
 			{
 				Level level = JoggernautsStoryInfo.LevelLookup[levelSaves[i].identifier];
-				if (level.worldIdentifier == WorldID.W1 && level.identifier != LevelID.W1_0173)
+				if (level.worldIdentifier == WorldID.World1 && level.identifier != LevelID.W1_0173)
 				{
 					PersistentSingleton<MenuPersistentData>.Instance.SetupLevelSaveDataForLevel(levelSaves[i].identifier);
 					PersistentSingleton<MenuPersistentData>.Instance.CompleteCurrentLevelSave(

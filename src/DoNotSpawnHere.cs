@@ -9,7 +9,7 @@ namespace DalviBex.Joggernauts
             var character = collider.GetComponent<JoggernautsPlayableCharacter>();
             if (character != null) {
 	            if (character.IsTester == true) {
-		            if (character.CharacterType == JoggernautsPlayableCharacter.CharacterTypes.Player1) {
+		            if (character.CharacterType == JoggernautsPlayableCharacter.CharacterTypes.Player) {
 			            if (character.ConditionState.CurrentState != MoreMountains.CorgiEngine.CharacterStates.CharacterConditions.Dead) {
 				            return true;
 			            }

@@ -4,7 +4,7 @@ namespace DalviBex.Joggernauts
 		public StatName statName;
 		public int value;
 
-		public IntStat(StatName statName, int value) {
+		public IntStat(StatName statName, int value = 0) {
 			this.statName = statName;
 			this.value = value;
 		}

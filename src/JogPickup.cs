@@ -30,7 +30,7 @@ namespace DalviBex.Joggernauts
         }
 
         protected override bool CheckIfPickable() {
-            if (!_pickable || _collidingPlayer == null || _collidingPlayer.CharacterType != CharacterTypes.Player1) {
+            if (!_pickable || _collidingPlayer == null || _collidingPlayer.CharacterType != JoggernautsCharacter.CharacterTypes.Player) {
                 return false;
             }
 

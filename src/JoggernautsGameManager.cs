@@ -2,11 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using MoreMountains.Tools;
 using MoreMountains.CorgiEngine;
-using MoreMountains.InventoryEngine;
-using MoreMountains.SaveLoadSystem;
 using UnityEngine.EventSystems;
 using DalviBex.Joggernauts;
-using RedBlueGames.Tools;
 
 namespace DalviBex.Joggernauts
 {
@@ -24,7 +21,7 @@ namespace DalviBex.Joggernauts
 		public bool NewLoadIntoLevel { get; set; }
 		public bool InALevel { get; protected set; }
 		
-		public bool InTeamVersusTeam { get; set; }
+		public bool InTeamVersusTeam { get => MenuPersistentData.IsTVT; }
 		
 		public bool TestingLevelInEditor { get; set; }
 		

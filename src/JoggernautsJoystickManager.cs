@@ -1,4 +1,3 @@
-using MoreMountains.TopDownEngine;
 using MoreMountains.Tools;
 using System.Collections;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using MoreMountains.CorgiEngine;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using MoreMountains.Tools;
-using MoreMountains.InventoryEngine;
 
 
 namespace DalviBex.Joggernauts

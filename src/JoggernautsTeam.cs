@@ -85,7 +85,7 @@ namespace DalviBex.Joggernauts
 			Int32 activeCount = ActiveMembersCount();
 
 			for(Int32 i = 0; i < activeCount; ++i) {
-				if(teamMembers[i].joystickType == JoystickType.KeyboardOrMouse) {
+				if(teamMembers[i].joystickType == JoystickType.Keyboard) {
 					keyboardCount++;
 				}
 			}

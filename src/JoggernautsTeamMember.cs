@@ -9,7 +9,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using TallaLor.Mice;
 using Rewired;
 
 namespace DalviBex.Joggernauts

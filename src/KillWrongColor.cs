@@ -9,7 +9,6 @@
 using UnityEngine;
 using MoreMountains.CorgiEngine;
 using MoreMountains.Tools;
-using MoreMountains.Feedbacks;
 
 namespace DalviBex.Joggernauts {
     // kills when personal color doesn't match
@@ -126,7 +125,7 @@ namespace DalviBex.Joggernauts {
             if (pq == null || _character == null) {
                 return;
             }
-            if (pq.CharacterType != CharacterTypes.Player) {
+            if (pq.CharacterType != Character.CharacterTypes.Player) {
                 return;
             }
             if (_character.ConditionState.CurrentState == CharacterStates.CharacterConditions.Dead || pq.ConditionState.CurrentState == CharacterStates.CharacterConditions.Dead) {

@@ -51,7 +51,7 @@ namespace DalviBex.Joggernauts
 			
 			JoggernautsPlayableCharacter player = collider.GetComponent<JoggernautsPlayableCharacter> ();
 			if (player == null ||
-				player.CharacterType != CharacterType.Player1 ||
+				player.CharacterType != Character.CharacterTypes.Player ||
 				player.ConditionState.CurrentState == CharacterStates.CharacterConditions.Dead)
 				return;
 

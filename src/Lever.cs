@@ -67,7 +67,7 @@ namespace DalviBex.Joggernauts
 
 			JoggernautsCharacter player = collider.GetComponent<JoggernautsCharacter>();
 			if (player == null ||
-				player.CharacterType != CharacterType.Player1 ||
+				player.CharacterType != Character.CharacterTypes.Player ||
 				player.ConditionState.CurrentState == CharacterStates.CharacterConditions.Dead)
 				return;
 

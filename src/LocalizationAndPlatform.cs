@@ -94,7 +94,7 @@ namespace DalviBex.Joggernauts
 
 		public void LoadLocalizationStrings()
 		{
-			string filePath = "Localization/" + displayedLocalization.ToString() + ".json";
+			string filePath = "Localization/" + displayedLocalization.ToString();
 			TextAsset jsonFile = Resources.Load<TextAsset>(filePath);
 
 			if (jsonFile == null) {

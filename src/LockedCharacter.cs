@@ -36,7 +36,7 @@ namespace DalviBex.Joggernauts
 			}
 			
 			JoggernautsPlayableCharacter character = collider.GetComponent<JoggernautsPlayableCharacter>();
-			if(character == null || character.CharacterType != CharacterTypes.Player1)
+			if(character == null || character.CharacterType != Character.CharacterTypes.Player)
 			{
 				return;
 			}

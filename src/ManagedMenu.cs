@@ -5,7 +5,7 @@ using MoreMountains.Tools;
 
 namespace DalviBex.Joggernauts
 {
-    public class ManagedMenu<T> : ManagedMenuBase<T> where T : Component, IHandlesJoystickAssertFailure, IManagedMenu
+    public class ManagedMenu<T> : ManagedMenuBase<T>, IManagedMenu, IHandlesJoystickAssertFailure where T : Component, IHandlesJoystickAssertFailure, IManagedMenu
     {
 		public virtual SceneName GetSceneName()
 		{

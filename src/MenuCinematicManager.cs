@@ -64,14 +64,14 @@ namespace DalviBex.Joggernauts {
 		}
 
 		protected override bool HandlePlayerInput(Player rwPlayer) {
-			if (rwPlayer.GetButtonDown(RewiredConsts.Action.UICancel)) {
+			if (rwPlayer.GetButtonDown(RwAction.Start)) {
 				MenuPersistentData.MenuSFXPlayButtonSelectionPressed();
 				ExitStory();
 				
 				return false;
 			}
 			
-			if (rwPlayer.GetButtonDown(RewiredConsts.Action.PlayerLandingLeg_L)) {
+			if (rwPlayer.GetButtonDown(RwAction.UISubmit)) {
 				AdvanceStory();
 				
 				return false;

@@ -53,7 +53,7 @@ namespace DalviBex.Joggernauts {
 			// currently-selected colors on the vertical colorLabels if 2 are paired.
 			// But if you are in single player mode the player indicator may be different.
 			if (member.AssignedJoystickCanSinglePlayer() && team.CurrentNumberOfAssignedJoysticks() == 1) {
-				colorLabelIndex = (int)JoggernautsColor.Green;
+				colorLabelIndex = (int)CharacterColor.Green;
 			}
 			
 			for (int n = 0; n < colorLabels.Length; n++) {

@@ -80,9 +80,9 @@ namespace DalviBex.Joggernauts {
 				Player rwPlayer = ReInput.players.GetPlayer(n);
 			
 				if (rwPlayer.controllers.joystickCount == 0) {
-					if ((rwPlayer.GetButtonDown(RewiredConsts.Action.PlayerPinky_L) && rwPlayer.GetButton(RewiredConsts.Action.PlayerPinky_R)) ||
-						(rwPlayer.GetButtonDown(RewiredConsts.Action.PlayerPinky_R) && rwPlayer.GetButton(RewiredConsts.Action.PlayerPinky_L)) ||
-						((rwPlayer.id == 0) && rwPlayer.GetButtonDown(RewiredConsts.Action.UICancel))) {
+					if ((rwPlayer.GetButtonDown(RwAction.LeftBumper) && rwPlayer.GetButton(RwAction.RightBumper)) ||
+						(rwPlayer.GetButtonDown(RwAction.RightBumper) && rwPlayer.GetButton(RwAction.LeftBumper)) ||
+						((rwPlayer.id == 0) && rwPlayer.GetButtonDown(RwAction.Start))) {
 						if (_team.RewiredPlayerIDToMemberIndex(n) == JoggernautsJoystickManager.unassignedIndex) {
 							// Add the joystick to the team
 
@@ -90,12 +90,12 @@ namespace DalviBex.Joggernauts {
 						} else {
 							JoystickWantsDeactivation(n);
 						}
-					} else if (rwPlayer.GetButtonDown(RewiredConsts.Action.PlayerLandingLeg_L)) {
+					} else if (rwPlayer.GetButtonDown(RwAction.UISubmit)) {
 						if (!JoystickWantsContinue(n)) {
 							// Stop processing because this method might call SceneManager to change scenes.
 							return;
 						}
-					} else if (rwPlayer.GetButtonDown(RewiredConsts.Action.PlayerLandingLeg_R)) {
+					} else if (rwPlayer.GetButtonDown(RwAction.UICancel)) {
 						JoystickWantsBack(n);
 
 						// Stop processing because this often changes scenes.
@@ -104,18 +104,18 @@ namespace DalviBex.Joggernauts {
 					}			
 				} else {
 					if (((PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.nintendoSwitch) &&
-						   (rwPlayer.GetButton(RewiredConsts.Action.PlayerPinky_L) && rwPlayer.GetButton(RewiredConsts.Action.PlayerPinky_R))) ||
-						((PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.pc) && rwPlayer.GetButtonDown(RewiredConsts.Action.UICancel)))
+						   (rwPlayer.GetButton(RwAction.LeftBumper) && rwPlayer.GetButton(RwAction.RightBumper))) ||
+						((PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.pc) && rwPlayer.GetButtonDown(RwAction.Start)))
 					{
 						JoystickWantsActivation(n);
-					} else if (rwPlayer.GetButtonDown(RewiredConsts.Action.PlayerThumb_L)) {
+					} else if (rwPlayer.GetButtonDown(RwAction.UIAction2)) {
 						JoystickWantsDeactivation(n);
-					} else if (rwPlayer.GetButtonDown(RewiredConsts.Action.PlayerLandingLeg_L)) {
+					} else if (rwPlayer.GetButtonDown(RwAction.UISubmit)) {
 						if (!JoystickWantsContinue(n)) {
 							// Stop processing because this method might call SceneManager to change scenes.
 							return;
 						}
-					} else if (rwPlayer.GetButtonDown(RewiredConsts.Action.PlayerLandingLeg_R)) {
+					} else if (rwPlayer.GetButtonDown(RwAction.UICancel)) {
 						JoystickWantsBack(n);
 
 						// Stop processing because this often changes scenes.

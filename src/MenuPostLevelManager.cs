@@ -78,7 +78,7 @@ namespace DalviBex.Joggernauts {
 
         protected override bool HandlePlayerInput(Player rwPlayer) {
             if (!base.HandlePlayerInput(rwPlayer)) return false;
-            if (rwPlayer.GetButtonDown((int)ControllerInput.Pause)) {
+            if (rwPlayer.GetButtonDown(RwAction.UIAction3)) {
                 MenuPersistentData.MenuSFXPlayButtonSelectionPressed();
                 JoggernautsSceneManager.ButtonPressedStoryPostlevel();
                 return false;

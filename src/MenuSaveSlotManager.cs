@@ -32,7 +32,7 @@ namespace DalviBex.Joggernauts {
 
         protected override bool HandlePlayerInput(Player rwPlayer) {
             if (!base.HandlePlayerInput(rwPlayer)) return false;
-            if (rwPlayer.GetButtonDown((int)ControllerInput.Delete)) {
+            if (rwPlayer.GetButtonDown(RwAction.UIAction2)) {
                 ButtonPressDeleteSelectedSaveData(rwPlayer.id);
                 return false;
             }

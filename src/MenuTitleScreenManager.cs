@@ -1,4 +1,5 @@
 using Rewired;
+using MoreMountains.Tools;
 using UnityEngine;
 
 namespace DalviBex.Joggernauts

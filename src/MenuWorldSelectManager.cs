@@ -1,4 +1,3 @@
-using DalviBex.Tools;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

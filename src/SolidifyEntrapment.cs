@@ -25,7 +25,7 @@ namespace DalviBex.Joggernauts {
                 return;
             }
             JoggernautsPlayableCharacter pc = collider.GetComponent<JoggernautsPlayableCharacter>();
-            if (pc == null || pc.CharacterType != CharacterTypes.Player || pc.ConditionState.CurrentState == CharacterStates.CharacterConditions.Dead) {
+            if (pc == null || pc.CharacterType != Character.CharacterTypes.Player || pc.ConditionState.CurrentState == CharacterStates.CharacterConditions.Dead) {
                 return;
             }
             if (pc.Controller.State.IsGrounded) {

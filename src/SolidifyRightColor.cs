@@ -119,7 +119,7 @@ namespace DalviBex.Joggernauts {
             if(Solid) return;
 
             JoggernautsCharacter character = collider.GetComponent<JoggernautsCharacter>();
-            if (character == null || character.CharacterType != JoggernautsCharacterTypes.Blue) return;
+            if (character == null || character.CharacterType != Character.CharacterTypes.Player) return;
             
             
             JoggernautsController joggerController = collider.GetComponent<JoggernautsController>();

@@ -37,7 +37,13 @@ namespace DalviBex.Joggernauts
 		public bool NeedsStoreStats { get; set; }
 		protected virtual void Awake()
 		{
-
+			if (_instance != null)
+			{
+				return;
+			}
+			_instance = this;
+			DontDestroyOnLoad(gameObject);
+			_initialized = SteamAPI.Init();
 		}
 		protected virtual void OnEnable()
 		{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using MoreMountains.InventoryEngine;
 
 namespace DalviBex.Joggernauts
 {

@@ -8,10 +8,8 @@
 using UnityEngine;
 using System;
 using MoreMountains.CorgiEngine;
-using DalviBex;
 using Rewired;
 using MoreMountains.Tools;
-using Com.LuisPedroFonseca.ProCamera2D;
 
 namespace DalviBex.Joggernauts
 {
@@ -184,7 +182,7 @@ namespace DalviBex.Joggernauts
 
 				// Only keyboard players get the second character of their saved key string; other
 				// players pass null.
-				if (jmtm.joystickType == JoggernautsJoystickType.Keyboard)
+				if (jmtm.joystickType == JoystickType.Keyboard)
 				{
 					if (_lm.Team.IsSinglePlayer)
 					{

@@ -134,7 +134,7 @@ namespace DalviBex.Joggernauts
 			_collidingPlayer.LevelManager.GotTrophy(!_isTrophyB, _isSecret);
 			
 			if(!GuestAudio.PlayGuest(transform, _collidingPlayer, 
-				   _isSecret ? GuestAudioType.TrophySecret : GuestAudioType.TrophyGold))
+				   _isSecret ? GuestAudioType.GlowtoniumTrophy : GuestAudioType.Trophy))
 			{
 				if (!string.IsNullOrEmpty(TrophyPickupEvent))
 				{
