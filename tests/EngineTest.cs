@@ -15,12 +15,21 @@ namespace DalviBex.Joggernauts.Tests
 		protected EngineTest()
 		{
 			Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", DataPath);
+			Reset();
+		}
+
+		static void Reset()
+		{
 			EngineLoop.Reset();
+			UnityEngine.EventSystems.EventSystem.ResetAll();
+			Rewired.ReInput.Reset();
+			FMODUnity.RuntimeManager.Reset();
+			Steamworks.SteamAPI.Reset();
 		}
 
 		public virtual void Dispose()
 		{
-			EngineLoop.Reset();
+			Reset();
 			if (Directory.Exists(DataPath)) { Directory.Delete(DataPath, true); }
 		}
 	}
