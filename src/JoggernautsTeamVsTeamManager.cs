@@ -13,6 +13,22 @@ namespace DalviBex.Joggernauts
 		protected static Scene[] _teamScenes = new Scene[2];
 		// Teams whose copies are loading, in the order they were asked for (scenes load in that order).
 		protected static Queue<int> _pendingTeams = new Queue<int>();
+		// Each team's level manager that was started: in this mode level managers leave spawning to this manager.
+		protected static JoggernautsLevelManager[] _started = new JoggernautsLevelManager[2];
+
+		// Both teams start together once both copies are up; a reloaded copy starts at once.
+		protected virtual void Update()
+		{
+			JoggernautsLevelManager[] managers = { JoggernautsLevelManager.GetInstanceForTeam(0), JoggernautsLevelManager.GetInstanceForTeam(1) };
+			for (int team = 0; team < managers.Length && managers[0] != null && managers[1] != null; team++)
+			{
+				if (managers[team] != _started[team])
+				{
+					_started[team] = managers[team];
+					managers[team].LevelStartSpawnCharacters();
+				}
+			}
+		}
 
 		// Called by each level scene's JoggernautsLevelManager.Awake.
 		public virtual int GetTeamForSceneAtLoad(Scene scene)

@@ -137,7 +137,8 @@ namespace DalviBex.Joggernauts {
 			for (int n = 0; n < _controllerButtons.Length; n++) {
 				JoggernautsTeamMember member = _team.MemberWithTeamSetupScreenOrder(n);
 				bool isFilled = member != null && member.HasAssignedJoystick();
-				int keyboardId = isFilled ? member.rewiredPlayerId : boardingButtonsKeyboardPlayerIds[n_boardingButton++];
+				// Mended: only 4 keyboard players exist, so the eight-up (TvT) buttons past them show no keys (-1) instead of overrunning the array.
+				int keyboardId = isFilled ? member.rewiredPlayerId : (n_boardingButton < boardingButtonsKeyboardPlayerIds.Length ? boardingButtonsKeyboardPlayerIds[n_boardingButton++] : -1);
 
 				_controllerButtons[n].SetupForConfirmedState(isFilled, keyboardId);
 				
