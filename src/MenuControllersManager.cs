@@ -137,7 +137,7 @@ namespace DalviBex.Joggernauts {
 			for (int n = 0; n < _controllerButtons.Length; n++) {
 				JoggernautsTeamMember member = _team.MemberWithTeamSetupScreenOrder(n);
 				bool isFilled = member != null && member.HasAssignedJoystick();
-				// Mended: only 4 keyboard players exist, so the eight-up (TvT) buttons past them show no keys (-1) instead of overrunning the array.
+				// Only 4 keyboard players exist: the eight-up (TvT) buttons past them show no keys (-1).
 				int keyboardId = isFilled ? member.rewiredPlayerId : (n_boardingButton < boardingButtonsKeyboardPlayerIds.Length ? boardingButtonsKeyboardPlayerIds[n_boardingButton++] : -1);
 
 				_controllerButtons[n].SetupForConfirmedState(isFilled, keyboardId);

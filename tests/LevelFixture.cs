@@ -51,6 +51,8 @@ namespace DalviBex.Joggernauts.Tests
 			TeamPlaySession.Teams = new[] { new TeamPlaySession(), new TeamPlaySession() };
 			ClearStatic(typeof(JoggernautsLevelManager), "_tempInstances");
 			ClearStatic(typeof(JoggernautsCameraController), "_tempInstances");
+			ClearStatic(typeof(Trophy), "_tempInstances");
+			ClearStatic(typeof(Trophy), "_saveDataThisFrame");
 
 			// first scene and the persistent singletons
 			new GameObject("JoggernautsStoryInfo").AddComponent<JoggernautsStoryInfo>();

@@ -12,15 +12,7 @@ namespace MoreMountains.Tools
 		{
 			get
 			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType<T>();
-					if (_instance == null)
-					{
-						GameObject obj = new GameObject(typeof(T).Name);
-						_instance = obj.AddComponent<T>();
-					}
-				}
+				if (_instance == null) { _instance = SingletonLookup.FindOrCreate<T>(); }
 				return _instance;
 			}
 		}
@@ -41,15 +33,7 @@ namespace MoreMountains.Tools
 		{
 			get
 			{
-				if (_instance == null)
-				{
-					_instance = FindObjectOfType<T>();
-					if (_instance == null)
-					{
-						GameObject obj = new GameObject(typeof(T).Name);
-						_instance = obj.AddComponent<T>();
-					}
-				}
+				if (_instance == null) { _instance = SingletonLookup.FindOrCreate<T>(); }
 				return _instance;
 			}
 		}
@@ -66,6 +50,16 @@ namespace MoreMountains.Tools
 			{
 				Destroy(gameObject);
 			}
+		}
+	}
+
+	internal static class SingletonLookup
+	{
+		/// <summary>The T in the loaded scenes, or a new GameObject holding one.</summary>
+		internal static T FindOrCreate<T>() where T : Component
+		{
+			T found = Object.FindObjectOfType<T>();
+			return found != null ? found : new GameObject(typeof(T).Name).AddComponent<T>();
 		}
 	}
 }
