@@ -9,21 +9,34 @@ using UnityEngine.UI;
 
 namespace DalviBex.Joggernauts.Tests
 {
-	/// <summary>The engine's part for menu scenes: the boot's persistent objects, an event system,
-	/// and builders for the menus' objects with their inspector fields set.</summary>
+	/// <summary>The engine's part for menu scenes: the first scene's JoggernautsStoryInfo, an event system, the save, and
+	/// builders for the menus' objects, made inactive so their inspector fields are set before Awake, as a loaded scene has them.</summary>
 	public abstract class MenuFixture : EngineTest
 	{
-		protected MenuFixture()
+		/// <param name="boot">With the boot's persistent objects (game manager, playable prefabs, an event system kept across
+		/// scene loads); without, only the scene's own event system, the menus taking every pad.</param>
+		protected MenuFixture(bool boot = true)
 		{
 			JoggernautsSceneManager.CurrentMenu = null;
 			JoggernautsSceneManager.CurrentOverlaidMenu = null;
+			JoggernautsSceneManager.PopAnyOverlaidScene(); // static: an overlay left open by an earlier test
+			MenuWorldSelectManager.worldMapToAnimate = WorldID.None;
 			new GameObject("JoggernautsStoryInfo").AddComponent<JoggernautsStoryInfo>();
+			if (!boot)
+			{
+				NewEventSystem();
+				JoggernautsJoystickManager.Instance.GiveMenuControlToAllJoysticks(); // static menu player: all of them
+				return;
+			}
 			new GameObject("GameManager").AddComponent<JoggernautsGameManager>();
 			new GameObject("PlayablePrefabs").AddComponent<PersistentPlayablePrefabs>().allPlayablePrefabs = new JoggernautsPlayableCharacter[0];
-			GameObject es = new GameObject("EventSystem");
-			es.AddComponent<EventSystem>();
-			es.AddComponent<RewiredStandaloneInputModule>();
-			UnityEngine.Object.DontDestroyOnLoad(es);
+			UnityEngine.Object.DontDestroyOnLoad(NewEventSystem());
+		}
+
+		public override void Dispose()
+		{
+			Debug.isDebugBuild = false;
+			base.Dispose();
 		}
 
 		static readonly Color[] Colors = { Color.red, Color.blue, new Color(0, 1, 0), new Color(1, 0, 1), Color.white, Color.black };
@@ -31,6 +44,14 @@ namespace DalviBex.Joggernauts.Tests
 		protected static string ActiveScene => SceneManager.GetActiveScene().name;
 		protected static MenuPersistentData Data => MenuPersistentData.Instance;
 		protected static JoggernautsTeam Team => JoggernautsGameManager.JogInstance.GetTeamAtIndex(0);
+
+		protected static GameObject NewEventSystem()
+		{
+			GameObject es = new GameObject("EventSystem");
+			es.AddComponent<EventSystem>();
+			es.AddComponent<RewiredStandaloneInputModule>();
+			return es;
+		}
 
 		/// Goes to the scene as the game does, then runs a frame so it is the active one.
 		protected static void Open(SceneName scene)
@@ -47,41 +68,73 @@ namespace DalviBex.Joggernauts.Tests
 			EngineLoop.Frame();
 		}
 
-		/// A scene object whose fields are set before Awake/OnEnable, as Unity loads it.
-		protected static T Menu<T>(Action<T> fields = null) where T : Component
+		/// Once the overlay scene pushed over the current menu has loaded, builds its objects inside it, as the scene holds them.
+		protected static T Overlay<T>(SceneName scene, Func<T> build)
 		{
-			GameObject go = new GameObject(typeof(T).Name);
-			go.SetActive(false);
-			T m = go.AddComponent<T>();
-			fields?.Invoke(m);
-			go.SetActive(true);
-			return m;
+			Scene menuScene = SceneManager.GetActiveScene();
+			EngineLoop.Frame();
+			SceneManager.SetActiveScene(SceneManager.GetSceneByName(scene.ToString()));
+			T built = build();
+			SceneManager.SetActiveScene(menuScene);
+			return built;
 		}
 
-		protected static GameObject Obj(string name, bool active = false)
+		/// A scene object: inactive while its fields are set, then activated (Awake, OnEnable).
+		protected static T Scene<T>(Action<T> fields = null, GameObject go = null) where T : Component
 		{
-			GameObject go = new GameObject(name);
+			go = go ?? Go(typeof(T).Name);
+			go.SetActive(false);
+			T c = go.AddComponent<T>();
+			fields?.Invoke(c);
+			go.SetActive(true);
+			return c;
+		}
+
+		protected static GameObject Go(string name, bool active = true)
+		{
+			GameObject go = new GameObject(name, typeof(RectTransform));
 			go.SetActive(active);
 			return go;
 		}
 
-		protected static T UI<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
+		protected static T Ui<T>(string name = null) where T : Component => Go(name ?? typeof(T).Name).AddComponent<T>();
+		protected static GameObject[] Gos(int n) => Enumerable.Range(0, n).Select(i => Go("Option" + i)).ToArray();
+		protected static T[] Uis<T>(int n) where T : Component => Enumerable.Range(0, n).Select(i => Ui<T>()).ToArray();
 		protected static Sprite[] Sprites(int n) => Enumerable.Range(0, n).Select(i => new Sprite { name = "sprite" + i }).ToArray();
 
-		/// The save file as it lies on disk before MenuPersistentData reads it.
+		/// Writes the save file (all 4 slots) as the game would have left it, edited by the test, before MenuPersistentData reads it.
 		protected static void WriteSave(Action<JoggernautsSaveData> edit)
 		{
-			JoggernautsSaveData data = new JoggernautsSaveData();
-			edit(data);
-			LocalFile.SaveJSON("JoggernautsSaveData", data);
+			JoggernautsSaveData save = new JoggernautsSaveData();
+			edit(save);
+			save.SaveToFs(true);
 		}
 
 		protected static JoggernautsSaveData ReadSave() => LocalFile.LoadAsJSON<JoggernautsSaveData>("JoggernautsSaveData");
 
+		protected static void Complete(JoggernautsSaveSlotData slot, LevelID id, bool gold1 = false, bool gold2 = false)
+		{
+			slot.hasCreatedSave = true;
+			JoggernautsLevelSaveData level = slot.storyProgress.GetSaveDataForLevel(id);
+			level.didUnlockLevel = level.didCompleteLevel = true;
+			level.didCompleteWithGoldTrophy1 = gold1;
+			level.didCompleteWithGoldTrophy2 = gold2;
+			slot.UpdateStoryWithLevelSaveData(level);
+		}
+
+		/// The save loaded by MenuPersistentData and a slot chosen, as the save-select menu does.
+		protected static MenuPersistentData LoadSlot(int slot, GameMode mode = GameMode.Story)
+		{
+			MenuPersistentData data = MenuPersistentData.Instance;
+			data.SetupForSaveSlotAtIndex(slot);
+			data.currentMode = mode;
+			return data;
+		}
+
 		/// The ship outlives the menu scenes (its moves span scene loads).
 		protected static MenuShipManager Ship()
 		{
-			MenuShipManager ship = Menu<MenuShipManager>(s =>
+			MenuShipManager ship = Scene<MenuShipManager>(s =>
 			{
 				s.bridgePivot = new GameObject("BridgePivot").transform;
 				s.bridgePivot.SetParent(s.transform);
@@ -95,68 +148,75 @@ namespace DalviBex.Joggernauts.Tests
 		{
 			MenuSaveSlotButtonBehavior[] tiles = Enumerable.Range(0, 4).Select(i =>
 			{
-				MenuSaveSlotButtonBehavior t = UI<MenuSaveSlotButtonBehavior>("Slot" + i);
-				t.hasSaveParent = Obj("HasSave");
-				t.noSaveParent = Obj("NoSave");
-				t.percentLabel = UI<Text>();
-				t.platinumTrophyObj = Obj("Platinum");
-				t.goldTrophyCountLabel = UI<Text>();
-				t.platinumTrophyCountLabel = UI<Text>();
-				t.levelThumb = UI<Image>();
+				MenuSaveSlotButtonBehavior t = Ui<MenuSaveSlotButtonBehavior>("Slot" + i);
+				t.hasSaveParent = Go("HasSave", false);
+				t.noSaveParent = Go("NoSave", false);
+				t.percentLabel = Ui<Text>();
+				t.platinumTrophyObj = Go("Platinum", false);
+				t.goldTrophyCountLabel = Ui<Text>();
+				t.platinumTrophyCountLabel = Ui<Text>();
+				t.levelThumb = Ui<Image>();
 				t.selectScale = 1.2f;
 				return t;
 			}).ToArray();
-			return Menu<MenuSaveSlotManager>(m =>
+			return Scene<MenuSaveSlotManager>(m =>
 			{
 				m.saveButtons = tiles;
-				m.confirmSaveSlotDeleteCanvas = Obj("ConfirmDelete");
+				m.confirmSaveSlotDeleteCanvas = Go("ConfirmDelete", false);
 				m.worldThumbs = Sprites(3);
 			});
 		}
 
 		protected static MenuControllerButton ControllerButton()
 		{
-			MenuControllerButton b = UI<MenuControllerButton>();
-			b.onParent = Obj("On");
-			b.offParent = Obj("Off");
-			b.gamepadProControllerParent = Obj("Pro");
-			b.gamepadJoyConPairParent = Obj("JoyConPair");
-			b.gamepadJoyConSingleParent = Obj("JoyConSingle");
-			b.keysParent = Obj("Keys");
-			b.playerIndicator = UI<Image>();
-			b.offPCKeys = Obj("OffKeys");
-			b.offPCStart = Obj("OffStart");
-			b.offLeftKey = UI<Text>();
-			b.offRightKey = UI<Text>();
-			b.onLeftKey = UI<Text>();
-			b.onRightKey = UI<Text>();
+			MenuControllerButton b = Ui<MenuControllerButton>();
+			b.onParent = Go("On", false);
+			b.offParent = Go("Off", false);
+			b.gamepadProControllerParent = Go("Pro", false);
+			b.gamepadJoyConPairParent = Go("JoyConPair", false);
+			b.gamepadJoyConSingleParent = Go("JoyConSingle", false);
+			b.keysParent = Go("Keys", false);
+			b.playerIndicator = Ui<Image>();
+			b.offPCKeys = Go("OffKeys", false);
+			b.offPCStart = Go("OffStart", false);
+			b.offLeftKey = Ui<Text>();
+			b.offRightKey = Ui<Text>();
+			b.onLeftKey = Ui<Text>();
+			b.onRightKey = Ui<Text>();
 			return b;
 		}
 
-		protected static MenuControllersManager ControllersMenu() => Menu<MenuControllersManager>(m =>
+		protected static MenuControllersManager ControllersMenu() => Scene<MenuControllersManager>(m =>
 		{
-			m.modeStoryParent = Obj("Story");
-			m.modePartyParent = Obj("Party");
+			m.modeStoryParent = Go("Story", false);
+			m.modePartyParent = Go("Party", false);
 			m.indicatorSprites = Sprites(13);
-			m.singlePlayerWarningPanel = Obj("SinglePlayerWarning");
+			m.singlePlayerWarningPanel = Go("SinglePlayerWarning", false);
 			m.controllerButtonsFourUp = Enumerable.Range(0, 4).Select(i => ControllerButton()).ToArray();
 			m.controllerButtonsEightUp = Enumerable.Range(0, 8).Select(i => ControllerButton()).ToArray();
 		});
 
-		/// A playable character as its prefab holds it (character, controller, autorunner, reskin, collider).
+		protected static MenuControllerModeManager ControllerModeMenu() => Scene<MenuControllerModeManager>(m =>
+		{
+			m.buttonModeA = Ui<Button>();
+			m.joystickDual = Go("Dual", false);
+			m.joystickProOrPC = Go("Pro", false);
+			m.keyboard = Go("Keyboard", false);
+		});
+
+		/// A playable character as its prefab holds it (controller, character, autorunner, reskin, collider).
 		protected static JoggernautsPlayableCharacter CharacterPrefab(CharacterID id)
 		{
-			GameObject go = new GameObject(id.ToString());
-			go.SetActive(false);
+			GameObject go = Go(id.ToString(), false);
 			go.AddComponent<JoggernautsController>();
-			JoggernautsPlayableCharacter c = go.AddComponent<JoggernautsPlayableCharacter>();
-			c.joggernautsCharacterID = id;
-			c.CharacterType = MoreMountains.CorgiEngine.Character.CharacterTypes.Player;
-			go.AddComponent<CharacterAutorunner>();
-			go.AddComponent<ReskinPlayableCharacter>().colorCodedAnimators = new RuntimeAnimatorController[0];
-			go.AddComponent<BoxCollider2D>();
-			go.SetActive(true);
-			return c;
+			return Scene<JoggernautsPlayableCharacter>(c =>
+			{
+				c.joggernautsCharacterID = id;
+				c.CharacterType = MoreMountains.CorgiEngine.Character.CharacterTypes.Player;
+				go.AddComponent<CharacterAutorunner>();
+				go.AddComponent<ReskinPlayableCharacter>().colorCodedAnimators = new RuntimeAnimatorController[0];
+				go.AddComponent<BoxCollider2D>();
+			}, go);
 		}
 
 		/// The character-select scene: a button per character of the grid, four selectors, the menu.
@@ -164,41 +224,41 @@ namespace DalviBex.Joggernauts.Tests
 		{
 			foreach (CharacterID id in JoggernautsCharacterInfo.Characters().Where(c => c != CharacterID.C_WoLGirl))
 			{
-				MenuCharacterButton b = UI<MenuCharacterButton>(id + "Button");
+				MenuCharacterButton b = Ui<MenuCharacterButton>(id + "Button");
 				b.character = id;
-				b.lockedParent = Obj("Locked");
-				b.unselectedParent = Obj("Unselected");
-				b.redParent = Obj("Red");
-				b.blueParent = Obj("Blue");
-				b.greenParent = Obj("Green");
-				b.purpleParent = Obj("Purple");
-				b.okParent = Obj("Ok");
+				b.lockedParent = Go("Locked", false);
+				b.unselectedParent = Go("Unselected", false);
+				b.redParent = Go("Red", false);
+				b.blueParent = Go("Blue", false);
+				b.greenParent = Go("Green", false);
+				b.purpleParent = Go("Purple", false);
+				b.okParent = Go("Ok", false);
 				b.okParent.AddComponent<Image>();
 				b.playableCharacterPrefab = CharacterPrefab(id);
 				b.isWoL = id == CharacterID.C_WoLBoy;
-				b.wolColorParents = new[] { Obj("White"), Obj("Black") };
+				b.wolColorParents = new[] { Go("White", false), Go("Black", false) };
 				b.wolPlayableCharacterPrefabs = new[] { b.playableCharacterPrefab, CharacterPrefab(CharacterID.C_WoLGirl) };
 			}
 			for (int i = 0; i < 4; i++)
 			{
-				MenuCharacterSelecter s = UI<MenuCharacterSelecter>("Selecter" + i);
-				s.frame = UI<Image>();
-				s.dots = UI<Image>();
+				MenuCharacterSelecter s = Ui<MenuCharacterSelecter>("Selecter" + i);
+				s.frame = Ui<Image>();
+				s.dots = Ui<Image>();
 				s.selectorColors = Colors;
-				s.colorNames = Enumerable.Range(0, 6).Select(n => Obj("ColorName" + n)).ToArray();
+				s.colorNames = Enumerable.Range(0, 6).Select(n => Go("ColorName" + n, false)).ToArray();
 			}
 			Transform[] Spots(int n) => Enumerable.Range(0, n).Select(i => new GameObject("Spot").transform).ToArray();
-			return Menu<MenuCharactersManager>(m =>
+			return Scene<MenuCharactersManager>(m =>
 			{
-				m.twoPlayerConveyor = Obj("TwoConveyor");
-				m.fourPlayerConveyor = Obj("FourConveyor");
-				m.readyConfirmOverlay = Obj("ReadyOverlay");
-				m.okButtonSelect = Obj("OkSelect", true);
-				m.okButtonAnimated = Obj("OkAnimated");
+				m.twoPlayerConveyor = Go("TwoConveyor", false);
+				m.fourPlayerConveyor = Go("FourConveyor", false);
+				m.readyConfirmOverlay = Go("ReadyOverlay", false);
+				m.okButtonSelect = Go("OkSelect");
+				m.okButtonAnimated = Go("OkAnimated", false);
 				m.okButtonAnimated.AddComponent<Animator>();
-				m.colorToggleSinglePlayer = Obj("ToggleSP");
-				m.colorToggleSinglePlayerKeyboard = Obj("ToggleSPKeys");
-				m.colorToggleMultiplayer = Obj("ToggleMP");
+				m.colorToggleSinglePlayer = Go("ToggleSP", false);
+				m.colorToggleSinglePlayerKeyboard = Go("ToggleSPKeys", false);
+				m.colorToggleMultiplayer = Go("ToggleMP", false);
 				m.colorToggleMultiplayer.AddComponent<Button>();
 				m.selectorCountSprites = Sprites(13);
 				m.twoCharacterTransforms = Spots(2);

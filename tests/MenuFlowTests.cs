@@ -15,7 +15,7 @@ namespace DalviBex.Joggernauts.Tests
 		public void TitleStartOpensSaveSelect()
 		{
 			Open(SceneName.Menu015_title);
-			Menu<MenuTitleScreenManager>();
+			Scene<MenuTitleScreenManager>();
 			EngineLoop.Frame();
 			Assert.Equal(GameMode.None, Data.currentMode);
 
@@ -30,8 +30,8 @@ namespace DalviBex.Joggernauts.Tests
 			foreach ((int seed, string scene) in new[] { (2, "Story210_intro"), (1, JoggernautsSceneManager.LoadingSceneName) })
 			{
 				Open(SceneName.Menu015_title);
-				Menu<MenuTitleScreenManager>();
-				Menu<MenuAutoLoadTimer>(t => { t.autoLoadAfterSeconds = 0.5f; t.currentScene = SceneName.Menu015_title; });
+				Scene<MenuTitleScreenManager>();
+				Scene<MenuAutoLoadTimer>(t => { t.autoLoadAfterSeconds = 0.5f; t.currentScene = SceneName.Menu015_title; });
 				Random.InitState(seed);
 				EngineLoop.Frames(25);
 				Assert.Equal(nameof(SceneName.Menu015_title), ActiveScene);
@@ -102,7 +102,7 @@ namespace DalviBex.Joggernauts.Tests
 			foreach ((System.Action<MenuModeSelectManager> press, GameMode mode) in buttons)
 			{
 				Open(SceneName.Menu030_modeSelect);
-				MenuModeSelectManager menu = Menu<MenuModeSelectManager>(m => m.optionsButton = Obj("Options", true));
+				MenuModeSelectManager menu = Scene<MenuModeSelectManager>(m => m.optionsButton = Go("Options"));
 				EngineLoop.Frame();
 				press(menu);
 				Assert.True(Reaches(SceneName.Shared110_controllers, 3));
@@ -114,7 +114,7 @@ namespace DalviBex.Joggernauts.Tests
 
 			Data.SetupForSaveSlotAtIndex(1);
 			Open(SceneName.Menu030_modeSelect);
-			Menu<MenuModeSelectManager>().ButtonPressedModeSelectStoryMode();
+			Scene<MenuModeSelectManager>().ButtonPressedModeSelectStoryMode();
 			Assert.True(Reaches(SceneName.Story210_intro, 3));
 			Assert.Empty(EngineLoop.Errors);
 		}
@@ -122,8 +122,7 @@ namespace DalviBex.Joggernauts.Tests
 		[Fact]
 		public void ControllersJoinAndLeaveThenTheTeamIsFinalized()
 		{
-			Data.SetupForSaveSlotAtIndex(0);
-			Data.currentMode = GameMode.Story;
+			LoadSlot(0);
 			ReInput.controllers.ConnectJoystick("Xbox Controller", 1);
 			Open(SceneName.Shared110_controllers);
 			MenuControllersManager menu = ControllersMenu();
@@ -160,8 +159,7 @@ namespace DalviBex.Joggernauts.Tests
 		[Fact]
 		public void AnUnpluggedPadLeavesAndALoneJoyConIsWarnedOff()
 		{
-			Data.SetupForSaveSlotAtIndex(0);
-			Data.currentMode = GameMode.Party;
+			LoadSlot(0, GameMode.Party);
 			Joystick pad = ReInput.controllers.ConnectJoystick("Xbox Controller", 0);
 			ReInput.controllers.ConnectJoystick("Nintendo Joy-Con (R)", 1);
 			Open(SceneName.Shared110_controllers);
@@ -188,11 +186,10 @@ namespace DalviBex.Joggernauts.Tests
 		public void APadLostAfterJoiningSendsBackToControllersAndNoJoysticksWaitsForOne()
 		{
 			PersistentOverlayCanvasManager overlays = new GameObject("Overlays").AddComponent<PersistentOverlayCanvasManager>();
-			overlays.noJoysticks = Menu<MenuNoJoysticks>();
+			overlays.noJoysticks = Scene<MenuNoJoysticks>();
 			overlays.noJoysticks.transform.SetParent(overlays.transform);
 			overlays.noJoysticks.gameObject.SetActive(false);
-			Data.SetupForSaveSlotAtIndex(0);
-			Data.currentMode = GameMode.Story;
+			LoadSlot(0);
 			Joystick pad = ReInput.controllers.ConnectJoystick("Xbox Controller", 0);
 			Open(SceneName.Shared110_controllers);
 			ControllersMenu();
@@ -203,13 +200,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.True(Team.IsSinglePlayer);
 
 			Open(SceneName.Shared125_controllerMode);
-			Menu<MenuControllerModeManager>(m =>
-			{
-				m.buttonModeA = UI<UnityEngine.UI.Button>();
-				m.joystickDual = Obj("Dual");
-				m.joystickProOrPC = Obj("Pro");
-				m.keyboard = Obj("Keyboard");
-			});
+			ControllerModeMenu();
 			EngineLoop.Frame();
 			ReInput.controllers.DisconnectJoystick(pad);
 			Assert.True(Reaches(SceneName.Shared110_controllers, 3));
@@ -229,8 +220,7 @@ namespace DalviBex.Joggernauts.Tests
 		public void CharacterSelectCyclesColourKeepsLocksAndContinuesWithPrefabs()
 		{
 			WriteSave(d => { d.slots[0].hasCreatedSave = true; d.slots[0].characters.hasUnlocked_Fish = true; });
-			Data.SetupForSaveSlotAtIndex(0);
-			Data.currentMode = GameMode.Story;
+			LoadSlot(0);
 			ReInput.controllers.ConnectJoystick("Xbox Controller", 0);
 			ReInput.controllers.ConnectJoystick("Xbox Controller", 1);
 			Team.AddMemberForJoystick(0, JoystickType.ProOrPC, "Player1");
@@ -269,13 +259,7 @@ namespace DalviBex.Joggernauts.Tests
 			Team.FinalizeJoystickMemberAssignments(false);
 			Team.rightHandIsFront = false;
 			Open(SceneName.Shared125_controllerMode);
-			MenuControllerModeManager menu = Menu<MenuControllerModeManager>(m =>
-			{
-				m.buttonModeA = UI<UnityEngine.UI.Button>();
-				m.joystickDual = Obj("Dual");
-				m.joystickProOrPC = Obj("Pro");
-				m.keyboard = Obj("Keyboard");
-			});
+			MenuControllerModeManager menu = ControllerModeMenu();
 			EngineLoop.Frame();
 			Assert.True(menu.keyboard.activeSelf && !menu.joystickProOrPC.activeSelf);
 

@@ -1,15 +1,14 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
 namespace DalviBex.Joggernauts.Tests
 {
-	public class MenuScreensTests : MenuScreensFixture
+	public class MenuScreensTests : MenuFixture
 	{
-		static string Active => SceneManager.GetActiveScene().name;
+		public MenuScreensTests() : base(boot: false) { }
 
 		static MenuWorldSelectManager WorldSelect() => Scene<MenuWorldSelectManager>(m =>
 		{
@@ -22,7 +21,7 @@ namespace DalviBex.Joggernauts.Tests
 			m.selectedGoldTrophyMax = Ui<Text>(); m.selectedPlatTrophyMax = Ui<Text>();
 			m.platinumTrophyParent = Go("Platinum");
 			m.currentWorldThumb = Ui<Image>();
-			m.worldThumbs = new[] { new Sprite(), new Sprite(), new Sprite() };
+			m.worldThumbs = Sprites(3);
 		});
 
 		// Job 11: worlds locked/unlocked from the save with their trophy counts; a world's first level is chosen for the overmap.
@@ -51,7 +50,7 @@ namespace DalviBex.Joggernauts.Tests
 			menu.ButtonPressedForWorldAtIndex(0);
 			EngineLoop.Frame();
 			Assert.Equal(LevelID.W1_0100, data.currentLevelID);
-			Assert.Equal(SceneName.Story230_overmap.ToString(), Active);
+			Assert.Equal(SceneName.Story230_overmap.ToString(), ActiveScene);
 			Assert.Empty(EngineLoop.Errors);
 		}
 
@@ -82,15 +81,14 @@ namespace DalviBex.Joggernauts.Tests
 			GameObject world1UI = Go("World1UI");
 			MenuLevelButton[] buttons = levels.Select(l => LevelButton(world1UI, l.id, l.x)).ToArray();
 			for (int i = 0; i + 1 < buttons.Length; i++) { buttons[i].right = buttons[i + 1]; buttons[i + 1].left = buttons[i]; }
-			GameObject go = Go("Overmap");
-			go.SetActive(false);
+			GameObject go = Go("Overmap", false);
 			go.AddComponent<MenuOvermapScrollManager>().mapCamera = camera;
 			return Scene<MenuOvermapManager>(m =>
 			{
 				m.levelNameLabel = Ui<TMPro.TextMeshProUGUI>(); m.orbCountLabel = Ui<Text>(); m.trophyCountLabel = Ui<Text>();
 				m.trophiesHUD = Scene<TrophiesHUD>(h =>
 				{
-					h.trophySlots = new[] { Ui<Image>(), Ui<Image>(), Ui<Image>(), Ui<Image>() };
+					h.trophySlots = Uis<Image>(4);
 					h.glowDivider = Go("Glow"); h.characterDivider = Go("CharDivider"); h.characterSlot = Ui<Image>();
 				});
 				m.scrollUIParent = Go("ScrollUI"); m.scrollUIFakeSelectedButton = Ui<Button>("FakeSelected");
@@ -131,7 +129,7 @@ namespace DalviBex.Joggernauts.Tests
 
 			b[1].Button.OnSubmit(new BaseEventData(EventSystem.current));
 			EngineLoop.Frame();
-			Assert.Equal(JoggernautsSceneManager.LoadingSceneName, Active);
+			Assert.Equal(JoggernautsSceneManager.LoadingSceneName, ActiveScene);
 			Assert.Equal("0111-Plains", JoggernautsSceneManager.SceneToLoad);
 			Assert.True(JoggernautsSceneManager.SceneToLoadIsLevel);
 			Assert.Empty(EngineLoop.Errors);
@@ -322,8 +320,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.True(face.GetBool("Talking"));
 			Assert.Equal((int)CoachEmotion.Annoyed, face.GetInteger("Emotion"));
 
-			Rewired.ReInput.players.GetPlayer(0).PressButton(RwAction.UISubmit);
-			EngineLoop.Frame();
+			Press(0, RwAction.UISubmit);
 			Assert.True(menu.animator.GetTrigger("Continue"));
 			Assert.Equal((int)CoachEmotion.Surpried, face.GetInteger("Emotion"));
 			Assert.Contains(FMODUnity.RuntimeManager.OneShots, o => o.Contains("gasp"));
@@ -332,7 +329,7 @@ namespace DalviBex.Joggernauts.Tests
 
 			menu.animator.SendMessage("TheSunSetsOnCinematicCity");
 			EngineLoop.Frames(150);
-			Assert.Equal(SceneName.Shared110_controllers.ToString(), Active);
+			Assert.Equal(SceneName.Shared110_controllers.ToString(), ActiveScene);
 			Assert.True(JoggernautsSaveData.LoadFromFs().slots[0].storyProgress.hasSeenIntro);
 			Assert.Empty(EngineLoop.Errors);
 		}
@@ -346,14 +343,14 @@ namespace DalviBex.Joggernauts.Tests
 			MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story260_trophiesIncomplete);
 			JoggernautsSceneManager.OpenStoryPostlevelScene();
 			EngineLoop.Frame();
-			Assert.Equal(SceneName.Menu050_credits.ToString(), Active);
+			Assert.Equal(SceneName.Menu050_credits.ToString(), ActiveScene);
 			NewEventSystem();
 			Scene<MenuCreditsManager>(m => m.sceneName = SceneName.Menu050_credits);
 			EngineLoop.Frame();
 
-			Rewired.ReInput.players.GetPlayer(0).PressButton(8);
-			EngineLoop.Frames(2);
-			Assert.Equal(SceneName.Story260_trophiesIncomplete.ToString(), Active);
+			Press(0, 8);
+			EngineLoop.Frame();
+			Assert.Equal(SceneName.Story260_trophiesIncomplete.ToString(), ActiveScene);
 			Assert.Empty(EngineLoop.Errors);
 		}
 
@@ -365,17 +362,17 @@ namespace DalviBex.Joggernauts.Tests
 			LoadSlot(3, GameMode.Options);
 			Options().ButtonPressedCredits();
 			EngineLoop.Frame();
-			Assert.Equal(SceneName.Menu050_credits.ToString(), Active);
+			Assert.Equal(SceneName.Menu050_credits.ToString(), ActiveScene);
 			NewEventSystem();
 			Scene<MenuCreditsManager>(m => m.sceneName = SceneName.Menu050_credits);
-			Rewired.ReInput.players.GetPlayer(0).PressButton(8);
-			EngineLoop.Frames(2);
-			Assert.Equal(SceneName.Menu030_modeSelect.ToString(), Active);
+			Press(0, 8);
+			EngineLoop.Frame();
+			Assert.Equal(SceneName.Menu030_modeSelect.ToString(), ActiveScene);
 
 			NewEventSystem();
 			Options().ButtonPressedOutro();
 			EngineLoop.Frame();
-			Assert.Equal(SceneName.Story260_trophiesIncomplete.ToString(), Active);
+			Assert.Equal(SceneName.Story260_trophiesIncomplete.ToString(), ActiveScene);
 			NewEventSystem();
 			MenuCinematicManager cinematic = Cinematic(SceneName.Story260_trophiesIncomplete);
 			EngineLoop.Frame();
@@ -383,7 +380,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Equal((int)CoachEmotion.Surpried, cinematic.ceu.emotionAnimator.GetInteger("Emotion"));
 			Rewired.ReInput.players.GetPlayer(0).PressButton(RwAction.Start);
 			EngineLoop.Frames(150);
-			Assert.Equal(SceneName.Menu030_modeSelect.ToString(), Active);
+			Assert.Equal(SceneName.Menu030_modeSelect.ToString(), ActiveScene);
 			Assert.True(JoggernautsSaveData.LoadFromFs().slots[3].storyProgress.hasSeenOutro);
 
 			MenuPersistentData.Instance.DeleteSaveSlotAtIndex(3);
@@ -468,7 +465,7 @@ namespace DalviBex.Joggernauts.Tests
 			worlds.ButtonPressedForWorldAtIndex(1);
 			EngineLoop.Frame();
 			Assert.Equal(LevelID.W1_0100, data.currentLevelID);
-			Assert.NotEqual(SceneName.Story230_overmap.ToString(), Active);
+			Assert.NotEqual(SceneName.Story230_overmap.ToString(), ActiveScene);
 
 			MenuModifiersManager menu = Modifiers();
 			EngineLoop.Frame();

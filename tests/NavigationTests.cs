@@ -28,13 +28,9 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Equal(nameof(SceneName.Menu015_title), ActiveScene);
 			Assert.True(Reaches(SceneName.Menu030_modeSelect, 20));
 
-			MenuModeSelectManager menu = Menu<MenuModeSelectManager>(m => m.optionsButton = Obj("Options", true));
+			MenuModeSelectManager menu = Scene<MenuModeSelectManager>(m => m.optionsButton = Go("Options"));
 			menu.ButtonPressedOpenOptions();
-			EngineLoop.Frame();
-			Scene modeSelect = SceneManager.GetActiveScene();
-			SceneManager.SetActiveScene(SceneManager.GetSceneByName(nameof(SceneName.Menu040_options)));
-			Menu<ManagedOverlaidMenu>();
-			SceneManager.SetActiveScene(modeSelect);
+			Overlay(SceneName.Menu040_options, () => Scene<ManagedOverlaidMenu>());
 			EventSystem.current.SetSelectedGameObject(null);
 
 			Press(0, RwAction.UICancel);
@@ -72,13 +68,13 @@ namespace DalviBex.Joggernauts.Tests
 		void BuildLoadingScreen(Scene scene, LoadSceneMode mode)
 		{
 			if (scene.name != JoggernautsSceneManager.LoadingSceneName) { return; }
-			Menu<JoggernautsLoadingScreen>(l =>
+			Scene<JoggernautsLoadingScreen>(l =>
 			{
-				l.LoadingText = UI<Text>();
-				l.LoadingProgressBar = UI<CanvasGroup>("Bar");
+				l.LoadingText = Ui<Text>();
+				l.LoadingProgressBar = Ui<CanvasGroup>("Bar");
 				_bar = l.LoadingProgressBar.gameObject.AddComponent<Image>();
-				l.Fader = UI<Image>("Fader");
-				l.ShipImage = UI<Image>("Ship");
+				l.Fader = Ui<Image>("Fader");
+				l.ShipImage = Ui<Image>("Ship");
 			});
 		}
 
@@ -91,7 +87,7 @@ namespace DalviBex.Joggernauts.Tests
 			MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story260_trophiesIncomplete);
 			JoggernautsSceneManager.OpenStoryPostlevelScene();
 			Assert.True(Reaches(SceneName.Story240_postlevel, 2));
-			Menu<MenuPostLevelManager>(m => m.postLevelAnimator = UI<Animator>());
+			Scene<MenuPostLevelManager>(m => m.postLevelAnimator = Ui<Animator>());
 			EngineLoop.Frame();
 			Press(0, RwAction.UIAction3);
 			Assert.True(Reaches(SceneName.Story260_trophiesIncomplete, 2));
@@ -114,7 +110,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.True(Reaches(SceneName.Story280_trophiesAllSecret, 2));
 			JoggernautsSceneManager.ButtonPressedStoryPostlevel();
 			Assert.True(Reaches(SceneName.Menu050_credits, 2));
-			Menu<MenuCreditsManager>();
+			Scene<MenuCreditsManager>();
 			EngineLoop.Frame();
 			Press(0, RwAction.UICancel);
 			Assert.True(Reaches(SceneName.Story220_worldSelect, 2));
