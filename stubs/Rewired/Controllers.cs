@@ -6,7 +6,6 @@ namespace Rewired
 	public enum ControllerType
 	{
 		Keyboard,
-		Mouse,
 		Joystick,
 		Custom
 	}
@@ -25,18 +24,16 @@ namespace Rewired
 		}
 	}
 
-	/// <summary>A pad. Vibration is kept per motor (0 left, 1 right) for tests to read.</summary>
+	/// <summary>A pad. Vibration levels are kept per motor (0 left, 1 right) for tests to read.</summary>
 	public class Joystick : Controller
 	{
 		public readonly float[] vibrationLevels = new float[2];
-		public readonly float[] vibrationDurations = new float[2];
 
 		internal Joystick(int id, string name) : base(id, name, ControllerType.Joystick) { }
 
 		public void SetVibration(int motorIndex, float motorLevel, float duration)
 		{
 			vibrationLevels[motorIndex] = motorLevel;
-			vibrationDurations[motorIndex] = duration;
 		}
 	}
 

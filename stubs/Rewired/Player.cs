@@ -103,22 +103,15 @@ namespace Rewired
 					CustomControllers.Remove(c);
 			}
 
-			/// <summary>Map states kept as "category/layout" → enabled ("category/*" for a whole category).</summary>
+			/// <summary>Controller maps: every action is always mapped, so switching maps changes nothing.</summary>
 			public class MapHelper
 			{
-				public readonly Dictionary<string, bool> enabled = new Dictionary<string, bool>();
-
 				public void SetMapsEnabled(bool state, string categoryName)
 				{
-					foreach (string key in new List<string>(enabled.Keys))
-						if (key.StartsWith(categoryName + "/"))
-							enabled[key] = state;
-					enabled[categoryName + "/*"] = state;
 				}
 
 				public void SetMapsEnabled(bool state, string categoryName, string layoutName)
 				{
-					enabled[categoryName + "/" + layoutName] = state;
 				}
 			}
 		}

@@ -8,7 +8,6 @@ namespace Steamworks
 	public enum EResult
 	{
 		k_EResultOK = 1,
-		k_EResultFail = 2,
 		k_EResultInvalidParam = 8
 	}
 
@@ -119,9 +118,7 @@ namespace Steamworks
 
 	public static class SteamClient
 	{
-		public static SteamAPIWarningMessageHook_t WarningMessageHook { get; private set; }
-
-		public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t function) => WarningMessageHook = function;
+		public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t function) { }
 	}
 
 	public static class SteamUtils

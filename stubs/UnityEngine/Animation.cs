@@ -11,7 +11,6 @@ namespace UnityEngine
 	{
 		public int shortNameHash;
 		public float normalizedTime;
-		public bool IsName(string name) => Animator.StringToHash(name) == shortNameHash;
 	}
 
 	public class Animator : Behaviour

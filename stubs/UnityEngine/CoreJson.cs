@@ -21,12 +21,11 @@ namespace UnityEngine
 				&& (f.IsPublic || f.GetCustomAttributes().Any(a => a.GetType().Name == "SerializeField"))
 				&& !typeof(Delegate).IsAssignableFrom(f.FieldType));
 
-		public static string ToJson(object obj) => ToJson(obj, false);
-		public static string ToJson(object obj, bool prettyPrint)
+		public static string ToJson(object obj)
 		{
 			if (obj == null) { return ""; }
 			var stream = new MemoryStream();
-			using (var writer = new Utf8JsonWriter(stream, new JsonWriterOptions { Indented = prettyPrint }))
+			using (var writer = new Utf8JsonWriter(stream))
 			{
 				WriteObject(writer, obj);
 			}
@@ -68,16 +67,11 @@ namespace UnityEngine
 		{
 			if (string.IsNullOrEmpty(json)) { return null; }
 			object obj = Activator.CreateInstance(type, true);
-			using (JsonDocument doc = JsonDocument.Parse(json)) { ReadObject(doc.RootElement, ref obj); }
+			using (JsonDocument doc = JsonDocument.Parse(json)) { ReadObject(doc.RootElement, obj); }
 			return obj;
 		}
 
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			using (JsonDocument doc = JsonDocument.Parse(json)) { ReadObject(doc.RootElement, ref objectToOverwrite); }
-		}
-
-		static void ReadObject(JsonElement e, ref object obj)
+		static void ReadObject(JsonElement e, object obj)
 		{
 			if (e.ValueKind != JsonValueKind.Object) { return; }
 			foreach (FieldInfo f in SerializedFields(obj.GetType()))
@@ -110,7 +104,7 @@ namespace UnityEngine
 				return list;
 			}
 			object obj = current ?? Activator.CreateInstance(t, true);
-			ReadObject(e, ref obj);
+			ReadObject(e, obj);
 			return obj;
 		}
 	}

@@ -14,12 +14,8 @@ namespace UnityEngine
 		public static float timeScale { get; set; } = 1f;
 		public static float deltaTime { get; internal set; } = Step;
 		public static float unscaledDeltaTime { get; internal set; } = Step;
-		public static float smoothDeltaTime => deltaTime;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float realtimeSinceStartup => unscaledTime;
-		public static float timeSinceLevelLoad => time - EngineLoop.LevelLoadTime;
 		public static int frameCount { get; internal set; }
 	}
 
@@ -33,9 +29,8 @@ namespace UnityEngine
 		static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
 		static readonly List<MonoBehaviour> _pendingStart = new List<MonoBehaviour>();
 		static readonly List<Coroutine> _coroutines = new List<Coroutine>();
-		static readonly List<(MonoBehaviour mb, string name, float time, float repeat)> _invokes = new List<(MonoBehaviour, string, float, float)>();
+		static readonly List<(MonoBehaviour mb, string name, float time)> _invokes = new List<(MonoBehaviour, string, float)>();
 		static readonly List<(Object obj, float time)> _destroys = new List<(Object, float)>();
-		internal static float LevelLoadTime;
 
 		/// <summary>Raised at the start of each frame, before any Update (input devices refresh here).</summary>
 		public static event Action BeforeUpdate;
@@ -80,7 +75,7 @@ namespace UnityEngine
 			RunCoroutines(false);
 			Broadcast("LateUpdate");
 			RunCoroutines(true);
-			RunDestroys(false);
+			RunDestroys();
 		}
 
 		/// <summary>Drops every object, scene and pending call and sets time back, for a fresh run in the same process.</summary>
@@ -152,7 +147,7 @@ namespace UnityEngine
 					else
 					{
 						if (mb._onEnableCalled) { SetEnabledState(mb, false); }
-						StopCoroutines(mb, co => true);
+						StopCoroutines(mb);
 					}
 				}
 			}
@@ -162,9 +157,9 @@ namespace UnityEngine
 
 		internal static void ScheduleDestroy(Object obj, float time) => _destroys.Add((obj, time));
 
-		internal static void RunDestroys(bool all)
+		static void RunDestroys()
 		{
-			var due = _destroys.Where(d => all || d.time <= Time.time).ToList();
+			var due = _destroys.Where(d => d.time <= Time.time).ToList();
 			_destroys.RemoveAll(d => due.Contains(d));
 			foreach (var d in due) { DestroyNow(d.obj); }
 		}
@@ -202,8 +197,8 @@ namespace UnityEngine
 			if (c is MonoBehaviour mb)
 			{
 				if (mb._awoken) { Messages.Call(mb, "OnDestroy"); }
-				StopCoroutines(mb, co => true);
-				CancelInvoke(mb, null);
+				StopCoroutines(mb);
+				_invokes.RemoveAll(i => i.mb == (object)mb);
 				_behaviours.Remove(mb);
 			}
 			c._destroyed = true;
@@ -211,9 +206,7 @@ namespace UnityEngine
 
 		// ---- Invoke ----------------------------------------------------------------------------
 
-		internal static void AddInvoke(MonoBehaviour mb, string name, float delay, float repeat) => _invokes.Add((mb, name, Time.time + delay, repeat));
-		internal static void CancelInvoke(MonoBehaviour mb, string name) => _invokes.RemoveAll(i => i.mb == (object)mb && (name == null || i.name == name));
-		internal static bool IsInvoking(MonoBehaviour mb, string name) => _invokes.Any(i => i.mb == (object)mb && i.name == name);
+		internal static void AddInvoke(MonoBehaviour mb, string name, float delay) => _invokes.Add((mb, name, Time.time + delay));
 
 		static void RunInvokes()
 		{
@@ -222,16 +215,15 @@ namespace UnityEngine
 				if (inv.time > Time.time || !_invokes.Contains(inv)) { continue; }
 				_invokes.Remove(inv);
 				if (inv.mb._destroyed) { continue; }
-				if (inv.repeat > 0) { _invokes.Add((inv.mb, inv.name, inv.time + inv.repeat, inv.repeat)); }
 				Messages.Call(inv.mb, inv.name);
 			}
 		}
 
 		// ---- coroutines ------------------------------------------------------------------------
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			var co = new Coroutine { _owner = owner, _root = routine, _methodName = methodName };
+			var co = new Coroutine { _owner = owner };
 			co._stack.Push(routine);
 			if (!owner.gameObject.activeInHierarchy)
 			{
@@ -244,9 +236,9 @@ namespace UnityEngine
 			return co;
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
-			foreach (Coroutine co in _coroutines.Where(c => c._owner == (object)owner && which(c)).ToList())
+			foreach (Coroutine co in _coroutines.Where(c => c._owner == (object)owner).ToList())
 			{
 				co._done = true;
 				_coroutines.Remove(co);
@@ -279,13 +271,12 @@ namespace UnityEngine
 				if (!more) { co._stack.Pop(); continue; }
 				object y = top.Current;
 				if (y is IEnumerator nested) { co._stack.Push(nested); continue; }
-				float now = Time.time, unscaled = Time.unscaledTime;
+				// custom yield instructions (WaitUntil, WaitForSecondsRealtime) are IEnumerators, stepped above
+				float now = Time.time;
 				switch (y)
 				{
 					case WaitForSeconds w: co._ready = () => Time.time >= now + w._seconds; break;
-					case WaitForSecondsRealtime w: co._ready = () => Time.unscaledTime >= unscaled + w.waitTime; break;
 					case WaitForEndOfFrame _: co._endOfFrame = true; break;
-					case CustomYieldInstruction c: co._ready = () => !c.keepWaiting; break;
 					case Coroutine other: co._ready = () => other._done; break;
 					case AsyncOperation op: co._ready = () => op.isDone; break;
 				}
@@ -301,8 +292,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour _owner;
-		internal IEnumerator _root;
-		internal string _methodName;
 		internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
 		internal Func<bool> _ready;
 		internal bool _endOfFrame, _done;
@@ -316,7 +305,6 @@ namespace UnityEngine
 	}
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	public abstract class CustomYieldInstruction : IEnumerator
 	{
@@ -328,14 +316,14 @@ namespace UnityEngine
 
 	public class WaitForSecondsRealtime : CustomYieldInstruction
 	{
+		readonly float _waitTime;
 		float _until = -1f;
-		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) { waitTime = time; }
+		public WaitForSecondsRealtime(float time) { _waitTime = time; }
 		public override bool keepWaiting
 		{
 			get
 			{
-				if (_until < 0) { _until = Time.unscaledTime + waitTime; }
+				if (_until < 0) { _until = Time.unscaledTime + _waitTime; }
 				return Time.unscaledTime < _until;
 			}
 		}
@@ -346,13 +334,6 @@ namespace UnityEngine
 		readonly Func<bool> _predicate;
 		public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
 		public override bool keepWaiting => !_predicate();
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> _predicate;
-		public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-		public override bool keepWaiting => _predicate();
 	}
 
 	/// <summary>Unity messages: found by name on the most-derived type, any access level.</summary>
@@ -382,7 +363,7 @@ namespace UnityEngine
 			try
 			{
 				object result = m.Invoke(mb, args);
-				if (result is IEnumerator routine && mb.gameObject.activeInHierarchy) { EngineLoop.StartCoroutine(mb, routine, name); }
+				if (result is IEnumerator routine && mb.gameObject.activeInHierarchy) { EngineLoop.StartCoroutine(mb, routine); }
 			}
 			catch (TargetInvocationException e)
 			{

@@ -7,8 +7,6 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 52, HideAndDontSave = 61 }
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
 	public enum Space { World, Self }
 
 	public partial class Object
@@ -17,7 +15,6 @@ namespace UnityEngine
 		readonly int _id = ++_nextId;
 		string _name = "";
 		internal bool _destroyed;
-		public HideFlags hideFlags { get; set; }
 
 		public virtual string name { get => _name; set => _name = value; }
 		public int GetInstanceID() => _id;
@@ -39,22 +36,17 @@ namespace UnityEngine
 		{
 			if (!IsNull(obj)) { EngineLoop.ScheduleDestroy(obj, Time.time + t); }
 		}
-		public static void DestroyImmediate(Object obj) => EngineLoop.DestroyNow(obj);
 		public static void DontDestroyOnLoad(Object target)
 		{
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;
 			if (go != null) { go.transform.root.gameObject._sceneHandle = SceneManager.DontDestroyOnLoadHandle; }
 		}
 
-		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null, true);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null, null, false);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, null, null, worldPositionStays);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, position, rotation, true);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, position, rotation, true);
-		public static Object Instantiate(Object original) => Clone(original, null, null, null, true);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, position, rotation, true);
+		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null, default);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, position, rotation);
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, position, rotation);
 
-		static Object Clone(Object original, Transform parent, Vector3? position, Quaternion? rotation, bool worldPositionStays)
+		static Object Clone(Object original, Transform parent, Vector3? position, Quaternion rotation)
 		{
 			GameObject source = original as GameObject ?? (original as Component)?.gameObject;
 			if (source == null) { return (Object)original.MemberwiseClone(); }
@@ -67,8 +59,8 @@ namespace UnityEngine
 				t._parent = parent;
 				parent._children.Add(t);
 			}
-			if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
-			else if (parent == null || worldPositionStays) { t.position = source.transform.position; t.rotation = source.transform.rotation; }
+			if (position.HasValue) { t.position = position.Value; t.rotation = rotation; }
+			else if (parent == null) { t.position = source.transform.position; t.rotation = source.transform.rotation; }
 			EngineLoop.Activate(copy);
 			return original is GameObject ? copy : (Object)map[original];
 		}
@@ -146,10 +138,7 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type type) => _components.FirstOrDefault(c => !c._destroyed && type.IsInstanceOfType(c));
-		public Component GetComponent(string type) => _components.FirstOrDefault(c => !c._destroyed && c.GetType().Name == type);
 		public T[] GetComponents<T>() => _components.Where(c => !c._destroyed && c is T).Cast<T>().ToArray();
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-		public Component[] GetComponents(Type type) => _components.Where(c => !c._destroyed && type.IsInstanceOfType(c)).ToArray();
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
@@ -160,8 +149,6 @@ namespace UnityEngine
 			}
 			return list.ToArray();
 		}
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
-			=> _transform.Subtree().Where(g => includeInactive || g.activeInHierarchy).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
 		public T GetComponentInParent<T>(bool includeInactive = false) => GetComponentsInParent<T>(includeInactive).FirstOrDefault();
 		public T[] GetComponentsInParent<T>(bool includeInactive = false)
 		{
@@ -173,24 +160,17 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName, object value = null)
 		{
 			bool received = false;
 			foreach (Component c in _components.ToArray())
 			{
 				if (c is MonoBehaviour mb && !mb._destroyed) { received |= Messages.Send(mb, methodName, value, true); }
 			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
+			if (!received)
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
 			}
-		}
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			foreach (GameObject g in _transform.Subtree().ToArray()) { if (g.activeInHierarchy) { g.SendMessage(methodName, value, SendMessageOptions.DontRequireReceiver); } }
 		}
 
 		public static GameObject Find(string name)
@@ -203,8 +183,6 @@ namespace UnityEngine
 			}
 			return EngineLoop.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
 		}
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 		public static GameObject[] FindGameObjectsWithTag(string tag) => EngineLoop.AllGameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
 	}
 
@@ -219,20 +197,12 @@ namespace UnityEngine
 
 		public T GetComponent<T>() => _go.GetComponent<T>();
 		public Component GetComponent(Type type) => _go.GetComponent(type);
-		public Component GetComponent(string type) => _go.GetComponent(type);
 		public T[] GetComponents<T>() => _go.GetComponents<T>();
-		public void GetComponents<T>(List<T> results) => _go.GetComponents(results);
-		public Component[] GetComponents(Type type) => _go.GetComponents(type);
 		public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) => _go.GetComponentInChildren(type, includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
 		public T GetComponentInParent<T>(bool includeInactive = false) => _go.GetComponentInParent<T>(includeInactive);
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) => _go.GetComponentsInParent<T>(includeInactive);
-		public void SendMessage(string methodName) => _go.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => _go.SendMessage(methodName, value);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => _go.SendMessage(methodName, value, options);
-		public void SendMessage(string methodName, SendMessageOptions options) => _go.SendMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => _go.BroadcastMessage(methodName, value, options);
+		public void SendMessage(string methodName, object value = null) => _go.SendMessage(methodName, value);
 	}
 
 	public partial class Behaviour : Component
@@ -255,20 +225,10 @@ namespace UnityEngine
 	{
 		internal bool _awoken, _started, _onEnableCalled;
 
-		public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine, null);
-		public Coroutine StartCoroutine(string methodName)
-			=> EngineLoop.StartCoroutine(this, (IEnumerator)Messages.Find(GetType(), methodName, 0).Invoke(this, null), methodName);
-		public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutines(this, c => c == routine);
-		public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutines(this, c => c._root == routine);
-		public void StopCoroutine(string methodName) => EngineLoop.StopCoroutines(this, c => c._methodName == methodName);
-		public void StopAllCoroutines() => EngineLoop.StopCoroutines(this, c => true);
+		public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
+		public void StopAllCoroutines() => EngineLoop.StopCoroutines(this);
 
-		public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time, -1f);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineLoop.AddInvoke(this, methodName, time, repeatRate);
-		public void CancelInvoke() => EngineLoop.CancelInvoke(this, null);
-		public void CancelInvoke(string methodName) => EngineLoop.CancelInvoke(this, methodName);
-		public bool IsInvoking(string methodName) => EngineLoop.IsInvoking(this, methodName);
-		public static void print(object message) => Debug.Log(message);
+		public void Invoke(string methodName, float time) => EngineLoop.AddInvoke(this, methodName, time);
 	}
 
 	public partial class Transform : Component, IEnumerable
@@ -302,11 +262,7 @@ namespace UnityEngine
 			get => _parent == null ? _localRotation : _parent.rotation * _localRotation;
 			set => _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
 		}
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
-		public Vector3 right => rotation * Vector3.right;
-		public Vector3 up => rotation * Vector3.up;
-		public Vector3 forward => rotation * Vector3.forward;
 
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 		public Vector3 InverseTransformPoint(Vector3 p)
@@ -315,16 +271,10 @@ namespace UnityEngine
 			Vector3 s = lossyScale;
 			return new Vector3(s.x == 0 ? 0 : d.x / s.x, s.y == 0 ? 0 : d.y / s.y, s.z == 0 ? 0 : d.z / s.z);
 		}
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
 			=> position += relativeTo == Space.World ? translation : rotation * translation;
 		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
-		{
-			if (relativeTo == Space.Self) { _localRotation = _localRotation * Quaternion.Euler(eulers); }
-			else { rotation = Quaternion.Euler(eulers) * rotation; }
-		}
-		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+		public void Rotate(float x, float y, float z) => _localRotation = _localRotation * Quaternion.Euler(new Vector3(x, y, z));
 
 		public Transform parent { get => _parent; set => SetParent(value, true); }
 		public void SetParent(Transform newParent) => SetParent(newParent, true);
@@ -348,17 +298,6 @@ namespace UnityEngine
 		public Transform root => _parent == null ? this : _parent.root;
 		public int childCount => _children.Count;
 		public Transform GetChild(int index) => _children[index];
-		public int GetSiblingIndex() => _parent == null ? 0 : _parent._children.IndexOf(this);
-		public void SetSiblingIndex(int index)
-		{
-			if (_parent == null) { return; }
-			_parent._children.Remove(this);
-			_parent._children.Insert(Math.Clamp(index, 0, _parent._children.Count), this);
-		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
-		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-		public void DetachChildren() { foreach (Transform c in _children.ToArray()) { c.SetParent(null); } }
-		public bool IsChildOf(Transform p) => this == p || (_parent != null && _parent.IsChildOf(p));
 		public Transform Find(string n)
 		{
 			Transform t = this;

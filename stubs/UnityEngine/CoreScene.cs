@@ -16,14 +16,11 @@ namespace UnityEngine.SceneManagement
 		public int handle => _handle;
 		public string name => SceneManager.Data(_handle)?.name;
 		public bool isLoaded => SceneManager.Data(_handle)?.loaded ?? false;
-		public int buildIndex => -1;
-		public bool IsValid() => SceneManager.Data(_handle) != null;
 		public GameObject[] GetRootGameObjects()
 		{
 			int h = _handle;
 			return EngineLoop.AllGameObjects().Where(g => g.transform.parent == null && g._sceneHandle == h).ToArray();
 		}
-		public int rootCount => GetRootGameObjects().Length;
 		public bool Equals(Scene other) => _handle == other._handle;
 		public override bool Equals(object obj) => obj is Scene s && Equals(s);
 		public override int GetHashCode() => _handle;
@@ -67,7 +64,6 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static int sceneCount => _loaded.Count;
-		public static Scene GetSceneAt(int index) => new Scene(_loaded[index]);
 		public static Scene GetActiveScene() => new Scene(_active);
 		public static Scene GetSceneByName(string name) => new Scene(_loaded.FirstOrDefault(h => _scenes[h].name == name));
 		public static bool SetActiveScene(Scene scene)
@@ -134,11 +130,7 @@ namespace UnityEngine.SceneManagement
 				foreach (int h in _loaded.ToList()) { Unload(h); }
 			}
 			int handle = NewScene(name);
-			if (mode == LoadSceneMode.Single)
-			{
-				_active = handle;
-				EngineLoop.LevelLoadTime = Time.time;
-			}
+			if (mode == LoadSceneMode.Single) { _active = handle; }
 			Debug.Log("Scene loaded: " + name + (mode == LoadSceneMode.Additive ? " (additive)" : ""));
 			sceneLoaded?.Invoke(new Scene(handle), mode);
 			if (mode == LoadSceneMode.Single) { activeSceneChanged?.Invoke(old, new Scene(handle)); }

@@ -109,11 +109,8 @@ namespace UnityEngine
 		public static void LogError(object message) => Console.WriteLine("Error: " + message);
 		public static void LogError(object message, Object context) => LogError(message);
 		public static void LogException(Exception exception) => Console.WriteLine("Exception: " + exception);
-		public static void LogFormat(string format, params object[] args) => Log(string.Format(format, args));
 		public static void DrawRay(Vector3 start, Vector3 dir) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0f) { }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration = 0f) { }
 	}
 
 	/// <summary>Kept in PlayerPrefs.json under persistentDataPath, written on each change.</summary>
@@ -143,13 +140,7 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) => Set(key, value.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		public static int GetInt(string key, int defaultValue = 0) => int.TryParse(Get(key), System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out int v) ? v : defaultValue;
-		public static void SetFloat(string key, float value) => Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture));
-		public static float GetFloat(string key, float defaultValue = 0f) => float.TryParse(Get(key), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : defaultValue;
-		public static void SetString(string key, string value) => Set(key, value);
-		public static string GetString(string key, string defaultValue = "") => Get(key) ?? defaultValue;
-		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static void DeleteKey(string key) { if (Values.Remove(key)) { Save(); } }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 		public static void Save() => File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
 	}
 

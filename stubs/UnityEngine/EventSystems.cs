@@ -27,7 +27,6 @@ namespace UnityEngine.EventSystems
 	{
 		readonly EventSystem _eventSystem;
 		public BaseEventData(EventSystem eventSystem) { _eventSystem = eventSystem; }
-		public GameObject selectedObject { get => _eventSystem?.currentSelectedGameObject; set => _eventSystem?.SetSelectedGameObject(value, this); }
 	}
 
 	public class PointerEventData : BaseEventData
@@ -43,10 +42,6 @@ namespace UnityEngine.EventSystems
 		public static EventFunction<ISelectHandler> selectHandler => (h, d) => h.OnSelect(d);
 		public static EventFunction<IDeselectHandler> deselectHandler => (h, d) => h.OnDeselect(d);
 		public static EventFunction<ISubmitHandler> submitHandler => (h, d) => h.OnSubmit(d);
-		public static EventFunction<IPointerExitHandler> pointerExitHandler => (h, d) => h.OnPointerExit((PointerEventData)d);
-		public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, d) => h.OnPointerDown((PointerEventData)d);
-		public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, d) => h.OnPointerUp((PointerEventData)d);
-		public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, d) => h.OnPointerClick((PointerEventData)d);
 
 		// Calls the handler on every active, enabled component of the object that implements T.
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler

@@ -16,7 +16,6 @@ namespace UnityEngine.Events
 		[NonSerialized] internal readonly List<Delegate> _persistent = new List<Delegate>();
 		[NonSerialized] internal readonly List<Delegate> _listeners = new List<Delegate>();
 		public int GetPersistentEventCount() => _persistent.Count;
-		public void RemoveAllListeners() => _listeners.Clear();
 		protected void Add(Delegate d) { if (d != null) _listeners.Add(d); }
 		protected void Remove(Delegate d) => _listeners.Remove(d);
 		protected void AddPersistent(Delegate d) { if (d != null) _persistent.Add(d); }

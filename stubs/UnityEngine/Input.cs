@@ -12,19 +12,15 @@ namespace UnityEngine
 		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
 	}
 
-	public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
-
 	public static class Cursor
 	{
 		public static bool visible = true;
-		public static CursorLockMode lockState = CursorLockMode.None;
 	}
 
 	public static class Input
 	{
-		// Held keys by Unity key name, with the frame each was pressed or released in.
+		// Held keys by Unity key name, with the frame each was pressed in.
 		static readonly Dictionary<string, int> _down = new Dictionary<string, int>();
-		static readonly Dictionary<string, int> _up = new Dictionary<string, int>();
 
 		static string Name(KeyCode k)
 		{
@@ -42,18 +38,14 @@ namespace UnityEngine
 		// Test side: press or release a key from this frame on.
 		public static void SetKey(string name, bool held)
 		{
-			if (held) { if (!_down.ContainsKey(name)) _down[name] = Time.frameCount; _up.Remove(name); }
-			else if (_down.Remove(name)) _up[name] = Time.frameCount;
+			if (!held) _down.Remove(name);
+			else if (!_down.ContainsKey(name)) _down[name] = Time.frameCount;
 		}
 		public static void SetKey(KeyCode key, bool held) => SetKey(Name(key), held);
-		public static void ResetInputAxes() { _down.Clear(); _up.Clear(); }
 
 		public static bool GetKey(string name) => _down.ContainsKey(name);
 		public static bool GetKeyDown(string name) => _down.TryGetValue(name, out int f) && f == Time.frameCount;
-		public static bool GetKeyUp(string name) => _up.TryGetValue(name, out int f) && f == Time.frameCount;
 		public static bool GetKey(KeyCode key) => GetKey(Name(key));
 		public static bool GetKeyDown(KeyCode key) => GetKeyDown(Name(key));
-		public static bool GetKeyUp(KeyCode key) => GetKeyUp(Name(key));
-		public static bool anyKey => _down.Count > 0;
 	}
 }

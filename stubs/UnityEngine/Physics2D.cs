@@ -5,7 +5,6 @@ namespace UnityEngine
 {
 	public class Collider2D : Behaviour
 	{
-		public bool isTrigger;
 		public Vector2 offset;
 		// World-space box of the shape: transform position + scaled offset, scaled size.
 		public Bounds bounds
@@ -33,14 +32,6 @@ namespace UnityEngine
 		protected override Vector2 LocalSize => new Vector2(radius * 2f, radius * 2f);
 	}
 
-	// Kept values only; nothing integrates them.
-	public class Rigidbody2D : Component
-	{
-		public Vector2 velocity;
-		public float gravityScale = 1f;
-		public bool isKinematic, simulated = true;
-	}
-
 	public struct RaycastHit2D
 	{
 		public Vector2 point, normal;
@@ -50,11 +41,10 @@ namespace UnityEngine
 		public static implicit operator bool(RaycastHit2D hit) => hit.collider != null;
 	}
 
-	// No simulation. A ray meets the boxes of the active colliders on the mask's layers; BoxCast finds nothing.
+	// No simulation. A ray meets the boxes of the active colliders on the mask's layers; no other queries.
 	public static class Physics2D
 	{
 		public const int DefaultRaycastLayers = -5;
-		public static bool queriesStartInColliders = true;
 
 		/// The nearest collider box the ray enters within distance (slab test); a ray starting inside a box hits it at 0.
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -76,13 +66,11 @@ namespace UnityEngine
 					if (t1 > near) { near = t1; axis = i; }
 					far = Math.Min(far, t2);
 				}
-				if (near > far || (axis < 0 && !queriesStartInColliders) || (best.collider != null && near >= best.distance)) { continue; }
+				if (near > far || (best.collider != null && near >= best.distance)) { continue; }
 				Vector2 normal = axis == 0 ? new Vector2(-Math.Sign(d.x), 0) : axis == 1 ? new Vector2(0, -Math.Sign(d.y)) : -d;
 				best = new RaycastHit2D { point = origin + d * near, normal = normal, distance = near, fraction = float.IsInfinity(distance) ? 0f : near / distance, collider = c };
 			}
 			return best;
 		}
-
-		public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => default;
 	}
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 	{
 		public bool enabled = true;
 		public int sortingOrder;
-		public string sortingLayerName = "Default";
 		public bool isVisible => enabled && gameObject.activeInHierarchy;
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
@@ -27,7 +26,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 		public SpriteMaskInteraction maskInteraction;
 		// World box: the sprite's box scaled and placed at the transform.
 		public override Bounds bounds
@@ -45,7 +43,6 @@ namespace UnityEngine
 	public class SpriteMask : Renderer
 	{
 		public Sprite sprite;
-		public bool isCustomRangeActive;
 		public int frontSortingOrder, backSortingOrder;
 	}
 
@@ -59,7 +56,6 @@ namespace UnityEngine
 	public class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-		public Mesh mesh { get => sharedMesh ??= new Mesh(); set => sharedMesh = value; }
 	}
 
 	public class TextMesh : Component
@@ -70,9 +66,7 @@ namespace UnityEngine
 
 	public class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f, fieldOfView = 60f;
-		public Color backgroundColor = Color.black;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		float? _aspect;
 		// The camera tagged MainCamera that is active and enabled.
@@ -83,15 +77,6 @@ namespace UnityEngine
 		{
 			get => _aspect ?? (pixelHeight > 0 ? pixelWidth / (float)pixelHeight : 16f / 9f);
 			set => _aspect = value;
-		}
-		public void ResetAspect() { _aspect = null; }
-
-		// Viewport (0..1) to world, for an unrotated camera looking down +z.
-		public Vector3 ViewportToWorldPoint(Vector3 v)
-		{
-			float h = orthographic ? orthographicSize : Math.Abs(v.z) * Mathf.Tan(fieldOfView * Mathf.Deg2Rad / 2f), w = h * aspect;
-			Vector3 p = transform.position;
-			return new Vector3(p.x + (v.x * 2f - 1f) * w, p.y + (v.y * 2f - 1f) * h, p.z + v.z);
 		}
 	}
 }

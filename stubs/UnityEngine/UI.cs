@@ -5,13 +5,9 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
-
 	public class Canvas : Behaviour
 	{
-		public RenderMode renderMode;
 		public int sortingOrder;
-		public Camera worldCamera;
 	}
 
 	public class CanvasGroup : Behaviour
@@ -22,7 +18,7 @@ namespace UnityEngine
 
 	public partial class RectTransform
 	{
-		public Vector2 anchorMin = new Vector2(0.5f, 0.5f), anchorMax = new Vector2(0.5f, 0.5f), pivot = new Vector2(0.5f, 0.5f), sizeDelta = new Vector2(100f, 100f);
+		public Vector2 sizeDelta = new Vector2(100f, 100f);
 		// Anchored position is kept as the local position (anchors are taken as the parent's pivot).
 		public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
 	}

@@ -4,19 +4,15 @@ using UnityEngine;
 
 namespace MoreMountains.CorgiEngine
 {
-	/// Single-player camera; the stand-in only records look up/down requests.
+	/// Single-player camera; the stand-in ignores look up/down requests.
 	public class CameraController : MonoBehaviour
 	{
-		protected float _lookDirection;
-
 		public virtual void LookDown()
 		{
-			_lookDirection = -1f;
 		}
 
 		public virtual void ResetLookUpDown()
 		{
-			_lookDirection = 0f;
 		}
 	}
 

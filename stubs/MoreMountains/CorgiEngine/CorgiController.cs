@@ -19,7 +19,6 @@ namespace MoreMountains.CorgiEngine
 	{
 		public bool IsCollidingRight { get; set; }
 		public bool IsCollidingLeft { get; set; }
-		public bool IsCollidingAbove { get; set; }
 		public bool IsCollidingBelow { get; set; }
 		public bool IsGrounded => IsCollidingBelow;
 		public bool IsFalling { get; set; }
@@ -132,7 +131,7 @@ namespace MoreMountains.CorgiEngine
 			{
 				_newPosition.x = 0;
 			}
-			if ((State.IsCollidingBelow && _newPosition.y < 0) || (State.IsCollidingAbove && _newPosition.y > 0))
+			if (State.IsCollidingBelow && _newPosition.y < 0)
 			{
 				_newPosition.y = 0;
 			}
@@ -209,22 +208,10 @@ namespace MoreMountains.CorgiEngine
 			_externalForce.y = y;
 		}
 
-		public virtual void AddForce(Vector2 force)
-		{
-			_speed += force;
-			_externalForce += force;
-		}
-
 		public virtual void AddHorizontalForce(float x)
 		{
 			_speed.x += x;
 			_externalForce.x += x;
-		}
-
-		public virtual void AddVerticalForce(float y)
-		{
-			_speed.y += y;
-			_externalForce.y += y;
 		}
 
 		public virtual void ResizeCollider(Vector2 newSize)

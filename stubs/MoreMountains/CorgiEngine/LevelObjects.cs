@@ -5,12 +5,9 @@ namespace MoreMountains.CorgiEngine
 {
 	public class Health : MonoBehaviour
 	{
-		public int CurrentHealth = 10;
-
-		/// Kills the character: no health left, condition Dead, no forces.
+		/// Kills the character: condition Dead, no forces.
 		public virtual void Kill()
 		{
-			CurrentHealth = 0;
 			Character character = GetComponent<Character>();
 			if (character != null && character.ConditionState != null)
 			{

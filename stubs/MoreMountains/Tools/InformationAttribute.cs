@@ -1,4 +1,4 @@
-// Stand-in for MoreMountains.Tools InformationAttribute (not the real library): an inspector note on a field, kept as text.
+// Stand-in for MoreMountains.Tools InformationAttribute (not the real library): an inspector note on a field, with no effect.
 using System;
 using UnityEngine;
 
@@ -9,15 +9,8 @@ namespace MoreMountains.Tools
 	{
 		public enum InformationType { Error, Info, None, Warning }
 
-		public string Message;
-		public InformationType Type;
-		public bool MessageAfterProperty;
-
 		public InformationAttribute(string message, InformationType type, bool messageAfterProperty)
 		{
-			Message = message;
-			Type = type;
-			MessageAfterProperty = messageAfterProperty;
 		}
 	}
 }
