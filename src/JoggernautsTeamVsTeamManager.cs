@@ -20,7 +20,11 @@ namespace DalviBex.Joggernauts
 		protected virtual void Update()
 		{
 			JoggernautsLevelManager[] managers = { JoggernautsLevelManager.GetInstanceForTeam(0), JoggernautsLevelManager.GetInstanceForTeam(1) };
-			for (int team = 0; team < managers.Length && managers[0] != null && managers[1] != null; team++)
+			if (managers[0] == null || managers[1] == null)
+			{
+				return;
+			}
+			for (int team = 0; team < managers.Length; team++)
 			{
 				if (managers[team] != _started[team])
 				{

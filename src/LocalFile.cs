@@ -8,7 +8,6 @@ namespace DalviBex.Joggernauts
 	{
 		public static void SaveJSON(string name, object data)
 		{
-			Directory.CreateDirectory(Application.persistentDataPath);
 			File.WriteAllText(Path.Combine(Application.persistentDataPath, name), JsonUtility.ToJson(data));
 		}
 

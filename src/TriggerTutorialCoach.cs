@@ -8,6 +8,7 @@
 using UnityEngine;
 using System;
 using MoreMountains.CorgiEngine;
+using DalviBex;
 using Rewired;
 using MoreMountains.Tools;
 
