@@ -2,7 +2,6 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
 
 namespace DalviBex.Joggernauts.Tests
@@ -11,12 +10,6 @@ namespace DalviBex.Joggernauts.Tests
 	/// players; its first entry is member 0 pressing jump at t 21844 (2.1844 s after playback starts).
 	public class AttractTests : EngineTest
 	{
-		public override void Dispose()
-		{
-			SceneManager.sceneLoaded -= BuildLoadingScreen;
-			base.Dispose();
-		}
-
 		static LevelFixture EnterDemo(int offset = 0)
 		{
 			var level = new LevelFixture(players: 2, level: LevelID.W3_0302, load: false);
@@ -48,7 +41,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.False(AttractModeManager.IsAttracting);
 			Assert.Equal(GameMode.Story, level.Save.currentMode);
 			Assert.True(EngineLoop.RunUntil(() => SceneManager.GetActiveScene().name == nameof(SceneName.Menu015_title), 5));
-			new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(Rewired.Integration.UnityUI.RewiredStandaloneInputModule));
+			NewEventSystem();
 			new GameObject("Title").AddComponent<MenuTitleScreenManager>();
 			EngineLoop.Frame();
 			Assert.False(AttractModeManager.HasInstance);
@@ -71,19 +64,6 @@ namespace DalviBex.Joggernauts.Tests
 			AttractModeManager.Instance.Enter();
 			Assert.Equal(LevelID.W2_0271, level.Save.currentLevelID);
 			Assert.Empty(EngineLoop.Errors);
-		}
-
-		static void BuildLoadingScreen(Scene scene, LoadSceneMode mode)
-		{
-			if (scene.name != JoggernautsSceneManager.LoadingSceneName) { return; }
-			GameObject go = LevelFixture.Obj("LoadingScreen");
-			go.SetActive(false);
-			var screen = go.AddComponent<JoggernautsLoadingScreen>();
-			screen.LoadingText = LevelFixture.Obj("Text", go.transform, typeof(Text)).GetComponent<Text>();
-			screen.LoadingProgressBar = LevelFixture.Obj("Bar", go.transform, typeof(CanvasGroup), typeof(Image)).GetComponent<CanvasGroup>();
-			screen.Fader = LevelFixture.Obj("Fader", go.transform, typeof(Image)).GetComponent<Image>();
-			screen.ShipImage = LevelFixture.Obj("Ship", go.transform, typeof(Image)).GetComponent<Image>();
-			go.SetActive(true);
 		}
 	}
 }

@@ -118,6 +118,46 @@ namespace DalviBex.Joggernauts.Tests
 			return go;
 		}
 
+		/// <summary>A level object at position as its prefab holds it: box collider, the more components, and of colour pnum > 0
+		/// ColorCoded (no colour children); built inactive, fields set, then woken as the scene wakes it.</summary>
+		public static T Make<T>(Vector3 position, uint pnum = 0, Action<GameObject, T> fields = null, params Type[] more) where T : Component
+		{
+			GameObject go = Obj(typeof(T).Name, null, more.Prepend(typeof(BoxCollider2D)).ToArray());
+			go.SetActive(false);
+			go.transform.position = position;
+			if (pnum > 0)
+			{
+				var cc = go.AddComponent<ColorCoded>();
+				(cc.pnum, cc.colorCodedAnimators, cc.colorCodedSprites, cc.colorCodedChildren) = (pnum, new RuntimeAnimatorController[0], new Sprite[0], new GameObject[0]);
+			}
+			return EngineTest.Scene<T>(c => fields?.Invoke(go, c), go);
+		}
+
+		/// A trophy (tagged, "Shine" and "Sprite" children, Animator), locked by the given bubbles if any.
+		public static T Trophy<T>(float x, params KeyBubble[] bubbles) where T : Trophy => Make<T>(new Vector3(x, 2), 0, (go, t) =>
+		{
+			go.tag = "Trophy";
+			Obj("Shine", go.transform, typeof(SpriteRenderer));
+			Obj("Sprite", go.transform, typeof(SpriteRenderer));
+			if (bubbles.Length > 0) { go.AddComponent<Bubbleable>().bubbles = bubbles.ToList(); }
+		}, typeof(Animator));
+
+		/// The level's coach manager: its canvas (hidden) with the text, head, mouse blocker and continue button.
+		public static CoachManager Coach() => EngineTest.Scene<CoachManager>(c =>
+		{
+			c.coachCanvas = Obj("Canvas", c.transform, typeof(Canvas)).GetComponent<Canvas>();
+			c.coachCanvas.gameObject.SetActive(false);
+			Transform canvas = c.coachCanvas.transform;
+			c.coachText = Obj("Text", canvas, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			c.coachHead = Obj("Head", canvas, typeof(Image)).GetComponent<Image>();
+			(c.blockMouse, c.continueBtn) = (Obj("BlockMouse", canvas), Obj("Continue", canvas));
+		});
+
+		/// A player's body entering obj's trigger.
+		public static void Hit(Component obj, Component player) => obj.SendMessage("OnTriggerEnter2D", player.GetComponent<BoxCollider2D>());
+
+		public static CharacterStates.CharacterConditions Condition(Character c) => c.ConditionState.CurrentState;
+
 		/// <summary>An inactive AI creature of colour pnum in the level scene: "Sprite" child (index 0), inactive
 		/// "DeathMask" child (SpriteMask), box collider, Animator, JoggernautsController, JoggernautsCharacter.
 		/// Add its ability (e.g. KillWrongColor, deathMask = transform.Find("DeathMask")), then SetActive(true).</summary>

@@ -1,14 +1,12 @@
 using System.Linq;
 using MoreMountains.CorgiEngine;
 using Rewired;
-using Rewired.Integration.UnityUI;
 using Steamworks;
-using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static DalviBex.Joggernauts.Tests.LevelFixture;
 using Object = UnityEngine.Object;
 
 namespace DalviBex.Joggernauts.Tests
@@ -16,33 +14,7 @@ namespace DalviBex.Joggernauts.Tests
 	/// <summary>Jobs 26-29: level completion, pause, the in-level team config, a locked character tagged in.</summary>
 	public class LevelFlowTests : EngineTest
 	{
-		public LevelFlowTests()
-		{
-			JoggernautsSceneManager.CurrentMenu = null;
-			JoggernautsSceneManager.PopAnyOverlaidScene(); // static: an overlay left open by an earlier test
-			Achievements.achievementStore = null;
-			Achievements.achievements.Clear();
-			foreach (string f in new[] { "_tempInstances", "_saveDataThisFrame" }) // per-frame caches: frame numbers restart each test
-			{
-				typeof(Trophy).GetField(f, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
-			}
-			var es = new GameObject("EventSystem");
-			es.AddComponent<EventSystem>();
-			es.AddComponent<RewiredStandaloneInputModule>();
-			Object.DontDestroyOnLoad(es);
-		}
-
-		static CharacterStates.CharacterConditions Condition(Character c) => c.ConditionState.CurrentState;
-		static string ActiveScene => SceneManager.GetActiveScene().name;
-		static void Hit(Component obj, Component player) => obj.SendMessage("OnTriggerEnter2D", player.GetComponent<BoxCollider2D>());
-
-		/// A trigger of the level scene at x (a child of parent when given).
-		static T Trigger<T>(float x, Transform parent = null) where T : Component
-		{
-			GameObject go = LevelFixture.Obj(typeof(T).Name, parent, typeof(BoxCollider2D), typeof(T));
-			go.transform.position = new Vector3(x, 1, 0);
-			return go.GetComponent<T>();
-		}
+		public LevelFlowTests() => Object.DontDestroyOnLoad(NewEventSystem());
 
 		/// The save file once the save coroutine (at least 1.9 s of its indicator) has written it.
 		static JoggernautsSaveSlotData SavedSlot()
@@ -51,14 +23,9 @@ namespace DalviBex.Joggernauts.Tests
 			return JoggernautsSaveData.LoadFromFs().slots[0];
 		}
 
-		static void StartSteam()
-		{
-			new GameObject("SteamManager").AddComponent<SteamManager>();
-			Assert.True(EngineLoop.RunUntil(() => SteamManager.Instance.StatsValid, 10));
-		}
-
 		/// The level's JoggernautsLevelCompleted trigger sits under the level manager.
-		static JoggernautsLevelCompleted Finish(LevelFixture level) => Trigger<JoggernautsLevelCompleted>(390, level.Manager.transform);
+		static JoggernautsLevelCompleted Finish(LevelFixture level) =>
+			Make<JoggernautsLevelCompleted>(new Vector3(390, 1), 0, (go, _) => go.transform.SetParent(level.Manager.transform));
 
 		// Job 26 (+ issue 7): trophies collected, the level end shown (HUD faded out), the level completed: save, achievements,
 		// post-level scenes queued and shown.
@@ -68,19 +35,7 @@ namespace DalviBex.Joggernauts.Tests
 			StartSteam();
 			using var level = new LevelFixture(players: 2, level: LevelID.W1_0173);
 			Trophy[] trophies = null;
-			level.BeforeAwake = l => trophies = new[] { 20f, 30f }.Select(x =>
-			{
-				GameObject go = LevelFixture.Obj("Trophy");
-				go.SetActive(false);
-				go.tag = "Trophy";
-				go.transform.position = new Vector3(x, 2, 0);
-				LevelFixture.Obj("Shine", go.transform, typeof(SpriteRenderer));
-				LevelFixture.Obj("Sprite", go.transform, typeof(SpriteRenderer), typeof(Animator));
-				var t = go.AddComponent<Trophy>();
-				t.TrophyPickupEvent = "event:/Pickups/Trophy";
-				go.SetActive(true);
-				return t;
-			}).ToArray();
+			level.BeforeAwake = l => trophies = new[] { Trophy<Trophy>(20), Trophy<Trophy>(30) };
 			level.Load();
 			JoggernautsPlayableCharacter red = level.Player(CharacterColor.Red);
 
@@ -90,9 +45,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.All(level.Gui.trophiesHUD.trophySlots.Take(2), s => Assert.Equal("trophy-full", s.sprite.name));
 
 			level.Gui.GUILevelEnding.levelTitle.text = "Level {{lev_num}}";
-			ShowLevelEnd end = Trigger<ShowLevelEnd>(380);
-			end.bothGoldEndingEvent = "event:/Ending/BothGold";
-			Hit(end, red);
+			Hit(Make<ShowLevelEnd>(new Vector3(380, 1), 0, (_, e) => e.bothGoldEndingEvent = "event:/Ending/BothGold"), red);
 			EngineLoop.Frames(60);
 			GUILevelEnding ending = level.Gui.GUILevelEnding;
 			Assert.True(level.Manager.InEnd);
@@ -130,7 +83,7 @@ namespace DalviBex.Joggernauts.Tests
 			using var level = new LevelFixture(players: 2, level: id).Load();
 			level.Save.SaveSlotData.storyProgress.hasUnlockedWorld2 = true;
 			JoggernautsPlayableCharacter red = level.Player(CharacterColor.Red);
-			Hit(Trigger<ShowBonusHUD>(300), red);
+			Hit(Make<ShowBonusHUD>(new Vector3(300, 1)), red);
 			Assert.True(level.Manager.InBonus);
 			Assert.Equal(1, level.Manager.Lives);
 			Assert.False(level.Gui.orbsHUD.gameObject.activeSelf);
@@ -149,14 +102,11 @@ namespace DalviBex.Joggernauts.Tests
 		static LevelFixture PausableLevel(int players = 2, LevelID id = LevelID.W1_0101)
 		{
 			var level = new LevelFixture(players, id);
-			level.BeforeAwake = l =>
+			level.BeforeAwake = l => Scene<MenuPause>(p =>
 			{
-				GameObject go = LevelFixture.Obj("PauseMenu");
-				go.SetActive(false);
-				go.AddComponent<MenuPause>().pauseScreen = LevelFixture.Obj("PauseScreen", go.transform);
-				go.GetComponent<MenuPause>().pauseScreen.SetActive(false);
-				go.SetActive(true);
-			};
+				p.pauseScreen = Obj("PauseScreen", p.transform);
+				p.pauseScreen.SetActive(false);
+			});
 			return level.Load();
 		}
 
@@ -220,21 +170,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.True(pause.pauseScreen.activeSelf);
 
 			pause.ButtonPressedModifiers();
-			EngineLoop.Frame();
-			SceneManager.SetActiveScene(SceneManager.GetSceneByName(SceneName.Shared130_modifiers.ToString()));
-			GameObject go = LevelFixture.Obj("Modifiers");
-			go.SetActive(false);
-			MenuModifiersManager m = go.AddComponent<MenuModifiersManager>();
-			GameObject[] Gos(int n) => Enumerable.Range(0, n).Select(i => LevelFixture.Obj("Option" + i, go.transform)).ToArray();
-			T[] Uis<T>(int n) where T : Component => Gos(n).Select(o => o.AddComponent<T>()).ToArray();
-			m.typeEasy = m.typeNormal = m.typeHard = m.typeZachmode = m.typeModifiedLabel = Gos(1)[0];
-			m.heartCoverImages = Uis<Image>(10); m.heartBackgrounds = Uis<Image>(10);
-			m.checkpointOptionSelections = Gos(3); m.checkpointOptionBackgrounds = Uis<Text>(3);
-			m.speedOptionSelections = Gos(5); m.speedOptionBackgrounds = Uis<Text>(5);
-			m.confirmDefaultsCanvas = Gos(1)[0]; m.confirmRestart = Gos(1)[0];
-			m.confirmRestartLabelLevel = Gos(1)[0]; m.confirmRestartLabelCheckpoint = Gos(1)[0];
-			go.SetActive(true);
-			SceneManager.SetActiveScene(level.Manager.gameObject.scene);
+			MenuModifiersManager m = MenuFixture.Overlay(SceneName.Shared130_modifiers, MenuFixture.Modifiers);
 			EngineLoop.Frame();
 
 			m.ButtonPressedHeartValue(2);
@@ -257,7 +193,7 @@ namespace DalviBex.Joggernauts.Tests
 			StartSteam();
 			using var level = new LevelFixture(players: 2, level: LevelID.W1_0171);
 			level.Load();
-			var holder = LevelFixture.Obj("Locked");
+			var holder = Obj("Locked");
 			holder.SetActive(false);
 			var fish = Object.Instantiate(level.Prefab(CharacterID.C_Fish), new Vector3(15, 1, 0), Quaternion.identity, holder.transform);
 			fish.CharacterType = Character.CharacterTypes.AI;
@@ -298,12 +234,11 @@ namespace DalviBex.Joggernauts.Tests
 		/// The persistent overlay canvas with the in-level team config (inactive), as the game holds it.
 		static MenuTeamConfigInLevel TeamConfigOverlay()
 		{
-			var canvas = LevelFixture.Obj("PersistentOverlayCanvas", null, typeof(PersistentOverlayCanvasManager)).GetComponent<PersistentOverlayCanvasManager>();
-			GameObject go = LevelFixture.Obj("InLevelTeamConfig", canvas.transform);
+			var canvas = Obj("PersistentOverlayCanvas", null, typeof(PersistentOverlayCanvasManager)).GetComponent<PersistentOverlayCanvasManager>();
+			GameObject go = Obj("InLevelTeamConfig", canvas.transform);
 			go.SetActive(false);
 			var m = canvas.inLevelTeamConfig = go.AddComponent<MenuTeamConfigInLevel>();
-			GameObject O(string n, Transform parent = null) => LevelFixture.Obj(n, parent ?? go.transform);
-			T Ui<T>(Transform parent) where T : Component => O(typeof(T).Name, parent).AddComponent<T>();
+			GameObject O(string n) => Obj(n, go.transform);
 			m.singlePlayerWarningPanel = O("SinglePlayerWarning");
 			m.confirmRestartPanel = O("ConfirmRestart");
 			m.confirmRestartLabelLevel = O("RestartLevel");
@@ -321,20 +256,7 @@ namespace DalviBex.Joggernauts.Tests
 			m.controllerJoinSFX = "event:/UI/Join";
 			m.controllerDropSFX = "event:/UI/Drop";
 			m.controllerButtonsEightUp = new MenuControllerButtonInLevel[0];
-			m.controllerButtonsFourUp = Enumerable.Range(0, 4).Select(i =>
-			{
-				var b = O("Controller" + i).AddComponent<MenuControllerButtonInLevel>();
-				Transform t = b.transform;
-				b.onParent = O("On", t); b.offParent = O("Off", t);
-				b.gamepadProControllerParent = O("Pro", t); b.gamepadJoyConPairParent = O("Pair", t);
-				b.gamepadJoyConSingleParent = O("Single", t); b.keysParent = O("Keys", t);
-				b.playerIndicator = Ui<Image>(t); b.offPCKeys = O("OffKeys", t); b.offPCStart = O("OffStart", t);
-				b.offLeftKey = Ui<Text>(t); b.offRightKey = Ui<Text>(t); b.onLeftKey = Ui<Text>(t); b.onRightKey = Ui<Text>(t);
-				Ui<Image>(b.offParent.transform);
-				b.canvasGroup = b.gameObject.AddComponent<CanvasGroup>();
-				b.colorLabels = Enumerable.Range(0, 7).Select(n => O("Color" + n, t)).ToArray();
-				return b;
-			}).ToArray();
+			m.controllerButtonsFourUp = Enumerable.Range(0, 4).Select(i => MenuFixture.ControllerButton<MenuControllerButtonInLevel>(go.transform)).ToArray();
 			return m;
 		}
 

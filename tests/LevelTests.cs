@@ -2,13 +2,12 @@ using System.Linq;
 using MoreMountains.CorgiEngine;
 using UnityEngine;
 using Xunit;
+using static DalviBex.Joggernauts.Tests.LevelFixture;
 
 namespace DalviBex.Joggernauts.Tests
 {
 	public class LevelTests : EngineTest
 	{
-		static CharacterStates.CharacterConditions Condition(Character c) => c.ConditionState.CurrentState;
-
 		[Fact]
 		public void TeamSpawnsInColourOrderWithModifiersAndRunsJumpsAndDucks()
 		{
@@ -78,7 +77,7 @@ namespace DalviBex.Joggernauts.Tests
 			JoggernautsPlayableCharacter red = level.Player(CharacterColor.Red), blue = level.Player(CharacterColor.Blue);
 			KillWrongColor Worm()
 			{
-				GameObject go = LevelFixture.Creature("Worm", (uint)CharacterColor.Blue, red.transform.position + new Vector3(3, 0, 0));
+				GameObject go = Creature("Worm", (uint)CharacterColor.Blue, red.transform.position + new Vector3(3, 0, 0));
 				var worm = go.AddComponent<KillWrongColor>();
 				worm.deathMask = go.transform.Find("DeathMask").gameObject;
 				go.SetActive(true);
@@ -114,7 +113,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Equal(new[] { "heart-full", "heart-empty" }, level.Gui.heartsHUD.heartSlots.Take(2).Select(h => h.sprite.name));
 			for (int i = 0; i < 2; i++)
 			{
-				LevelFixture.Obj("Heart", null, typeof(BoxCollider2D), typeof(Heart)).SendMessage("OnTriggerEnter2D", blue.GetComponent<BoxCollider2D>());
+				Obj("Heart", null, typeof(BoxCollider2D), typeof(Heart)).SendMessage("OnTriggerEnter2D", blue.GetComponent<BoxCollider2D>());
 				Assert.Equal(2, first.Lives);
 			}
 			Assert.True(EngineLoop.RunUntil(() => Condition(red) == CharacterStates.CharacterConditions.Normal, 300));
@@ -159,7 +158,7 @@ namespace DalviBex.Joggernauts.Tests
 		public void RespawnWaitsUntilTheSpawnSpotLeavesANoSpawnZone()
 		{
 			using var level = new LevelFixture(players: 2).Load();
-			GameObject zone = LevelFixture.Obj("NoSpawn", null, typeof(BoxCollider2D), typeof(DoNotSpawnHere));
+			GameObject zone = Obj("NoSpawn", null, typeof(BoxCollider2D), typeof(DoNotSpawnHere));
 			zone.layer = LayerMask.NameToLayer("Enemies");
 			zone.transform.position = new Vector3(30, 1.5f, 0);
 			zone.GetComponent<BoxCollider2D>().size = new Vector2(60, 3);
@@ -171,6 +170,5 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.True(Time.time > 9f);
 			Assert.Empty(EngineLoop.Errors);
 		}
-
 	}
 }

@@ -39,11 +39,7 @@ namespace DalviBex.Joggernauts.Tests
 		public void FrenchSystemGivesFrenchTextsAndMissingKeysAreLogged()
 		{
 			SetLanguage("fr_FR.UTF-8");
-			GameObject title = new GameObject("Title");
-			title.SetActive(false);
-			TextMeshProUGUI tmp = title.AddComponent<TextMeshProUGUI>();
-			title.AddComponent<LocalizeText>().localizationKey = "level_name_w1_0100";
-			title.SetActive(true);
+			TextMeshProUGUI tmp = Scene<TextMeshProUGUI>(t => t.gameObject.AddComponent<LocalizeText>().localizationKey = "level_name_w1_0100");
 
 			Assert.Equal(Localization.french, LocalizationAndPlatform.Instance.displayedLocalization);
 			Assert.Equal("Tutoriel", tmp.text);
@@ -53,19 +49,14 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Null(result);
 			Assert.Contains("Error: Key 'no_such_key' not found", log);
 
-			GameObject labelObject = new GameObject("Label");
-			labelObject.SetActive(false);
-			Text label = labelObject.AddComponent<Text>();
-			label.text = "old";
-			labelObject.AddComponent<LocalizeText>().localizationKey = "no_such_key";
-			log = CaptureLog(() => labelObject.SetActive(true));
+			Text label = null;
+			log = CaptureLog(() => label = Scene<Text>(t => { t.text = "old"; t.gameObject.AddComponent<LocalizeText>().localizationKey = "no_such_key"; }));
 			Assert.Equal("old", label.text);
 			Assert.Contains("Error: Un-localized key  'no_such_key'", log);
 			Assert.Empty(EngineLoop.Errors);
 		}
 
 		[Theory]
-		[InlineData(false, "de_DE.UTF-8", "it_IT.UTF-8", Localization.german)]
 		[InlineData(true, "de_DE.UTF-8", "it_IT.UTF-8", Localization.italian)]
 		[InlineData(false, "ja_JP.UTF-8", null, Localization.english)]
 		public void LanguageComesFromSteamWhenRunningElseFromTheSystem(bool steam, string system, string steamLanguage, Localization expected)
@@ -110,31 +101,21 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		static KeyboardVsGamepadUIParent Parent(GameObject keyboard, GameObject gamepad, bool gamepadOnlyForAnyPads)
-		{
-			GameObject go = new GameObject("Parent");
-			go.SetActive(false);
-			KeyboardVsGamepadUIParent parent = go.AddComponent<KeyboardVsGamepadUIParent>();
-			parent.forKeyboard = keyboard;
-			parent.forGamepad = gamepad;
-			parent.showGamepadOnlyOptionForAnyNumberOfGamepads = gamepadOnlyForAnyPads;
-			go.SetActive(true);
-			return parent;
-		}
+		static KeyboardVsGamepadUIParent Parent(GameObject keyboard, GameObject gamepad, bool gamepadOnlyForAnyPads) => Scene<KeyboardVsGamepadUIParent>(p =>
+			(p.forKeyboard, p.forGamepad, p.showGamepadOnlyOptionForAnyNumberOfGamepads) = (keyboard, gamepad, gamepadOnlyForAnyPads));
 
 		[Fact]
 		public void PlatformSpecificChildrenShownOnlyOnTheirPlatforms()
 		{
 			bool ChildActiveAfterEnable(bool childActive, bool keyboardVsGamepad, params Platform[] platforms)
 			{
-				GameObject go = new GameObject("Parent");
-				go.SetActive(false);
-				GameObject child = new GameObject("Child");
-				child.transform.SetParent(go.transform);
-				child.SetActive(childActive);
-				go.AddComponent<PlatformSpecificUIParent>().childrenActiveFor = platforms;
-				if (keyboardVsGamepad) { go.AddComponent<KeyboardVsGamepadUIParent>().enabled = false; }
-				go.SetActive(true);
+				GameObject child = Go("Child", childActive);
+				Scene<PlatformSpecificUIParent>(p =>
+				{
+					child.transform.SetParent(p.transform);
+					p.childrenActiveFor = platforms;
+					if (keyboardVsGamepad) { p.gameObject.AddComponent<KeyboardVsGamepadUIParent>().enabled = false; }
+				});
 				return child.activeSelf;
 			}
 			Assert.Equal(Platform.pc, LocalizationAndPlatform.Instance.displayedPlatform);

@@ -1,9 +1,7 @@
 using System;
 using System.Linq;
 using Rewired;
-using Rewired.Integration.UnityUI;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -17,9 +15,6 @@ namespace DalviBex.Joggernauts.Tests
 		/// scene loads); without, only the scene's own event system, the menus taking every pad.</param>
 		protected MenuFixture(bool boot = true)
 		{
-			JoggernautsSceneManager.CurrentMenu = null;
-			JoggernautsSceneManager.CurrentOverlaidMenu = null;
-			JoggernautsSceneManager.PopAnyOverlaidScene(); // static: an overlay left open by an earlier test
 			MenuWorldSelectManager.worldMapToAnimate = WorldID.None;
 			new GameObject("JoggernautsStoryInfo").AddComponent<JoggernautsStoryInfo>();
 			if (!boot)
@@ -41,24 +36,8 @@ namespace DalviBex.Joggernauts.Tests
 
 		static readonly Color[] Colors = { Color.red, Color.blue, new Color(0, 1, 0), new Color(1, 0, 1), Color.white, Color.black };
 
-		protected static string ActiveScene => SceneManager.GetActiveScene().name;
 		protected static MenuPersistentData Data => MenuPersistentData.Instance;
 		protected static JoggernautsTeam Team => JoggernautsGameManager.JogInstance.GetTeamAtIndex(0);
-
-		protected static GameObject NewEventSystem()
-		{
-			GameObject es = new GameObject("EventSystem");
-			es.AddComponent<EventSystem>();
-			es.AddComponent<RewiredStandaloneInputModule>();
-			return es;
-		}
-
-		/// Goes to the scene as the game does, then runs a frame so it is the active one.
-		protected static void Open(SceneName scene)
-		{
-			JoggernautsSceneManager.ImmediatelyGoToNonShipMenuScene(scene);
-			EngineLoop.Frame();
-		}
 
 		protected static bool Reaches(SceneName scene, int maxFrames) => EngineLoop.RunUntil(() => ActiveScene == scene.ToString(), maxFrames);
 
@@ -69,7 +48,7 @@ namespace DalviBex.Joggernauts.Tests
 		}
 
 		/// Once the overlay scene pushed over the current menu has loaded, builds its objects inside it, as the scene holds them.
-		protected static T Overlay<T>(SceneName scene, Func<T> build)
+		public static T Overlay<T>(SceneName scene, Func<T> build)
 		{
 			Scene menuScene = SceneManager.GetActiveScene();
 			EngineLoop.Frame();
@@ -79,25 +58,6 @@ namespace DalviBex.Joggernauts.Tests
 			return built;
 		}
 
-		/// A scene object: inactive while its fields are set, then activated (Awake, OnEnable).
-		protected static T Scene<T>(Action<T> fields = null, GameObject go = null) where T : Component
-		{
-			go = go ?? Go(typeof(T).Name);
-			go.SetActive(false);
-			T c = go.AddComponent<T>();
-			fields?.Invoke(c);
-			go.SetActive(true);
-			return c;
-		}
-
-		protected static GameObject Go(string name, bool active = true)
-		{
-			GameObject go = new GameObject(name, typeof(RectTransform));
-			go.SetActive(active);
-			return go;
-		}
-
-		protected static T Ui<T>(string name = null) where T : Component => Go(name ?? typeof(T).Name).AddComponent<T>();
 		protected static GameObject[] Gos(int n) => Enumerable.Range(0, n).Select(i => Go("Option" + i)).ToArray();
 		protected static T[] Uis<T>(int n) where T : Component => Enumerable.Range(0, n).Select(i => Ui<T>()).ToArray();
 		protected static Sprite[] Sprites(int n) => Enumerable.Range(0, n).Select(i => new Sprite { name = "sprite" + i }).ToArray();
@@ -109,8 +69,6 @@ namespace DalviBex.Joggernauts.Tests
 			edit(save);
 			save.SaveToFs(true);
 		}
-
-		protected static JoggernautsSaveData ReadSave() => LocalFile.LoadAsJSON<JoggernautsSaveData>("JoggernautsSaveData");
 
 		protected static void Complete(JoggernautsSaveSlotData slot, LevelID id, bool gold1 = false, bool gold2 = false)
 		{
@@ -167,24 +125,34 @@ namespace DalviBex.Joggernauts.Tests
 			});
 		}
 
-		protected static MenuControllerButton ControllerButton()
+		/// A controller tile with its parts as children; an in-level one also with its canvas group, colour labels and an image when off.
+		public static T ControllerButton<T>(Transform parent = null) where T : MenuControllerButton
 		{
-			MenuControllerButton b = Ui<MenuControllerButton>();
-			b.onParent = Go("On", false);
-			b.offParent = Go("Off", false);
-			b.gamepadProControllerParent = Go("Pro", false);
-			b.gamepadJoyConPairParent = Go("JoyConPair", false);
-			b.gamepadJoyConSingleParent = Go("JoyConSingle", false);
-			b.keysParent = Go("Keys", false);
-			b.playerIndicator = Ui<Image>();
-			b.offPCKeys = Go("OffKeys", false);
-			b.offPCStart = Go("OffStart", false);
-			b.offLeftKey = Ui<Text>();
-			b.offRightKey = Ui<Text>();
-			b.onLeftKey = Ui<Text>();
-			b.onRightKey = Ui<Text>();
+			T b = Ui<T>(null, parent);
+			Transform t = b.transform;
+			(b.onParent, b.offParent, b.keysParent, b.offPCKeys, b.offPCStart) = (Go("On", false, t), Go("Off", false, t), Go("Keys", false, t), Go("OffKeys", false, t), Go("OffStart", false, t));
+			(b.gamepadProControllerParent, b.gamepadJoyConPairParent, b.gamepadJoyConSingleParent) = (Go("Pro", false, t), Go("JoyConPair", false, t), Go("JoyConSingle", false, t));
+			b.playerIndicator = Ui<Image>(null, t);
+			(b.offLeftKey, b.offRightKey, b.onLeftKey, b.onRightKey) = (Ui<Text>(null, t), Ui<Text>(null, t), Ui<Text>(null, t), Ui<Text>(null, t));
+			if (b is MenuControllerButtonInLevel inLevel)
+			{
+				Ui<Image>(null, b.offParent.transform);
+				inLevel.canvasGroup = b.gameObject.AddComponent<CanvasGroup>();
+				inLevel.colorLabels = Enumerable.Range(0, 7).Select(n => Go("Color" + n, true, t)).ToArray();
+			}
 			return b;
 		}
+
+		public static MenuModifiersManager Modifiers() => Scene<MenuModifiersManager>(m =>
+		{
+			m.typeEasy = Go("Easy"); m.typeNormal = Go("Normal"); m.typeHard = Go("Hard"); m.typeZachmode = Go("Zach");
+			m.typeModifiedLabel = Go("Modified");
+			m.heartCoverImages = Uis<Image>(10); m.heartBackgrounds = Uis<Image>(10);
+			m.checkpointOptionSelections = Gos(3); m.checkpointOptionBackgrounds = Uis<Text>(3);
+			m.speedOptionSelections = Gos(5); m.speedOptionBackgrounds = Uis<Text>(5);
+			m.confirmDefaultsCanvas = Go("ConfirmDefaults", false); m.confirmRestart = Go("ConfirmRestart", false);
+			m.confirmRestartLabelLevel = Go("RestartLevel"); m.confirmRestartLabelCheckpoint = Go("RestartCheckpoint");
+		});
 
 		protected static MenuControllersManager ControllersMenu() => Scene<MenuControllersManager>(m =>
 		{
@@ -192,8 +160,8 @@ namespace DalviBex.Joggernauts.Tests
 			m.modePartyParent = Go("Party", false);
 			m.indicatorSprites = Sprites(13);
 			m.singlePlayerWarningPanel = Go("SinglePlayerWarning", false);
-			m.controllerButtonsFourUp = Enumerable.Range(0, 4).Select(i => ControllerButton()).ToArray();
-			m.controllerButtonsEightUp = Enumerable.Range(0, 8).Select(i => ControllerButton()).ToArray();
+			m.controllerButtonsFourUp = Enumerable.Range(0, 4).Select(i => ControllerButton<MenuControllerButton>()).ToArray();
+			m.controllerButtonsEightUp = Enumerable.Range(0, 8).Select(i => ControllerButton<MenuControllerButton>()).ToArray();
 		});
 
 		protected static MenuControllerModeManager ControllerModeMenu() => Scene<MenuControllerModeManager>(m =>

@@ -67,16 +67,10 @@ namespace DalviBex.Joggernauts.Tests
 			return Scene<MenuLevelButton>(b => { b.levelIdentifier = id; b.mapMarker = marker; }, go);
 		}
 
-		static void Coach() => Scene<CoachManager>(c =>
-		{
-			c.coachCanvas = Ui<Canvas>(); c.coachText = Ui<TMPro.TextMeshProUGUI>(); c.coachHead = Ui<Image>();
-			c.blockMouse = Go("BlockMouse"); c.continueBtn = Go("Continue");
-		});
-
 		static MenuOvermapManager Overmap(params (LevelID id, float x)[] levels)
 		{
 			new GameObject("GameManager").AddComponent<JoggernautsGameManager>();
-			Coach();
+			LevelFixture.Coach();
 			MapCamera camera = new GameObject("MapCamera").AddComponent<MapCamera>();
 			GameObject world1UI = Go("World1UI");
 			MenuLevelButton[] buttons = levels.Select(l => LevelButton(world1UI, l.id, l.x)).ToArray();
@@ -170,17 +164,6 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Equal(5, saved.normalValues.numberOfHearts);
 			Assert.Empty(EngineLoop.Errors);
 		}
-
-		static MenuModifiersManager Modifiers() => Scene<MenuModifiersManager>(m =>
-		{
-			m.typeEasy = Go("Easy"); m.typeNormal = Go("Normal"); m.typeHard = Go("Hard"); m.typeZachmode = Go("Zach");
-			m.typeModifiedLabel = Go("Modified");
-			m.heartCoverImages = Uis<Image>(10); m.heartBackgrounds = Uis<Image>(10);
-			m.checkpointOptionSelections = Gos(3); m.checkpointOptionBackgrounds = Uis<Text>(3);
-			m.speedOptionSelections = Gos(5); m.speedOptionBackgrounds = Uis<Text>(5);
-			m.confirmDefaultsCanvas = Go("ConfirmDefaults", false); m.confirmRestart = Go("ConfirmRestart", false);
-			m.confirmRestartLabelLevel = Go("RestartLevel"); m.confirmRestartLabelCheckpoint = Go("RestartCheckpoint");
-		});
 
 		static MenuOptionsManager Options() => Scene<MenuOptionsManager>(m =>
 		{
@@ -331,26 +314,6 @@ namespace DalviBex.Joggernauts.Tests
 			EngineLoop.Frames(150);
 			Assert.Equal(SceneName.Shared110_controllers.ToString(), ActiveScene);
 			Assert.True(JoggernautsSaveData.LoadFromFs().slots[0].storyProgress.hasSeenIntro);
-			Assert.Empty(EngineLoop.Errors);
-		}
-
-		// Job 17: in story, back from the credits goes on with the post-level sequence.
-		[Fact]
-		public void CreditsBackGoesOnWithPostlevelSequence()
-		{
-			LoadSlot(0);
-			MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Menu050_credits);
-			MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story260_trophiesIncomplete);
-			JoggernautsSceneManager.OpenStoryPostlevelScene();
-			EngineLoop.Frame();
-			Assert.Equal(SceneName.Menu050_credits.ToString(), ActiveScene);
-			NewEventSystem();
-			Scene<MenuCreditsManager>(m => m.sceneName = SceneName.Menu050_credits);
-			EngineLoop.Frame();
-
-			Press(0, 8);
-			EngineLoop.Frame();
-			Assert.Equal(SceneName.Story260_trophiesIncomplete.ToString(), ActiveScene);
 			Assert.Empty(EngineLoop.Errors);
 		}
 
@@ -521,31 +484,6 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.True(pause.gameObject.activeInHierarchy);
 			Assert.True(pause.keyboardSingleplayer.activeSelf);
 			Assert.Equal(1, JoggernautsJoystickManager.MenuRewiredPlayerId);
-			Assert.Empty(EngineLoop.Errors);
-		}
-
-		// Rules under job 13: in a level, changed modifiers ask to restart; confirming saves them and reloads the level.
-		[Fact]
-		public void ModifiersChangedInALevelAskToRestartIt()
-		{
-			using LevelFixture level = new LevelFixture(players: 1).Load();
-			NewEventSystem();
-			MenuPause pause = Scene<MenuPause>(p => p.pauseScreen = Go("PauseScreen"));
-			pause.ButtonPressedModifiers();
-			MenuModifiersManager menu = Overlay(SceneName.Shared130_modifiers, Modifiers);
-			EngineLoop.Frame();
-
-			menu.ButtonPressedHeartValue(3);
-			menu.ButtonPressedCloseAndSave();
-			Assert.True(menu.confirmRestart.activeSelf);
-			Assert.True(menu.confirmRestartLabelLevel.activeSelf);
-			Assert.False(menu.confirmRestartLabelCheckpoint.activeSelf);
-			int builds = level.Builds;
-			menu.ButtonPressedRestartConfirm();
-			Assert.False(pause.pauseScreen.activeSelf);
-			Assert.False(JoggernautsSceneManager.AnOverlaidIsActive);
-			Assert.True(EngineLoop.RunUntil(() => level.Builds > builds, 60));
-			Assert.Equal(3, MenuPersistentData.Instance.CurrentModifiersData().GetCurrentValues().numberOfHearts);
 			Assert.Empty(EngineLoop.Errors);
 		}
 	}

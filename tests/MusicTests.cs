@@ -1,9 +1,7 @@
-using System;
 using System.Linq;
 using FMOD.Studio;
 using FMODUnity;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace DalviBex.Joggernauts.Tests
@@ -13,29 +11,7 @@ namespace DalviBex.Joggernauts.Tests
 	{
 		const string MenuMusic = "event:/Music/Menu";
 
-		public MusicTests()
-		{
-			JoggernautsSceneManager.CurrentMenu = null;
-			JoggernautsSceneManager.CurrentOverlaidMenu = null;
-			GameObject es = new GameObject("EventSystem", typeof(UnityEngine.EventSystems.EventSystem), typeof(Rewired.Integration.UnityUI.RewiredStandaloneInputModule));
-			UnityEngine.Object.DontDestroyOnLoad(es);
-		}
-
-		static T Scene<T>(Action<T> fields) where T : Component
-		{
-			GameObject go = new GameObject(typeof(T).Name);
-			go.SetActive(false);
-			T c = go.AddComponent<T>();
-			fields(c);
-			go.SetActive(true);
-			return c;
-		}
-
-		static void Open(SceneName scene)
-		{
-			JoggernautsSceneManager.ImmediatelyGoToNonShipMenuScene(scene);
-			EngineLoop.Frame();
-		}
+		public MusicTests() => UnityEngine.Object.DontDestroyOnLoad(NewEventSystem());
 
 		// Job 34: menus asking for the playing menu music keep the one instance (only its section changes); another event replaces it.
 		[Fact]
@@ -91,28 +67,25 @@ namespace DalviBex.Joggernauts.Tests
 		[Fact]
 		public void SavingIndicatorIsShownAroundTheSaveThenTheQueuedSave()
 		{
-			GameObject saving = new GameObject("Saving");
-			saving.SetActive(false);
+			GameObject saving = Go("Saving", false);
 			Scene<PersistentOverlayCanvasManager>(o => o.saving = saving);
 			MenuPersistentData data = MenuPersistentData.Instance;
 			data.SetupForSaveSlotAtIndex(0);
 			EngineLoop.Frames(10);
 			Assert.True(saving.activeSelf);
-			Assert.True(SavedSlot().hasCreatedSave);
+			Assert.True(ReadSave().slots[0].hasCreatedSave);
 
 			JoggernautsSaveOptionData options = data.SaveSlotData.options;
 			options.musicVolume = 0.25f;
 			data.SaveOptionsForCurrentSaveIndex(options);
 			EngineLoop.Frames(100);
 			Assert.True(saving.activeSelf);
-			Assert.NotEqual(0.25f, SavedSlot().options.musicVolume);
+			Assert.NotEqual(0.25f, ReadSave().slots[0].options.musicVolume);
 			EngineLoop.Frames(20);
-			Assert.Equal(0.25f, SavedSlot().options.musicVolume);
+			Assert.Equal(0.25f, ReadSave().slots[0].options.musicVolume);
 			Assert.True(saving.activeSelf);
 			Assert.True(EngineLoop.RunUntil(() => !saving.activeSelf, 120));
 			Assert.Empty(EngineLoop.Errors);
 		}
-
-		static JoggernautsSaveSlotData SavedSlot() => LocalFile.LoadAsJSON<JoggernautsSaveData>("JoggernautsSaveData").slots[0];
 	}
 }

@@ -9,12 +9,6 @@ namespace DalviBex.Joggernauts.Tests
 	/// Jobs 2, 3, 18 (issue 6): JoggernautsSceneManager's menu moves, the loading screen, the post-level queue.
 	public class NavigationTests : MenuFixture
 	{
-		public override void Dispose()
-		{
-			SceneManager.sceneLoaded -= BuildLoadingScreen;
-			base.Dispose();
-		}
-
 		// Job 3: the ship's time is waited for; back closes the overlay first (its menu told), then reaches the menu's GoBack.
 		[Fact]
 		public void ShipTransitionThenOverlayTakesBackBeforeTheMenu()
@@ -53,29 +47,16 @@ namespace DalviBex.Joggernauts.Tests
 			Data.SetupForSaveSlotAtIndex(0);
 			SceneManager.sceneLoaded += BuildLoadingScreen;
 			JoggernautsSceneManager.NavigateToLevelWithIdentifier(LevelID.W1_0111);
-			Assert.True(EngineLoop.RunUntil(() => _bar != null && _bar.fillAmount > 0f && _bar.fillAmount < 1f, 10));
+			Image bar = null;
+			Assert.True(EngineLoop.RunUntil(() => (bar = Object.FindObjectOfType<JoggernautsLoadingScreen>()?.LoadingProgressBar.GetComponent<Image>()) != null
+				&& bar.fillAmount > 0f && bar.fillAmount < 1f, 10));
 			Assert.False(JoggernautsGameManager.JogInstance.InALevel);
 
 			Assert.True(EngineLoop.RunUntil(() => ActiveScene == "0111-Plains", 300));
-			Assert.Equal(1f, _bar.fillAmount);
+			Assert.Equal(1f, bar.fillAmount);
 			Assert.True(JoggernautsGameManager.JogInstance.InALevel);
 			Assert.Equal(LevelID.W1_0111, Data.currentLevelID);
 			Assert.Empty(EngineLoop.Errors);
-		}
-
-		Image _bar;
-
-		void BuildLoadingScreen(Scene scene, LoadSceneMode mode)
-		{
-			if (scene.name != JoggernautsSceneManager.LoadingSceneName) { return; }
-			Scene<JoggernautsLoadingScreen>(l =>
-			{
-				l.LoadingText = Ui<Text>();
-				l.LoadingProgressBar = Ui<CanvasGroup>("Bar");
-				_bar = l.LoadingProgressBar.gameObject.AddComponent<Image>();
-				l.Fader = Ui<Image>("Fader");
-				l.ShipImage = Ui<Image>("Ship");
-			});
 		}
 
 		// Job 18: the queued post-level scenes are shown in turn, then the sequence ends on the overmap.

@@ -1,35 +1,14 @@
-using System;
 using System.Linq;
 using MoreMountains.CorgiEngine;
 using UnityEngine;
 using Xunit;
+using static DalviBex.Joggernauts.Tests.LevelFixture;
 
 namespace DalviBex.Joggernauts.Tests
 {
 	/// Jobs 23 and 24: pickups and checkpoints in a level, hit by a player's collider.
 	public class PickupTests : EngineTest
 	{
-		/// A level object (of colour pnum > 0: ColorCoded, as the prefabs carry it), built inactive, fields set, then woken.
-		static T Make<T>(Vector3 position, uint pnum, Action<GameObject, T> fields = null, params Type[] more) where T : Component
-		{
-			GameObject go = LevelFixture.Obj(typeof(T).Name);
-			go.SetActive(false);
-			go.transform.position = position;
-			if (pnum > 0)
-			{
-				var cc = go.AddComponent<ColorCoded>();
-				(cc.pnum, cc.colorCodedAnimators, cc.colorCodedSprites, cc.colorCodedChildren) = (pnum, new RuntimeAnimatorController[0], new Sprite[0], new GameObject[0]);
-			}
-			go.AddComponent<CircleCollider2D>();
-			foreach (Type t in more) { go.AddComponent(t); }
-			T c = go.AddComponent<T>();
-			fields?.Invoke(go, c);
-			go.SetActive(true);
-			return c;
-		}
-
-		static void Hit(Component obj, Component player) => obj.SendMessage("OnTriggerEnter2D", player.GetComponent<BoxCollider2D>());
-
 		// Job 23: right-colour orbs fill the wallet and the HUD counts up to 250 (max); a full wallet or a wrong colour refuses;
 		// a heart gives back a lost heart.
 		[Fact]
@@ -66,18 +45,10 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		static T Trophy<T>(float x, params KeyBubble[] bubbles) where T : Trophy => Make<T>(new Vector3(x, 2, 0), 0, (go, t) =>
-		{
-			go.tag = "Trophy";
-			LevelFixture.Obj("Shine", go.transform, typeof(SpriteRenderer));
-			LevelFixture.Obj("Sprite", go.transform, typeof(SpriteRenderer));
-			if (bubbles.Length > 0) { go.AddComponent<Bubbleable>().bubbles = bubbles.ToList(); }
-		}, typeof(Animator));
-
 		static KeyBubble Bubble(uint pnum) => Make<KeyBubble>(new Vector3(3, 2, 0), pnum, (go, b) =>
 		{
-			LevelFixture.Obj("Bubble", go.transform, typeof(SpriteRenderer), typeof(Animator));
-			b.popEffect = LevelFixture.Obj("Pop", go.transform);
+			Obj("Bubble", go.transform, typeof(SpriteRenderer), typeof(Animator));
+			b.popEffect = Obj("Pop", go.transform);
 			b.popEffect.SetActive(false);
 		});
 
@@ -87,7 +58,7 @@ namespace DalviBex.Joggernauts.Tests
 			GameObject heart = Make<Heart>(new Vector3(40, 2, 0), 0).gameObject;
 			PickupDrone drone = Make<PickupDrone>(new Vector3(40, 2, 0), 0, (go, d) =>
 			{
-				(d.bodyOn, d.bodyOff, d.pickups) = (LevelFixture.Obj("On", go.transform), LevelFixture.Obj("Off", go.transform), new() { heart });
+				(d.bodyOn, d.bodyOff, d.pickups) = (Obj("On", go.transform), Obj("Off", go.transform), new() { heart });
 				go.AddComponent<Bubbleable>().bubbles = bubbles.ToList();
 			});
 			EngineLoop.Frame();
@@ -144,10 +115,10 @@ namespace DalviBex.Joggernauts.Tests
 		/// Backpack abilities on every character prefab, unequipped as the prefabs keep them, with their backpack effects.
 		static void AddBackpacks(LevelFixture level)
 		{
-			GameObject jet = LevelFixture.Obj("JetpackEffect", level.PrefabHolder), magnet = LevelFixture.Obj("MagnetEffect", level.PrefabHolder);
-			LevelFixture.Obj("Sprite", LevelFixture.Obj("Ready", jet.transform, typeof(ParticleSystem)).transform);
-			LevelFixture.Obj("Burnout", jet.transform);
-			LevelFixture.Obj("Field", magnet.transform, typeof(CircleCollider2D));
+			GameObject jet = Obj("JetpackEffect", level.PrefabHolder), magnet = Obj("MagnetEffect", level.PrefabHolder);
+			Obj("Sprite", Obj("Ready", jet.transform, typeof(ParticleSystem)).transform);
+			Obj("Burnout", jet.transform);
+			Obj("Field", magnet.transform, typeof(CircleCollider2D));
 			foreach (JoggernautsPlayableCharacter p in PersistentPlayablePrefabs.Instance.allPlayablePrefabs)
 			{
 				p.gameObject.AddComponent<JankyJetpack>().backpackEffect = jet;
@@ -253,14 +224,14 @@ namespace DalviBex.Joggernauts.Tests
 		/// A checkpoint droid as the prefab holds it: its parts, a "Price" text and the spawn point in front of it.
 		static CheckPointDroid Droid(float x) => Make<CheckPointDroid>(new Vector3(x, 1, 0), 0, (go, d) =>
 		{
-			Transform Part(string name) => LevelFixture.Obj(name, go.transform).transform;
+			Transform Part(string name) => Obj(name, go.transform).transform;
 			(d.spinner, d.topPole, d.stake, d.spawnPoint) = (Part("Spinner"), Part("TopPole"), Part("Stake"), Part("SpawnPoint"));
 			d.spawnPoint.position = new Vector3(x + 2, 1, 0);
 			(d.poleLight, d.dish, d.dishOpen, d.propSpinning, d.insufficientOrbs) =
 				(Part("PoleLight").gameObject, Part("Dish").gameObject, Part("DishOpen").gameObject, Part("Prop").gameObject, Part("NoOrbs").gameObject);
 			new[] { d.poleLight, d.dish, d.dishOpen, d.insufficientOrbs }.ToList().ForEach(o => o.SetActive(false));
 			(d.activationEvent, d.insufficientOrbsEvent) = ("event:/Checkpoint/On", "event:/Checkpoint/NoOrbs");
-			LevelFixture.Obj("Price", go.transform, typeof(TextMesh)).GetComponent<TextMesh>().text = "25";
+			Obj("Price", go.transform, typeof(TextMesh)).GetComponent<TextMesh>().text = "25";
 		});
 
 		// Job 24: with half-price checkpoints a droid costs 12; too few orbs blink its sign; enough buys it once and a restart

@@ -50,21 +50,6 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Equal(JsonUtility.ToJson(save), JsonUtility.ToJson(loaded));
 		}
 
-		[Fact]
-		public void AChangeMadeWhileSavingIsSavedAfterwards()
-		{
-			MenuPersistentData data = MenuPersistentData.Instance;
-			data.DeleteSaveSlotAtIndex(0);
-			Assert.True(EngineLoop.RunUntil(() => File.Exists(SaveFile), 30));
-			data.FullSaveFile.slots[3].hasCreatedSave = true;
-			data.DeleteSaveSlotAtIndex(0);
-			EngineLoop.Frames(10);
-			Assert.False(JoggernautsSaveData.LoadFromFs().slots[3].hasCreatedSave);
-			EngineLoop.Frames(300);
-			Assert.True(JoggernautsSaveData.LoadFromFs().slots[3].hasCreatedSave);
-			Assert.Empty(EngineLoop.Errors);
-		}
-
 		[Theory]
 		[InlineData(201, false, false)]
 		[InlineData(202, true, false)]

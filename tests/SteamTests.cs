@@ -7,20 +7,6 @@ namespace DalviBex.Joggernauts.Tests
 {
 	public class SteamTests : EngineTest
 	{
-		public SteamTests()
-		{
-			Achievements.achievementStore = null;
-			Achievements.achievements.Clear();
-			Stats.statsStore = null;
-			Stats.stats.Clear();
-		}
-
-		static void StartSteam()
-		{
-			new GameObject("SteamManager").AddComponent<SteamManager>();
-			Assert.True(EngineLoop.RunUntil(() => SteamManager.Instance.StatsValid, 10));
-		}
-
 		[Fact]
 		public void UnlocksAndStatsReachSteamOnceStatsAreReceived()
 		{

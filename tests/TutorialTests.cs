@@ -2,8 +2,8 @@ using System.Linq;
 using MoreMountains.Tools;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
+using static DalviBex.Joggernauts.Tests.LevelFixture;
 
 namespace DalviBex.Joggernauts.Tests
 {
@@ -12,32 +12,31 @@ namespace DalviBex.Joggernauts.Tests
 		static readonly Color[] Colors = { Color.white, Color.red, Color.blue, Color.yellow, Color.clear, Color.white, Color.black };
 
 		/// <summary>The tutorial scene's coach (emotion unit), its speech bubble and the tutorial handler.</summary>
-		static (TutorialCoachSpeech, TutorialWithCoachHandler) Coach()
+		static (TutorialCoachSpeech, TutorialWithCoachHandler) TutorialCoach()
 		{
-			GameObject coach = LevelFixture.Obj("Coach", null, typeof(Animator));
-			coach.SetActive(false);
-			CoachEmotionUnit ceu = coach.AddComponent<CoachEmotionUnit>();
-			ceu.emotionAnimator = coach.GetComponent<Animator>();
-			ceu.emotions = new[]
+			CoachEmotionUnit ceu = Scene<CoachEmotionUnit>(c =>
 			{
-				new CoachEmotions { emoticon = ":)", emotion = CoachEmotion.Default },
-				new CoachEmotions { emoticon = ">:[", emotion = CoachEmotion.Mad, emotionEvent = "event:/Coach/Mad" },
-			};
-			coach.SetActive(true);
+				c.emotionAnimator = c.gameObject.AddComponent<Animator>();
+				c.emotions = new[]
+				{
+					new CoachEmotions { emoticon = ":)", emotion = CoachEmotion.Default },
+					new CoachEmotions { emoticon = ">:[", emotion = CoachEmotion.Mad, emotionEvent = "event:/Coach/Mad" },
+				};
+			});
 
-			var speech = LevelFixture.Obj("CoachSpeech", null, typeof(TutorialCoachSpeech)).GetComponent<TutorialCoachSpeech>();
+			var speech = Obj("CoachSpeech", null, typeof(TutorialCoachSpeech)).GetComponent<TutorialCoachSpeech>();
 			speech.coachEmotionUnit = ceu;
-			speech.bubble = LevelFixture.Obj("Bubble", speech.transform);
+			speech.bubble = Obj("Bubble", speech.transform);
 			speech.bubble.SetActive(false);
-			speech.speechText = LevelFixture.Obj("Text", speech.bubble.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			speech.speechText = Obj("Text", speech.bubble.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
 			speech.playerColors = Colors;
-			speech.keysParent = LevelFixture.Obj("Keys", speech.transform);
-			speech.keysText = LevelFixture.Obj("KeysText", speech.keysParent.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-			speech.jumpHintSinglePlayer = LevelFixture.Obj("JumpHint1P", speech.transform);
-			speech.jumpHintMultiplayer = LevelFixture.Obj("JumpHintMP", speech.transform);
+			speech.keysParent = Obj("Keys", speech.transform);
+			speech.keysText = Obj("KeysText", speech.keysParent.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			speech.jumpHintSinglePlayer = Obj("JumpHint1P", speech.transform);
+			speech.jumpHintMultiplayer = Obj("JumpHintMP", speech.transform);
 
-			var handler = LevelFixture.Obj("TutorialHandler", null, typeof(TutorialWithCoachHandler)).GetComponent<TutorialWithCoachHandler>();
-			handler.freezeSnapshotHack = LevelFixture.Obj("FreezeSnapshot");
+			var handler = Obj("TutorialHandler", null, typeof(TutorialWithCoachHandler)).GetComponent<TutorialWithCoachHandler>();
+			handler.freezeSnapshotHack = Obj("FreezeSnapshot");
 			handler.freezeSnapshotHack.SetActive(false);
 			return (speech, handler);
 		}
@@ -50,22 +49,16 @@ namespace DalviBex.Joggernauts.Tests
 			level.Load();
 			Assert.All(level.Manager.Players.Cast<JoggernautsPlayableCharacter>(), p => Assert.False(p.PlayerInput.AcceptInput));
 
-			(TutorialCoachSpeech speech, TutorialWithCoachHandler handler) = Coach();
-			GameObject go = LevelFixture.Obj("CoachTrigger", null, typeof(BoxCollider2D));
-			go.SetActive(false);
-			ColorCoded cc = go.AddComponent<ColorCoded>();
-			(cc.pnum, cc.colorCodedAnimators, cc.colorCodedSprites, cc.colorCodedChildren) = ((uint)CharacterColor.Blue, new RuntimeAnimatorController[0], new Sprite[0], new GameObject[0]);
-			var trigger = go.AddComponent<TriggerTutorialCoach>();
-			trigger.coach = speech.coachEmotionUnit.gameObject;
-			trigger.tutorialSpeech = speech;
-			trigger.lznKeyMultiplayer = "coach_world1_info";
-			trigger.duration = 5f;
-			trigger.inUnscaledTime = trigger.useColor = trigger.freeze = trigger.panToGoalAfter = true;
-			go.SetActive(true);
+			(TutorialCoachSpeech speech, TutorialWithCoachHandler handler) = TutorialCoach();
+			TriggerTutorialCoach trigger = Make<TriggerTutorialCoach>(Vector3.zero, (uint)CharacterColor.Blue, (_, t) =>
+			{
+				(t.coach, t.tutorialSpeech, t.lznKeyMultiplayer, t.duration) = (speech.coachEmotionUnit.gameObject, speech, "coach_world1_info", 5f);
+				t.inUnscaledTime = t.useColor = t.freeze = t.panToGoalAfter = true;
+			});
 			EngineLoop.Frame();
 
 			JoggernautsPlayableCharacter blue = level.Player(CharacterColor.Blue);
-			go.SendMessage("OnTriggerEnter2D", blue.GetComponent<Collider2D>());
+			Hit(trigger, blue);
 			Assert.True(speech.bubble.activeSelf);
 			Assert.Equal(PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_world1_info"), speech.speechText.text);
 			Assert.Equal(Color.blue, speech.speechText.color);
@@ -94,7 +87,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.True(blue.Controller.Speed.y > 5f);
 
 			// the trigger speaks once only
-			go.SendMessage("OnTriggerEnter2D", blue.GetComponent<Collider2D>());
+			Hit(trigger, blue);
 			Assert.False(speech.bubble.activeSelf);
 			Assert.Empty(EngineLoop.Errors);
 		}
@@ -105,16 +98,12 @@ namespace DalviBex.Joggernauts.Tests
 			using var level = new LevelFixture(players: 2, level: LevelID.W1_0100);
 			level.BeforeAwake = l => l.Manager.isTutorial = true;
 			level.Load();
-			(TutorialCoachSpeech speech, _) = Coach();
-			var cm = LevelFixture.Obj("CoachManager", null, typeof(CoachManager)).GetComponent<CoachManager>();
-			cm.coachCanvas = LevelFixture.Obj("CoachCanvas", cm.transform, typeof(Canvas)).GetComponent<Canvas>();
-			cm.coachCanvas.gameObject.SetActive(false);
-			cm.coachText = LevelFixture.Obj("Text", cm.coachCanvas.transform, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-			var say = LevelFixture.Obj("Say", null, typeof(BoxCollider2D), typeof(TriggerCoachOverlaySay)).GetComponent<TriggerCoachOverlaySay>();
-			say.message = "Switch now!";
+			(TutorialCoachSpeech speech, _) = TutorialCoach();
+			CoachManager cm = Coach();
+			var say = Make<TriggerCoachOverlaySay>(Vector3.zero, 0, (_, t) => t.message = "Switch now!");
 			JoggernautsPlayableCharacter red = level.Player(CharacterColor.Red);
 
-			say.SendMessage("OnTriggerEnter2D", red.GetComponent<Collider2D>());
+			Hit(say, red);
 			Assert.True(cm.coachCanvas.gameObject.activeSelf);
 			Assert.Equal("Switch now!", cm.coachText.text);
 			float x = red.transform.position.x;
@@ -125,7 +114,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.False(cm.coachCanvas.gameObject.activeSelf);
 			Assert.False(level.GameManager.Paused);
 			Assert.Equal(1f, Time.timeScale);
-			say.SendMessage("OnTriggerEnter2D", red.GetComponent<Collider2D>());
+			Hit(say, red);
 			Assert.False(cm.coachCanvas.gameObject.activeSelf);
 
 			level.Manager.KillPlayer(red);
@@ -137,17 +126,12 @@ namespace DalviBex.Joggernauts.Tests
 		[Fact]
 		public void CoachKeyChainShowsTheKeyOnceAnySlotHasSecretTrophiesExceptInTheIntro()
 		{
-			GameObject Chain()
+			GameObject Chain() => Scene<CoachKeyChain>(chain =>
 			{
-				GameObject go = LevelFixture.Obj("KeyChain");
-				go.SetActive(false);
-				CoachKeyChain chain = go.AddComponent<CoachKeyChain>();
-				chain.heGotKeyYouDont = LevelFixture.Obj("NoKey", go.transform);
-				chain.okFineYouHaveKey = LevelFixture.Obj("Key", go.transform);
+				chain.heGotKeyYouDont = Obj("NoKey", chain.transform);
+				chain.okFineYouHaveKey = Obj("Key", chain.transform);
 				chain.okFineYouHaveKey.SetActive(false);
-				go.SetActive(true);
-				return go;
-			}
+			}).gameObject;
 			Assert.False(Chain().transform.Find("Key").gameObject.activeSelf);
 			MenuPersistentData.Instance.FullSaveFile.slots[2].storyProgress.hasUnlockedSecretTrophies = true;
 			GameObject shown = Chain();
