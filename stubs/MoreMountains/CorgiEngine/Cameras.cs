@@ -1,4 +1,4 @@
-// Stand-in for the Corgi Engine's cameras and parallax (not the real library): a camera following the players' average position, and parallax layers moving with it.
+// Stand-in for the Corgi Engine's cameras and parallax (not the real library): the multiplayer camera's frame steps, and parallax layers moving with the camera.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,7 +16,7 @@ namespace MoreMountains.CorgiEngine
 		}
 	}
 
-	/// Follows the average position of the players, clamped to the level bounds.
+	/// Each FixedUpdate: the position the subclass works out (average, clamp, zoom) is damped into the transform.
 	public class MultiplayerCameraController : MonoBehaviour
 	{
 		public List<Transform> Players = new List<Transform>();
@@ -40,38 +40,11 @@ namespace MoreMountains.CorgiEngine
 			Initialization();
 		}
 
-		protected virtual void Initialization()
-		{
-			_camera = GetComponentInChildren<Camera>();
-			_initialZ = transform.position.z;
-			DetectTargets();
-			_levelBounds = LevelManager.Instance.LevelBounds;
-			GetLevelBounds();
-		}
+		protected virtual void Initialization() { }
 
-		protected virtual void DetectTargets()
-		{
-			Players = new List<Transform>();
-			foreach (Character player in LevelManager.Instance.Players)
-			{
-				Players.Add(player.transform);
-			}
-		}
+		protected virtual void DetectTargets() { }
 
-		/// The range of camera centres that keeps the view inside the level bounds.
-		protected virtual void GetLevelBounds()
-		{
-			if (_levelBounds.size == Vector3.zero)
-			{
-				return;
-			}
-			float height = _camera.orthographicSize;
-			float width = height * _camera.aspect;
-			_xMin = _levelBounds.min.x + width;
-			_xMax = _levelBounds.max.x - width;
-			_yMin = _levelBounds.min.y + height;
-			_yMax = _levelBounds.max.y - height;
-		}
+		protected virtual void GetLevelBounds() { }
 
 		protected virtual void FixedUpdate()
 		{
@@ -91,46 +64,18 @@ namespace MoreMountains.CorgiEngine
 			Players.RemoveAll(player => player == null);
 		}
 
-		protected virtual void FindAveragePosition()
-		{
-			int count = 0;
-			_averagePosition = Vector3.zero;
-			foreach (Transform player in Players)
-			{
-				if (player.gameObject.activeInHierarchy)
-				{
-					_averagePosition += player.position;
-					count++;
-				}
-			}
-			_averagePosition = count > 0 ? _averagePosition / count : transform.position;
-			_averagePosition.z = _initialZ;
-			_newPosition = _averagePosition;
-		}
+		protected virtual void FindAveragePosition() { }
 
-		protected virtual void ClampNewPosition()
-		{
-			if (_levelBounds.size != Vector3.zero)
-			{
-				_newPosition.x = Mathf.Clamp(_newPosition.x, _xMin, _xMax);
-				_newPosition.y = Mathf.Clamp(_newPosition.y, _yMin, _yMax);
-			}
-		}
+		protected virtual void ClampNewPosition() { }
 
 		protected virtual void MoveCamera()
 		{
 			transform.position = Vector3.SmoothDamp(transform.position, _newPosition, ref _moveVelocity, DampTime);
 		}
 
-		protected virtual void ComputeZoom()
-		{
-			_camera.orthographicSize = Mathf.SmoothDamp(_camera.orthographicSize, FindRequiredOrthographicSize(), ref _zoomSpeed, DampTime);
-		}
+		protected virtual void ComputeZoom() { }
 
-		protected virtual float FindRequiredOrthographicSize()
-		{
-			return OrthoMinSize;
-		}
+		protected virtual float FindRequiredOrthographicSize() => 0f;
 	}
 
 	/// Put on the camera: parallax elements follow its moves while MoveParallax is on.

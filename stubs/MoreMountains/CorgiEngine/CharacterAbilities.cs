@@ -1,4 +1,4 @@
-// Stand-in for the Corgi Engine's stock abilities (not the real library): horizontal movement, jump, crouch and pause, kept small.
+// Stand-in for the Corgi Engine's stock abilities (not the real library): horizontal movement, jump, crouch and pause, kept small; the hooks the game overrides without calling them stay empty.
 using UnityEngine;
 
 namespace MoreMountains.CorgiEngine
@@ -66,19 +66,6 @@ namespace MoreMountains.CorgiEngine
 			_jumpButtonPressed = false;
 			_jumpButtonReleased = true;
 		}
-
-		public override void ProcessAbility()
-		{
-			if (_controller.State.JustGotGrounded)
-			{
-				NumberOfJumpsLeft = NumberOfJumps;
-				_doubleJumping = false;
-			}
-			if (_controller.State.IsGrounded)
-			{
-				_lastTimeGrounded = Time.time;
-			}
-		}
 	}
 
 	public class CharacterCrouch : CharacterAbility
@@ -93,18 +80,7 @@ namespace MoreMountains.CorgiEngine
 			CheckExitCrouch();
 		}
 
-		protected virtual void Crouch()
-		{
-			if (!AbilityPermitted || _condition.CurrentState != CharacterStates.CharacterConditions.Normal || !_controller.State.IsGrounded)
-			{
-				return;
-			}
-			_movement.ChangeState(CharacterStates.MovementStates.Crouching);
-			if (ResizeColliderWhenCrouched)
-			{
-				_controller.ResizeCollider(CrouchedBoxColliderSize);
-			}
-		}
+		protected virtual void Crouch() { }
 
 		protected virtual void DetermineState()
 		{
