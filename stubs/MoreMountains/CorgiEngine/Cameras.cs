@@ -96,35 +96,8 @@ namespace MoreMountains.CorgiEngine
 		protected Vector3 _previousCameraPosition;
 		protected bool _previousMoveParallax;
 
-		protected virtual void OnEnable()
-		{
-			_parallaxCamera = FindObjectOfType<ParallaxCamera>();
-			if (_parallaxCamera != null)
-			{
-				_cameraTransform = _parallaxCamera.transform;
-				_previousCameraPosition = _cameraTransform.position;
-			}
-		}
+		protected virtual void OnEnable() { }
 
-		protected virtual void LateUpdate()
-		{
-			if (_parallaxCamera == null)
-			{
-				return;
-			}
-			if (_parallaxCamera.MoveParallax && !_previousMoveParallax)
-			{
-				_previousCameraPosition = _cameraTransform.position;
-			}
-			_previousMoveParallax = _parallaxCamera.MoveParallax;
-			if (!_parallaxCamera.MoveParallax)
-			{
-				return;
-			}
-			Vector3 movement = _cameraTransform.position - _previousCameraPosition;
-			float side = MoveInOppositeDirection ? -1f : 1f;
-			transform.position += Vector3.Scale(movement, new Vector3(HorizontalSpeed, VerticalSpeed)) * side;
-			_previousCameraPosition = _cameraTransform.position;
-		}
+		protected virtual void LateUpdate() { }
 	}
 }

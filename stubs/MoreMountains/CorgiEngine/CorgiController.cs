@@ -146,10 +146,7 @@ namespace MoreMountains.CorgiEngine
 		{
 		}
 
-		protected virtual void CastRaysBelow()
-		{
-			State.IsFalling = !State.IsCollidingBelow && _newPosition.y < 0;
-		}
+		protected virtual void CastRaysBelow() { }
 
 		protected virtual void CastRaysAbove()
 		{

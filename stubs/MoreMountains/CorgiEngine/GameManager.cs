@@ -23,24 +23,8 @@ namespace MoreMountains.CorgiEngine
 			Time.timeScale = _savedTimeScale;
 		}
 
-		/// Stops time, or, when already stopped, unpauses.
-		public virtual void Pause()
-		{
-			if (Time.timeScale > 0f)
-			{
-				SetTimeScale(0f);
-				Paused = true;
-			}
-			else
-			{
-				UnPause();
-			}
-		}
+		public virtual void Pause() { }
 
-		public virtual void UnPause()
-		{
-			ResetTimeScale();
-			Paused = false;
-		}
+		public virtual void UnPause() { }
 	}
 }

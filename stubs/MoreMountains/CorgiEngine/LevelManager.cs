@@ -1,10 +1,9 @@
-// Stand-in for the Corgi Engine's LevelManager (not the real library): instantiates the player prefabs, spawns them at the checkpoint, keeps the level bounds.
+// Stand-in for the Corgi Engine's LevelManager (not the real library): the level start's order of hooks, the bounds and the players; the game's level manager fills the hooks.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using MoreMountains.Tools;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 namespace MoreMountains.CorgiEngine
 {
@@ -21,12 +20,6 @@ namespace MoreMountains.CorgiEngine
 
 		protected DateTime _started;
 
-		protected override void Awake()
-		{
-			base.Awake();
-			InstantiatePlayableCharacters();
-		}
-
 		public virtual void Start()
 		{
 			Initialization();
@@ -42,125 +35,33 @@ namespace MoreMountains.CorgiEngine
 			}
 		}
 
-		protected virtual void Initialization()
-		{
-			_started = DateTime.UtcNow;
-		}
+		protected virtual void Initialization() { }
 
 		public virtual void Update()
 		{
 		}
 
-		/// One instance of each prefab, at the level manager's position, named after its prefab.
-		protected virtual void InstantiatePlayableCharacters()
-		{
-			Players = new List<Character>();
-			if (PlayerPrefabs == null)
-			{
-				return;
-			}
-			foreach (Character prefab in PlayerPrefabs)
-			{
-				Character newPlayer = Instantiate(prefab, transform.position, Quaternion.identity);
-				newPlayer.name = prefab.name;
-				Players.Add(newPlayer);
-				if (AutoAttributePlayerIDs)
-				{
-					newPlayer.SetPlayerID("Player" + Players.Count);
-				}
-			}
-		}
+		protected virtual void InstantiatePlayableCharacters() { }
 
-		protected virtual void LevelGUIStart()
-		{
-			GUIManager gui = FindObjectOfType<GUIManager>();
-			if (gui != null)
-			{
-				gui.SetLevelName(SceneManager.GetActiveScene().name);
-				if (IntroFadeDuration > 0f)
-				{
-					gui.FaderOn(false, IntroFadeDuration);
-				}
-			}
-		}
+		protected virtual void LevelGUIStart() { }
 
-		/// The first checkpoint in the scene, unless one was set.
-		protected virtual void CheckpointAssignment()
-		{
-			if (CurrentCheckPoint == null)
-			{
-				CurrentCheckPoint = FindObjectOfType<CheckPoint>();
-			}
-		}
+		protected virtual void CheckpointAssignment() { }
 
-		public virtual void SetCurrentCheckpoint(CheckPoint newCheckPoint)
-		{
-			CurrentCheckPoint = newCheckPoint;
-		}
+		public virtual void SetCurrentCheckpoint(CheckPoint newCheckPoint) { }
 
-		protected virtual void SpawnSingleCharacter()
-		{
-			SpawnMultipleCharacters();
-		}
+		protected virtual void SpawnSingleCharacter() { }
 
-		/// Each player respawns at the current checkpoint, or at the level manager without one.
-		protected virtual void SpawnMultipleCharacters()
-		{
-			foreach (Character player in Players)
-			{
-				if (CurrentCheckPoint != null)
-				{
-					CurrentCheckPoint.SpawnPlayer(player);
-				}
-				else
-				{
-					player.RespawnAt(transform, Character.FacingDirections.Right);
-				}
-			}
-		}
+		protected virtual void SpawnMultipleCharacters() { }
 
-		public virtual void KillPlayer(Character player)
-		{
-			Health health = player.GetComponent<Health>();
-			if (health != null)
-			{
-				health.Kill();
-			}
-			else
-			{
-				player.ConditionState.ChangeState(CharacterStates.CharacterConditions.Dead);
-			}
-			StartCoroutine(SoloModeRestart());
-		}
+		public virtual void KillPlayer(Character player) { }
 
-		/// After RespawnDelay, every player respawns.
-		protected virtual IEnumerator SoloModeRestart()
-		{
-			yield return new WaitForSeconds(RespawnDelay);
-			SpawnMultipleCharacters();
-		}
+		protected virtual IEnumerator SoloModeRestart() { yield break; }
 
-		protected virtual IEnumerator GotoLevelCo(string levelName)
-		{
-			yield return null;
-			SceneManager.LoadScene(levelName);
-		}
+		protected virtual IEnumerator GotoLevelCo(string levelName) { yield break; }
 
-		public virtual void FreezeCharacters()
-		{
-			foreach (Character player in Players)
-			{
-				player.Freeze();
-			}
-		}
+		public virtual void FreezeCharacters() { }
 
-		public virtual void UnFreezeCharacters()
-		{
-			foreach (Character player in Players)
-			{
-				player.UnFreeze();
-			}
-		}
+		public virtual void UnFreezeCharacters() { }
 
 		/// Pauses or unpauses each player's CharacterPause to match GameManager.Paused.
 		public virtual void ToggleCharacterPause()

@@ -1,4 +1,4 @@
-// Stand-in for the Corgi Engine's PickableItem (not the real library): a Player entering its trigger picks it up.
+// Stand-in for the Corgi Engine's PickableItem (not the real library): the pick-up hooks and event that the game's pickups fill and raise.
 using MoreMountains.Tools;
 using UnityEngine;
 
@@ -19,24 +19,9 @@ namespace MoreMountains.CorgiEngine
 		protected Collider2D _collider;
 		protected bool _pickable = true;
 
-		/// A Player's collider entering the trigger: checks, effects, the event, then Pick.
-		public virtual void OnTriggerEnter2D(Collider2D collider)
-		{
-			_collider = collider;
-			if (!CheckIfPickable())
-			{
-				return;
-			}
-			Effects();
-			MMEventManager.TriggerEvent(new PickableItemEvent(this));
-			Pick();
-		}
+		public virtual void OnTriggerEnter2D(Collider2D collider) { }
 
-		protected virtual bool CheckIfPickable()
-		{
-			Character character = _collider.GetComponent<Character>();
-			return _pickable && character != null && character.CharacterType == Character.CharacterTypes.Player;
-		}
+		protected virtual bool CheckIfPickable() => _pickable;
 
 		protected virtual void Effects()
 		{
