@@ -49,6 +49,18 @@ namespace DalviBex.Joggernauts
         {
             LoadingSetup();
 
+            // At boot the game's own bundles are read before the first scene.
+            StartupLoader startupLoader = FindObjectOfType<StartupLoader>();
+            if (startupLoader != null)
+            {
+                startupLoader.LoadGameAsync();
+                while (!startupLoader.IsGameLoaded())
+                {
+                    yield return null;
+                }
+                startupLoader.Finished = true;
+            }
+
             _asyncOperation = SceneManager.LoadSceneAsync(JoggernautsSceneManager.SceneToLoad);
             _asyncOperation.allowSceneActivation = false;
 

@@ -32,6 +32,8 @@ namespace DalviBex.Joggernauts.Tests
 			JoggernautsSceneManager.CurrentMenu = null;
 			JoggernautsSceneManager.CurrentOverlaidMenu = null;
 			JoggernautsSceneManager.PopAnyOverlaidScene(); // static: an overlay left open by an earlier test
+			JoggernautsSceneManager.SceneToLoad = nameof(SceneName.Menu015_title); // statics: as at boot
+			JoggernautsSceneManager.SceneToLoadIsLevel = false;
 			Achievements.achievementStore = null;
 			Achievements.achievements.Clear();
 			Stats.statsStore = null;
