@@ -1044,8 +1044,6 @@ namespace DalviBex.Joggernauts
 				break;
 
 				case GameMode.Party:
-					break;
-
 				case GameMode.TeamVersusTeam:
 				{
 					LevelID nextLevelID = PersistentSingleton<JoggernautsDeckData>.Instance.NextLevelID();

@@ -32,7 +32,7 @@ namespace DalviBex.Joggernauts.Tests
 		public void EachTeamRunsItsOwnLevelCopyADeathReloadsOnlyItAndCompletionGoesToTheDecksNextLevel()
 		{
 			SceneManager.sceneLoaded += _enter;
-			using var level = new LevelFixture(players: 2);
+			using var level = new LevelFixture(players: 2, load: false);
 			SceneManager.sceneLoaded += _leave;
 			level.Save.currentMode = GameMode.TeamVersusTeam;
 			JoggernautsTeam team1 = level.GameManager.GetTeamAtIndex(1);
@@ -42,11 +42,19 @@ namespace DalviBex.Joggernauts.Tests
 				team1.AddMemberForJoystick(i, JoystickType.ProOrPC, "Player" + (i + 1));
 			}
 			team1.FinalizeJoystickMemberAssignments();
-			JoggernautsDeckData deck = PersistentSingleton<JoggernautsDeckData>.Instance;
-			deck.decks = new[] { new JoggernautsDeck { levels = new[] { LevelID.W1_0101, LevelID.W1_0102 } } };
-			deck.SelectDeckIndex(0);
+			PersistentSingleton<JoggernautsDeckData>.Instance.decks = new[]
+			{
+				new JoggernautsDeck { levels = new[] { LevelID.W1_0102 } },
+				new JoggernautsDeck { levels = new[] { LevelID.W1_0101, LevelID.W1_0102 } },
+			};
 
-			Assert.True(EngineLoop.RunUntil(() => level.Builds == 2 && Lm(1) != null, 30));
+			// the deck screen: the second deck chosen, its first level loads through the loading screen
+			SceneManager.sceneLoaded += BuildLoadingScreen;
+			Open(SceneName.Shared140_deck);
+			NewEventSystem();
+			Scene<MenuDeckManager>().ButtonPressedDeck(1);
+
+			Assert.True(EngineLoop.RunUntil(() => level.Builds == 2 && Lm(1) != null, 300));
 			EngineLoop.Frames(30);
 			JoggernautsLevelManager lm0 = Lm(0), lm1 = Lm(1);
 			Assert.Equal(2, SceneManager.sceneCount);
