@@ -137,8 +137,8 @@ namespace DalviBex.Joggernauts {
 			for (int n = 0; n < _controllerButtons.Length; n++) {
 				JoggernautsTeamMember member = _team.MemberWithTeamSetupScreenOrder(n);
 				bool isFilled = member != null && member.HasAssignedJoystick();
-				// Only 4 keyboard players exist: the eight-up (TvT) buttons past them show no keys (-1).
-				int keyboardId = isFilled ? member.rewiredPlayerId : (n_boardingButton < boardingButtonsKeyboardPlayerIds.Length ? boardingButtonsKeyboardPlayerIds[n_boardingButton++] : -1);
+				// Only 4 keyboard players exist: a member on another player, and the eight-up (TvT) buttons past them, show no keys (-1).
+				int keyboardId = isFilled ? (member.rewiredPlayerId < 4 ? member.rewiredPlayerId : -1) : (n_boardingButton < boardingButtonsKeyboardPlayerIds.Length ? boardingButtonsKeyboardPlayerIds[n_boardingButton++] : -1);
 
 				_controllerButtons[n].SetupForConfirmedState(isFilled, keyboardId);
 				

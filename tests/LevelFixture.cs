@@ -233,12 +233,13 @@ namespace DalviBex.Joggernauts.Tests
 			ending.levelEndingGroup.gameObject.SetActive(false);
 			Transform end = ending.levelEndingGroup.transform;
 			ending.levelTitle = Obj("Title", end, typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+			// as the level-ending prefab holds them: the normal status shown, the others hidden until GUILevelEnding shows one
 			ending.statusNormalEnd = Obj("StatusNormal", end);
-			ending.statusBothGoldEnd = Obj("StatusBothGold", end);
-			ending.statusBothSecretEnd = Obj("StatusBothSecret", end);
-			ending.statusFirstTryEnd = Obj("StatusFirstTry", end);
-			ending.statusBothGoldAndFirstTryEnd = Obj("StatusBothGoldFirstTry", end);
-			ending.statusImpossibleEnd = Obj("StatusImpossible", end);
+			ending.statusBothGoldEnd = EngineTest.Go("StatusBothGold", false, end);
+			ending.statusBothSecretEnd = EngineTest.Go("StatusBothSecret", false, end);
+			ending.statusFirstTryEnd = EngineTest.Go("StatusFirstTry", false, end);
+			ending.statusBothGoldAndFirstTryEnd = EngineTest.Go("StatusBothGoldFirstTry", false, end);
+			ending.statusImpossibleEnd = EngineTest.Go("StatusImpossible", false, end);
 			ending.goldTrophies = Obj("GoldTrophies", end);
 			Images(ending.goldTrophies.transform, "", 0, "GoldA-Empty", "GoldB-Empty");
 			ending.goldAndSecretTrophies = Obj("GoldAndSecretTrophies", end);

@@ -52,7 +52,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Equal(0f, level.Gui.hudGroup.alpha);
 			Assert.True(ending.levelEndingGroup.gameObject.activeSelf);
 			Assert.Equal(1f, ending.levelEndingGroup.alpha);
-			Assert.True(ending.statusBothGoldEnd.activeSelf);
+			Assert.True(ending.statusBothGoldEnd.activeSelf && !ending.statusNormalEnd.activeSelf);
 			Assert.Equal("goldB", ending.goldTrophies.transform.Find("GoldB-Empty").GetComponent<Image>().sprite.name);
 			Assert.Contains("event:/Ending/BothGold", FMODUnity.RuntimeManager.OneShots);
 			Assert.Equal("Level 1-7", ending.levelTitle.text);

@@ -149,10 +149,14 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.False(buttons[1].IsFilled);
 
 			Press(1, RwAction.Start);
+			// A pad on the fifth player, which has no keyboard keys, joins: its tile shows the pad and no keys.
+			ReInput.controllers.ConnectJoystick("Xbox Controller", 4);
+			Press(4, RwAction.Start);
+			Assert.True(buttons[2].IsFilled && buttons[2].gamepadProControllerParent.activeSelf && !buttons[2].keysParent.activeSelf);
 			Press(1, RwAction.UISubmit);
 			Assert.True(Reaches(SceneName.Shared120_characters, 3));
 			Assert.True(Team.IsMultiplayer);
-			Assert.Equal(2, Team.LastFinalizedCopy.ActiveMembersCount());
+			Assert.Equal(3, Team.LastFinalizedCopy.ActiveMembersCount());
 			Assert.Empty(EngineLoop.Errors);
 		}
 
