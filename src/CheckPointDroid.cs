@@ -97,6 +97,7 @@ namespace DalviBex.Joggernauts
 			{
 				insufficientOrbs.SetActive (true);
 				_blinkInsufficentAtZero = _blinkRate;
+				_blinkCount = 10;
 
 				if (!string.IsNullOrEmpty (insufficientOrbsEvent))
 				{

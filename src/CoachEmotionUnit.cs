@@ -1,9 +1,9 @@
 /*
  * Strips one emoticon from a coach line and turns it into an animator emotion and an optional FMOD
  * one-shot sound. Awake builds a single alternation regex from the configured emoticons. Express
- * then matches the first emoticon in the line, removes it along with its surrounding whitespace,
- * sets the Emotion integer from the first matching entry, and returns the cleaned text wrapped in
- * a CoachMessage.
+ * then matches the first emoticon in the line, replaces it and its surrounding whitespace with one
+ * space (trimmed at the ends of the line), sets the Emotion integer from the first matching entry,
+ * and returns the cleaned text wrapped in a CoachMessage.
  */
 using UnityEngine;
 using System.Text.RegularExpressions;
@@ -56,9 +56,9 @@ namespace DalviBex.Joggernauts {
             Match match = _regex.Match(msg);
             if (match.Success) {
                 string emote = match.Groups[2].ToString();
-                // Replace removes every occurrence of the exact matched text, whitespace included.
-                // Other, different emoticons stay in the message.
-                msg = msg.Replace(match.Groups[1].ToString(), string.Empty);
+                // Replace turns every occurrence of the exact matched text, whitespace included, into
+                // one space, so the words around it stay apart. Other, different emoticons stay in the message.
+                msg = msg.Replace(match.Groups[1].ToString(), " ").Trim();
 
                 for (int i = 0; i < emotions.Length; ++i) {
                     if (emote == emotions[i].emoticon) {

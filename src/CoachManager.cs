@@ -1,5 +1,6 @@
 using MoreMountains.CorgiEngine;
 using MoreMountains.Tools;
+using Rewired;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -133,12 +134,25 @@ namespace DalviBex.Joggernauts
 				return;
 			}
 			
-			if (!_manualCoaching && Time.unscaledTime - _messageStartTime > _ignoreSkipDuration)
+			if (!_manualCoaching && Time.unscaledTime - _messageStartTime > _ignoreSkipDuration && SkipPressed())
 			{
 				coachCanvas.gameObject.SetActive(false);
 				JoggernautsGameManager.JogInstance.SetNonUserPause(PauseType.Coach, false);
 				_coaching = false;
 			}
+		}
+		
+		protected virtual bool SkipPressed()
+		{
+			for (int i = 0; i < ReInput.players.playerCount; i++)
+			{
+				Player rwPlayer = ReInput.players.GetPlayer(i);
+				if (rwPlayer.GetButtonDown(RwAction.UISubmit) || rwPlayer.GetButtonDown(RwAction.UICancel))
+				{
+					return true;
+				}
+			}
+			return false;
 		}
 	}
 }

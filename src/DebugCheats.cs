@@ -31,7 +31,7 @@ namespace DalviBex.Joggernauts
 
 			for (int i = 0; i < levelSaves.Length; i++)
 			{
-				if (needsToGetTwoMoreGold && levelSaves[i].identifier == lastLevelOfGame) {
+				if (needsToCompleteLastGameLevel && levelSaves[i].identifier == lastLevelOfGame) {
 					continue;
 				}
 

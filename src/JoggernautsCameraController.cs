@@ -70,7 +70,7 @@ namespace DalviBex.Joggernauts
 		protected override void Initialization ()
 		{
 			_initialZ = transform.position.z;
-			_aspectRatio = Screen.width / Screen.height;
+			_aspectRatio = (float)Screen.width / Screen.height;
 			_tanFov = Mathf.Tan(Mathf.Deg2Rad * _camera.fieldOfView / 2f);
 			DetectTargets();
 			_levelBounds = _levelManager.LevelBounds;
@@ -175,7 +175,7 @@ namespace DalviBex.Joggernauts
 			{
 				_shakeIntensity *= _shakeDecay;
 				shakeLocation = (Random.insideUnitSphere * _shakeIntensity);
-				shakeLocation.z = temp.z;
+				shakeLocation.z = 0f;
 				_shakeDuration -= Time.deltaTime;
 			}
 

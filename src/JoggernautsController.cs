@@ -229,7 +229,7 @@ namespace DalviBex.Joggernauts
             float stickyRaycastLength;
             if (StickyRaycastLength == 0)
             {
-                stickyRaycastLength = _rayBoundsRectangle.width * Mathf.Abs(Mathf.Tan(Parameters.MaximumSlopeAngle / 1));
+                stickyRaycastLength = _rayBoundsRectangle.width * Mathf.Abs(Mathf.Tan(Parameters.MaximumSlopeAngle * Mathf.Deg2Rad));
                 stickyRaycastLength += _rayBoundsRectangle.height / 2 + RayOffset;
             }
             else

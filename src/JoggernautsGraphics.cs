@@ -55,7 +55,7 @@ namespace DalviBex.Joggernauts
 				var minDelta = int.MaxValue;
 
 				for (var i = 0; i < Screen.resolutions.Length; i++) {
-					var newDelta = System.Math.Abs(kDefaultResolutionWidth - Screen.resolutions[i].width);
+					var newDelta = System.Math.Abs(prefsWidth - Screen.resolutions[i].width);
 
 					if (System.Math.Min(newDelta, minDelta) == newDelta) {
 						applyResolutionWidth = Screen.resolutions[i];

@@ -284,7 +284,7 @@ namespace DalviBex.Joggernauts
             {
                 Controller.SetVerticalForce(vertSpeed);
             }
-            if (!Controller.State.IsGrounded)
+            if (!frontGuy.Controller.State.IsGrounded)
             {
                 frontGuy.Controller.SetVerticalForce(vertSpeed);
             }

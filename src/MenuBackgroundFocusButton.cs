@@ -16,8 +16,10 @@ namespace DalviBex.Joggernauts
 		private void Start()
 		{
 			MenuBackgroundFocusButton[] backgroundButtons = FindObjectsOfType<MenuBackgroundFocusButton>();
-			if (backgroundButtons.Length > 1) {
-				isDuplicate = true;
+			for (int i = 0; i < backgroundButtons.Length; i++) {
+				if (backgroundButtons[i] != this && !backgroundButtons[i].isDuplicate) {
+					isDuplicate = true;
+				}
 			}
 		}
 

@@ -302,6 +302,7 @@ namespace DalviBex.Joggernauts
 
 		public void SetRumbleOn()
 		{
+			this.dataIsDirty = true;
 			this.data.wantsRumble = true;
 			this.SetupExplicitNavigation();
 			this.rumbleToggleOnDeselectedText.color = this.toggleOffColorSelected;
@@ -316,6 +317,7 @@ namespace DalviBex.Joggernauts
 
 		public void SetRumbleOff()
 		{
+			this.dataIsDirty = true;
 			this.data.wantsRumble = false;
 			this.SetupExplicitNavigation();
 			this.rumbleToggleOnDeselectedText.color = this.toggleOffColorSelected;

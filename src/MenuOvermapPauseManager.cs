@@ -44,7 +44,7 @@ namespace DalviBex.Joggernauts {
                     if(team.IsSinglePlayer) keyboardSingleplayer.SetActive(true);
                     else {
                         keyboardMultiplayer.SetActive(true);
-                        MenuPauseInstructionKeyboardMultiplayer[] keyClusters = keyboardMultiplayer.GetComponentsInChildren<MenuPauseInstructionKeyboardMultiplayer>();
+                        MenuPauseInstructionKeyboardMultiplayer[] keyClusters = keyboardMultiplayer.GetComponentsInChildren<MenuPauseInstructionKeyboardMultiplayer>(true);
                         for(int i = 0; i < 4; ++i) {
                             JoggernautsTeamMember teamMember = team.MemberAtIndex(i);
                             if(teamMember != null && teamMember.joystickType == JoystickType.Keyboard) {

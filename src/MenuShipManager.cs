@@ -63,6 +63,7 @@ namespace DalviBex.Joggernauts
 
         public void SetHideShip(bool hide) {
             if (hide) {
+                hideShip.color = new Color(hideShip.color.r, hideShip.color.g, hideShip.color.b, 1f);
                 hideShip.gameObject.SetActive(hide);
             } else {
                 StartCoroutine(MoreMountains.Tools.MMFade.FadeImage(hideShip, 0.1f, Color.clear));

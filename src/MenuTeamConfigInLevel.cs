@@ -225,14 +225,14 @@ namespace DalviBex.Joggernauts
                     bool alternatePauseButtonPressed = false;
                     if (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.nintendoSwitch)
                     {
-                        if (rwPlayer.GetButton(RwActionStart))
+                        if (rwPlayer.GetButtonDown(RwActionStart))
                         {
                             alternatePauseButtonPressed = true;
                         }
                     }
                     else if (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.pc)
                     {
-                        if (rwPlayer.GetButton(RwActionPause))
+                        if (rwPlayer.GetButtonDown(RwActionPause))
                         {
                             alternatePauseButtonPressed = true;
                         }

@@ -18,7 +18,6 @@ namespace DalviBex.Joggernauts
                 || (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.pc && rwPlayer.GetButtonDown(RwActionStart))
             )
             {
-                MenuPersistentData.MenuSFXPlayButtonSelectionPressed();
                 ButtonPressedMenuTitleStart();
                 return false;
             }

@@ -53,7 +53,7 @@ namespace DalviBex.Joggernauts
 				_needsStartPosAssignmentIn--;
 			}
 
-			if (hover && _startPos != Vector3.zero)
+			if (hover && _needsStartPosAssignmentIn == -1)
 			{
 				float time = hoverInUnscaledTime ? Time.unscaledTime : Time.time;
                 Vector3 v = new Vector3(0, Mathf.Cos(speed * time) * amount, 0);

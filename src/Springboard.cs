@@ -33,6 +33,10 @@ namespace DalviBex.Joggernauts
 				return;
 			}
 			_collidingCharacter = collider.GetComponent<JoggernautsCharacter>();
+			if (_collidingCharacter == null)
+			{
+				return;
+			}
 			RainbowShield shield = _collidingCharacter.GetComponent<RainbowShield>();
 
 			if (_isActive &&

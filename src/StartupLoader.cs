@@ -72,6 +72,8 @@ namespace DalviBex.Joggernauts
 
 			_requests.Add(AssetBundle.LoadFromMemoryAsync(LoadFromFileWithFs(_path + "/world1-scenes"))); // world1 scenes
 
+			_requests.Add(AssetBundle.LoadFromMemoryAsync(LoadFromFileWithFs(_path + "/world1-scenes-patch1"))); // world1 scenes patch 1
+
 			_requests.Add(AssetBundle.LoadFromMemoryAsync(LoadFromFileWithFs(_path + "/world2"))); // world2 assets
 
 			_requests.Add(AssetBundle.LoadFromMemoryAsync(LoadFromFileWithFs(_path + "/world2-scenes"))); // world2 scenes

@@ -24,6 +24,11 @@ namespace DalviBex.Joggernauts
 			_colorCoded = GetComponent<ColorCoded>();
 		}
 
+		protected void OnDestroy()
+		{
+			ReInput.InputSourceUpdateEvent -= OnInputSourceUpdate;
+		}
+
 		private void OnInputSourceUpdate()
 		{
 			// Skip if we don't have a player target for this replay

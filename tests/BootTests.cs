@@ -24,10 +24,10 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Equal(bundlesBefore + 3, AssetBundle.GetAllLoadedAssetBundles().Count());
 			Assert.NotNull(Object.FindObjectOfType<StartupLoader>());
 
-			// SplashAndLoad's loading screen has the game's 10 bundles read before the title, then StartupLoader finishes.
+			// SplashAndLoad's loading screen has the game's 11 bundles read (the world1 scenes patch among them) before the title, then StartupLoader finishes.
 			BuildLoadingScreen(SceneManager.GetActiveScene(), LoadSceneMode.Single);
 			Assert.True(EngineLoop.RunUntil(() => ActiveScene == nameof(SceneName.Menu015_title), 300));
-			Assert.Equal(bundlesBefore + 13, AssetBundle.GetAllLoadedAssetBundles().Count());
+			Assert.Equal(bundlesBefore + 14, AssetBundle.GetAllLoadedAssetBundles().Count());
 			Assert.Null(Object.FindObjectOfType<StartupLoader>());
 			Assert.Empty(EngineLoop.Errors);
 		}

@@ -183,6 +183,7 @@ namespace DalviBex.Joggernauts.Tests
 			if (scene.name != SceneName) { return; }
 			var cam = Obj("MainCamera");
 			cam.tag = "MainCamera";
+			cam.transform.position = new Vector3(0, 0, -10);
 			Obj("Camera", cam.transform, typeof(UnityEngine.Camera));
 			Camera = cam.AddComponent<JoggernautsCameraController>();
 

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using MoreMountains.CorgiEngine;
 using UnityEngine;
 using Xunit;
@@ -19,7 +20,7 @@ namespace DalviBex.Joggernauts.Tests
 			return c;
 		}).ToArray();
 
-		// The coach speaks and pauses for a moment; triggers enable and disable objects (a time dialator among them),
+		// The coach speaks and pauses until a player reads on; triggers enable and disable objects (a time dialator among them),
 		// play an animation once, move an object to its target, shake camera and pads, and reframe the camera.
 		[Fact]
 		public void TriggersSpeakEnableAnimateMoveShakeAndReframeTheCamera()
@@ -31,8 +32,11 @@ namespace DalviBex.Joggernauts.Tests
 			TriggerCoachOverlaySay say = Make<TriggerCoachOverlaySay>(new Vector3(5, 1), 0, (_, t) => t.message = "Switch!");
 			Hit(say, red);
 			Assert.Equal((true, "Switch!", 0f), (cm.coachCanvas.gameObject.activeSelf, cm.coachText.text, Time.timeScale));
-			Assert.True(EngineLoop.RunUntil(() => Time.timeScale == 1f, 120));
-			Assert.False(cm.coachCanvas.gameObject.activeSelf);
+			EngineLoop.Frames(120);
+			Assert.Equal((true, 0f), (cm.coachCanvas.gameObject.activeSelf, Time.timeScale));
+			level.Input(0).PressButton(RwAction.UISubmit);
+			EngineLoop.Frame();
+			Assert.Equal((false, 1f), (cm.coachCanvas.gameObject.activeSelf, Time.timeScale));
 			Hit(say, red);
 			Assert.False(cm.coachCanvas.gameObject.activeSelf);
 
@@ -64,6 +68,7 @@ namespace DalviBex.Joggernauts.Tests
 			Hit(Make<TriggerShake>(new Vector3(10, 1), 0, (_, t) => t.duration = 0.5f), red);
 			Assert.All(Rewired.ReInput.controllers.Joysticks, j => Assert.Equal(0.5f, j.vibrationLevels[0]));
 			Assert.Contains(Enumerable.Range(0, 10).Select(_ => { EngineLoop.Frame(); return cam.transform.position.y; }), v => Math.Abs(v - y) > 0.01f);
+			Assert.Equal(-10f, cam.transform.position.z, 3);
 
 			EngineLoop.Frames(120);
 			y = cam.transform.position.y;
@@ -170,6 +175,15 @@ namespace DalviBex.Joggernauts.Tests
 			Hit(swap, red);
 			EngineLoop.Frames(3);
 			Assert.Same(blue, level.Manager.pq[0]);
+
+			// destroyed input triggers leave Rewired's input update
+			var inputUpdate = typeof(Rewired.ReInput).GetField("InputSourceUpdateEvent", BindingFlags.NonPublic | BindingFlags.Static);
+			int Subscribers() => ((Delegate)inputUpdate.GetValue(null))?.GetInvocationList().Length ?? 0;
+			int subscribers = Subscribers();
+			UnityEngine.Object.Destroy(jump.gameObject);
+			UnityEngine.Object.Destroy(swap.gameObject);
+			EngineLoop.Frame();
+			Assert.Equal(subscribers - 2, Subscribers());
 			Assert.Empty(EngineLoop.Errors);
 		}
 	}

@@ -67,6 +67,15 @@ namespace DalviBex.Joggernauts.Tests
 			EngineLoop.Frames(2);
 			Assert.Same(blue, level.Manager.pq[0]);
 			Assert.Contains("event:/Player/CannotSwitch", FMODUnity.RuntimeManager.OneShots);
+
+			// a runner switching in mid-jump keeps its lift; the grounded front one is not launched
+			level.Input(0).PressButton("Jump");
+			EngineLoop.Frames(3);
+			level.Input(0).PressButton("Switch");
+			EngineLoop.Frames(2);
+			Assert.Same(red, level.Manager.pq[0]);
+			Assert.True(red.Controller.Speed.y > 0f);
+			Assert.True(blue.Controller.Speed.y <= 0f);
 			Assert.Empty(EngineLoop.Errors);
 		}
 

@@ -220,6 +220,17 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Equal(0.25f, saved.musicVolume);
 			Assert.Equal(1f, saved.screenshake);
 			Assert.False(saved.wantsRumble);
+
+			// the rumble setting alone changed is saved too (the sliders, at 0, already show the values)
+			JoggernautsSaveOptionData options = MenuPersistentData.Instance.SaveSlotData.options;
+			(options.musicVolume, options.sfxVolume, options.screenshake, options.milkshake) = (0f, 0f, 0f, 0f);
+			Go("OvermapPause", false).AddComponent<MenuOvermapPauseManager>().ButtonPressedOptions();
+			menu = Overlay(SceneName.Menu040_options, Options);
+			EngineLoop.Frame();
+			menu.SetRumbleOn();
+			menu.CloseOptions();
+			EngineLoop.Frames(150);
+			Assert.True(JoggernautsSaveData.LoadFromFs().slots[0].options.wantsRumble);
 			Assert.Empty(EngineLoop.Errors);
 		}
 
@@ -461,6 +472,12 @@ namespace DalviBex.Joggernauts.Tests
 				p.joystickSingleJoyCon = Go("JoyCon"); p.joystickDualSingleplayer = Go("Dual1"); p.joystickDualMultiplayer = Go("DualN");
 				p.joystickProOrPCSingleplayer = Go("Pro1"); p.joystickProOrPCMultiplayer = Go("ProN");
 				p.keyboardSingleplayer = Go("Keys1"); p.keyboardMultiplayer = Go("KeysN");
+				for (int i = 0; i < 4; i++)
+				{
+					var keys = Ui<MenuPauseInstructionKeyboardMultiplayer>("Keys" + i, p.keyboardMultiplayer.transform);
+					keys.gameObject.AddComponent<Image>();
+					(keys.playerKeyboardSlotSprites, keys.colorBubbles, keys.leftKey, keys.rightKey) = (Sprites(4), Gos(6), Ui<Text>(), Ui<Text>());
+				}
 			}, Go("Pause", false));
 			pause.transform.SetParent(overmap.menuUIChildren.transform);
 			EngineLoop.Frames(120);
@@ -484,6 +501,19 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.True(pause.gameObject.activeInHierarchy);
 			Assert.True(pause.keyboardSingleplayer.activeSelf);
 			Assert.Equal(1, JoggernautsJoystickManager.MenuRewiredPlayerId);
+
+			// a keyboard team: each keyboard member's keys shown, also on an opening after fewer members hid some
+			PersistentPlayablePrefabs.Instance.allPlayablePrefabs = new JoggernautsPlayableCharacter[0];
+			var clusters = pause.keyboardMultiplayer.GetComponentsInChildren<MenuPauseInstructionKeyboardMultiplayer>(true);
+			for (int rwPlayerId = 1; rwPlayerId <= 3; rwPlayerId++)
+			{
+				Team.AddMemberForJoystick(rwPlayerId, JoystickType.Keyboard, "Player" + (rwPlayerId + 1));
+				Team.FinalizeJoystickMemberAssignments();
+				pause.gameObject.SetActive(false);
+				pause.gameObject.SetActive(true);
+			}
+			Assert.Equal(new[] { true, true, true, false }, clusters.Select(c => c.gameObject.activeSelf));
+			Assert.Equal("E", clusters[2].leftKey.text);
 			Assert.Empty(EngineLoop.Errors);
 		}
 	}

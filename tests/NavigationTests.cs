@@ -23,6 +23,15 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.True(Reaches(SceneName.Menu030_modeSelect, 20));
 
 			MenuModeSelectManager menu = Scene<MenuModeSelectManager>(m => m.optionsButton = Go("Options"));
+			// of two background focus buttons, one puts the focus back on the last selected object
+			Scene<MenuBackgroundFocusButton>();
+			Scene<MenuBackgroundFocusButton>();
+			EventSystem.current.SetSelectedGameObject(menu.optionsButton);
+			EngineLoop.Frames(2);
+			EventSystem.current.SetSelectedGameObject(null);
+			EngineLoop.Frame();
+			Assert.Same(menu.optionsButton, EventSystem.current.currentSelectedGameObject);
+
 			menu.ButtonPressedOpenOptions();
 			Overlay(SceneName.Menu040_options, () => Scene<ManagedOverlaidMenu>());
 			EventSystem.current.SetSelectedGameObject(null);

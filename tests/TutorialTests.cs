@@ -108,9 +108,13 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Equal("Switch now!", cm.coachText.text);
 			float x = red.transform.position.x;
 			EngineLoop.Frames(30);
+			level.Input(1).PressButton(RwAction.UISubmit); // too soon: ignored
+			EngineLoop.Frames(90);
 			Assert.True(level.GameManager.Paused);
+			Assert.True(cm.coachCanvas.gameObject.activeSelf);
 			Assert.Equal(x, red.transform.position.x);
-			EngineLoop.Frames(20);
+			level.Input(1).PressButton(RwAction.UICancel);
+			EngineLoop.Frame();
 			Assert.False(cm.coachCanvas.gameObject.activeSelf);
 			Assert.False(level.GameManager.Paused);
 			Assert.Equal(1f, Time.timeScale);
