@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DalviBex.Joggernauts.Tests
 {
-	/// Job 31: the attract demo. Recording 0 (built into AttractModeManager) is level W3_0302 for two
+	/// The attract demo. Recording 0 (built into AttractModeManager) is level W3_0302 for two
 	/// players; its first entry is member 0 pressing jump at t 21844 (2.1844 s after playback starts).
 	public class AttractTests : EngineTest
 	{

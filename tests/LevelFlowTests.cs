@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 namespace DalviBex.Joggernauts.Tests
 {
-	/// <summary>Jobs 26-29: level completion, pause, the in-level team config, a locked character tagged in.</summary>
+	/// <summary>Level completion, pause, the in-level team config, a locked character tagged in.</summary>
 	public class LevelFlowTests : EngineTest
 	{
 		public LevelFlowTests() => Object.DontDestroyOnLoad(NewEventSystem());
@@ -27,7 +27,7 @@ namespace DalviBex.Joggernauts.Tests
 		static JoggernautsLevelCompleted Finish(LevelFixture level) =>
 			Make<JoggernautsLevelCompleted>(new Vector3(390, 1), 0, (go, _) => go.transform.SetParent(level.Manager.transform));
 
-		// Job 26 (+ issue 7): trophies collected, the level end shown (HUD faded out), the level completed: save, achievements,
+		// Trophies collected, the level end shown (HUD faded out), the level completed: save, achievements,
 		// post-level scenes queued and shown.
 		[Fact]
 		public void TrophiesLevelEndAndCompletionWriteTheSaveAndQueueThePostLevelScenes()
@@ -73,7 +73,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 26: the next scene by where the level lies (world already unlocked: no post-level), a second completion
+		// The next scene by where the level lies (world already unlocked: no post-level), a second completion
 		// ignored, the bonus area counted.
 		[Theory]
 		[InlineData(LevelID.W1_0101, SceneName.Story230_overmap)]
@@ -110,7 +110,7 @@ namespace DalviBex.Joggernauts.Tests
 			return level.Load();
 		}
 
-		// Job 27: a player's pause input stops time and shows the pause menu; only that player's press resumes;
+		// A player's pause input stops time and shows the pause menu; only that player's press resumes;
 		// a non-user pause (coach) keeps time stopped through pause presses.
 		[Fact]
 		public void PauseInputStopsTimeAndShowsThePauseMenuAndACoachPauseHoldsTime()
@@ -148,7 +148,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 27: the system pause toggles too; options opened from pause close back to it; a modifiers change
+		// The system pause toggles too; options opened from pause close back to it; a modifiers change
 		// made from pause asks to restart, and the confirmed restart reloads the level with the pause menu gone.
 		[Fact]
 		public void SystemPauseAndOverlaysOpenedFromPause()
@@ -186,7 +186,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 29: a locked character met in the level is tagged in: the player becomes it, and the level's end saves the unlock.
+		// A locked character met in the level is tagged in: the player becomes it, and the level's end saves the unlock.
 		[Fact]
 		public void LockedCharacterTaggedInReplacesThePlayerAndIsUnlockedAtLevelEnd()
 		{
@@ -275,7 +275,7 @@ namespace DalviBex.Joggernauts.Tests
 			return level;
 		}
 
-		// Job 28: a pad lost in a level shows the team config (time stopped, its member dropped); the pad back, its
+		// A pad lost in a level shows the team config (time stopped, its member dropped); the pad back, its
 		// player joins with Start, Continue resumes the level with the team as it was.
 		[Fact]
 		public void ControllerLostInALevelShowsTheTeamConfigAndRejoiningContinues()
@@ -309,7 +309,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 28: fewer pads than the level started with asks to restart (cancel, then confirm reloads it with the
+		// Fewer pads than the level started with asks to restart (cancel, then confirm reloads it with the
 		// smaller team); quit asks too and confirmed leaves for the overmap.
 		[Fact]
 		public void TeamConfigRestartAndQuitAreConfirmed()

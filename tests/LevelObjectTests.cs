@@ -8,7 +8,7 @@ using static DalviBex.Joggernauts.Tests.LevelFixture;
 
 namespace DalviBex.Joggernauts.Tests
 {
-	/// Job 25: level objects in the level scene, each doing its effect when a player's collider enters it.
+	/// Level objects in the level scene, each doing its effect when a player's collider enters it.
 	public class LevelObjectTests : EngineTest
 	{
 		/// Three colour children for the object's ColorCoded, each with an Animator and "On" and "Off" children.

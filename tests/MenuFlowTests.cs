@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DalviBex.Joggernauts.Tests
 {
-	/// Jobs 4, 5, 7, 8, 9, 10: title, save slots, mode select, controllers, character select, controller mode.
+	/// Title, save slots, mode select, controllers, character select, controller mode.
 	public class MenuFlowTests : MenuFixture
 	{
 		[Fact]

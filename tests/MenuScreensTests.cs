@@ -24,7 +24,7 @@ namespace DalviBex.Joggernauts.Tests
 			m.worldThumbs = Sprites(3);
 		});
 
-		// Job 11: worlds locked/unlocked from the save with their trophy counts; a world's first level is chosen for the overmap.
+		// Worlds locked/unlocked from the save with their trophy counts; a world's first level is chosen for the overmap.
 		[Fact]
 		public void WorldSelectShowsUnlockedWorldsAndOpensOvermapOnFirstLevel()
 		{
@@ -96,7 +96,7 @@ namespace DalviBex.Joggernauts.Tests
 			}, go);
 		}
 
-		// Job 12 (issue 9): levels completed/unlocked/locked from the save; selecting pans the map camera; choosing loads the level.
+		// Levels completed/unlocked/locked from the save; selecting pans the map camera; choosing loads the level.
 		[Fact]
 		public void OvermapShowsLevelStatesMovesCameraAndNavigatesToChosenLevel()
 		{
@@ -129,7 +129,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 13: difficulty, hearts, checkpoints and speed edited over the overmap, saved on close, the overmap back in charge.
+		// Difficulty, hearts, checkpoints and speed edited over the overmap, saved on close, the overmap back in charge.
 		[Fact]
 		public void ModifiersEditedAreSavedOnClose()
 		{
@@ -185,7 +185,7 @@ namespace DalviBex.Joggernauts.Tests
 			m.confirmDefaultsCanvas = Go("ConfirmDefaults", false);
 		});
 
-		// Job 14: volumes reach the FMOD buses, options are saved when the overlay closes, resolution and anti-aliasing go to PlayerPrefs.
+		// Volumes reach the FMOD buses, options are saved when the overlay closes, resolution and anti-aliasing go to PlayerPrefs.
 		[Fact]
 		public void OptionsReachBusesAndAreSavedWithGraphicsPrefs()
 		{
@@ -234,7 +234,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 15: from world select, one row per trophy level with its gold state; the list cycles through the worlds.
+		// From world select, one row per trophy level with its gold state; the list cycles through the worlds.
 		[Fact]
 		public void TrophiesListShowsRowsPerLevelAndCyclesWorlds()
 		{
@@ -303,7 +303,7 @@ namespace DalviBex.Joggernauts.Tests
 			});
 		}
 
-		// Job 16: the intro's slides advance with the coach's emotions; its end saves the intro watched and goes on to controllers in story.
+		// The intro's slides advance with the coach's emotions; its end saves the intro watched and goes on to controllers in story.
 		[Fact]
 		public void IntroCinematicAdvancesSlidesAndSavesIntroWatched()
 		{
@@ -366,7 +366,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Rules under job 12: the modifiers coach tip blocks the overmap until read through, raises the modifiers alert,
+		// The modifiers coach tip blocks the overmap until read through, raises the modifiers alert,
 		// is saved as seen and is not shown on the next selection.
 		[Fact]
 		public void OvermapModifiersCoachTipIsShownOnceAndSaved()
@@ -404,7 +404,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Rules under job 14: the options' debug rig only works in debug builds; there it completes all but the last level.
+		// The options' debug rig only works in debug builds; there it completes all but the last level.
 		[Fact]
 		public void OptionsDebugRigOnlyInDebugBuilds()
 		{
@@ -428,7 +428,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Rules under jobs 11 and 13: a locked world can't be entered; modifiers go back to the type's defaults only once confirmed.
+		// A locked world can't be entered; modifiers go back to the type's defaults only once confirmed.
 		[Fact]
 		public void LockedWorldIsIgnoredAndModifierResetNeedsConfirmation()
 		{
@@ -460,7 +460,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Rules under job 12: a player takes the map to scroll it with the right stick, and opens the overmap's pause menu.
+		// A player takes the map to scroll it with the right stick, and opens the overmap's pause menu.
 		[Fact]
 		public void OvermapScrollsByStickAndOpensPauseMenu()
 		{

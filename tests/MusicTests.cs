@@ -6,14 +6,14 @@ using Xunit;
 
 namespace DalviBex.Joggernauts.Tests
 {
-	/// Job 34 and the saving indicator (issue 8): MusicManAger through menus, the level and its triggers; PersistentOverlayCanvasManager.
+	/// Music and the saving indicator: MusicManAger through menus, the level and its triggers; PersistentOverlayCanvasManager.
 	public class MusicTests : EngineTest
 	{
 		const string MenuMusic = "event:/Music/Menu";
 
 		public MusicTests() => UnityEngine.Object.DontDestroyOnLoad(NewEventSystem());
 
-		// Job 34: menus asking for the playing menu music keep the one instance (only its section changes); another event replaces it.
+		// Menus asking for the playing menu music keep the one instance (only its section changes); another event replaces it.
 		[Fact]
 		public void MenuMusicStartsOnceAcrossMenusAndAnotherEventReplacesIt()
 		{
@@ -33,7 +33,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 34: the level's music plays; a trigger sets its section once; a menu over the level keeps it; leaving the level stops it.
+		// The level's music plays; a trigger sets its section once; a menu over the level keeps it; leaving the level stops it.
 		[Fact]
 		public void LevelMusicTakesTriggerParameterAndStopsOnLeavingTheLevel()
 		{
@@ -63,7 +63,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Issue 8: the saving indicator shows while MenuPersistentData saves (at least 1.9 s), then hides; a save asked meanwhile follows.
+		// The saving indicator shows while MenuPersistentData saves (at least 1.9 s), then hides; a save asked meanwhile follows.
 		[Fact]
 		public void SavingIndicatorIsShownAroundTheSaveThenTheQueuedSave()
 		{

@@ -6,10 +6,10 @@ using Xunit;
 
 namespace DalviBex.Joggernauts.Tests
 {
-	/// Jobs 2, 3, 18 (issue 6): JoggernautsSceneManager's menu moves, the loading screen, the post-level queue.
+	/// JoggernautsSceneManager's menu moves, the loading screen, the post-level queue.
 	public class NavigationTests : MenuFixture
 	{
-		// Job 3: the ship's time is waited for; back closes the overlay first (its menu told), then reaches the menu's GoBack.
+		// The ship's time is waited for; back closes the overlay first (its menu told), then reaches the menu's GoBack.
 		[Fact]
 		public void ShipTransitionThenOverlayTakesBackBeforeTheMenu()
 		{
@@ -49,7 +49,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 2: a level chosen goes through the loading scene, whose JoggernautsLoadingScreen fills its bar and activates the level.
+		// A level chosen goes through the loading scene, whose JoggernautsLoadingScreen fills its bar and activates the level.
 		[Fact]
 		public void LevelIsLoadedThroughTheLoadingScreen()
 		{
@@ -68,7 +68,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 18: the queued post-level scenes are shown in turn, then the sequence ends on the overmap.
+		// The queued post-level scenes are shown in turn, then the sequence ends on the overmap.
 		[Fact]
 		public void QueuedPostlevelScenesAreShownInTurnThenTheOvermap()
 		{
@@ -87,7 +87,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 18: after a finished world the queue's credits go back into the queue, which ends on world select;
+		// After a finished world the queue's credits go back into the queue, which ends on world select;
 		// outside Story (the options' post-level buttons) the sequence ends on mode select.
 		[Fact]
 		public void PostlevelEndsOnWorldSelectAfterAWorldAndOnModeSelectOutsideStory()

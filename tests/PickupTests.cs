@@ -6,10 +6,10 @@ using static DalviBex.Joggernauts.Tests.LevelFixture;
 
 namespace DalviBex.Joggernauts.Tests
 {
-	/// Jobs 23 and 24: pickups and checkpoints in a level, hit by a player's collider.
+	/// Pickups and checkpoints in a level, hit by a player's collider.
 	public class PickupTests : EngineTest
 	{
-		// Job 23: right-colour orbs fill the wallet and the HUD counts up to 250 (max); a full wallet or a wrong colour refuses;
+		// Right-colour orbs fill the wallet and the HUD counts up to 250 (max); a full wallet or a wrong colour refuses;
 		// a heart gives back a lost heart.
 		[Fact]
 		public void OrbsFillTheWalletUpTo250AndAHeartGivesBackALife()
@@ -67,7 +67,7 @@ namespace DalviBex.Joggernauts.Tests
 
 		static bool Popped(KeyBubble b) => b.GetComponentInChildren<Animator>().GetBool("Popped") && b.popEffect.activeSelf;
 
-		// Job 23: a trophy in bubbles is locked until each bubble is taken by its colour; trophies reach the session and the HUD
+		// A trophy in bubbles is locked until each bubble is taken by its colour; trophies reach the session and the HUD
 		// (the glowtonium one only once the save has unlocked secret trophies); a wrong colour pops a drone's bubbles for good.
 		[Fact]
 		public void BubblesUnlockOrPopAndTrophiesAreRecorded()
@@ -131,7 +131,7 @@ namespace DalviBex.Joggernauts.Tests
 
 		static SlotAbilityType[] Equipped(LevelFixture level) => level.GameManager.EquippedBackpacks.Take(2).ToArray();
 
-		// Job 23: backpacks are equipped from their pickups (one at a time), kept into the next level, and lost on a team death;
+		// Backpacks are equipped from their pickups (one at a time), kept into the next level, and lost on a team death;
 		// a magnet's field pulls orbs in; a rainbow shield lets a wrong colour take a bubble once.
 		[Fact]
 		public void BackpacksAreEquippedUsedAndKeptForTheNextLevel()
@@ -183,7 +183,7 @@ namespace DalviBex.Joggernauts.Tests
 			Assert.Empty(EngineLoop.Errors);
 		}
 
-		// Job 23: the jetpack pushes only once both jumps are spent and jump is pressed again and held, for its fuel (10 frames);
+		// The jetpack pushes only once both jumps are spent and jump is pressed again and held, for its fuel (10 frames);
 		// then its burnout shows; landing refills it.
 		[Fact]
 		public void JetpackThrustsAfterTheJumpsAreSpentUntilItsFuelRunsOut()
@@ -234,7 +234,7 @@ namespace DalviBex.Joggernauts.Tests
 			Obj("Price", go.transform, typeof(TextMesh)).GetComponent<TextMesh>().text = "25";
 		});
 
-		// Job 24: with half-price checkpoints a droid costs 12; too few orbs blink its sign; enough buys it once and a restart
+		// With half-price checkpoints a droid costs 12; too few orbs blink its sign; enough buys it once and a restart
 		// spawns the team there with the droid already on.
 		[Fact]
 		public void CheckpointIsBoughtWithOrbsOrRefusedAndTheRestartSpawnsThere()
