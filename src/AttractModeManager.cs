@@ -138,7 +138,7 @@ namespace DalviBex.Joggernauts
         {
             // Reads the saved mode through the singleton accessor; on the live instance this is
             // the same _prevMode that Enter stored.
-            MenuPersistentData.Instance.currentMode = PersistentSingleton<AttractModeManager>.Instance._prevMode;
+            MenuPersistentData.Instance.currentMode = AttractModeManager.Instance._prevMode;
             // Cleared first so Update stops checking exit input from the next frame on.
             IsAttracting = false;
             // Unhooking stops further playback callbacks, so reaching the end of the data leads to

@@ -9,7 +9,7 @@ namespace DalviBex.Joggernauts
 
 		void OnMouseDown()
 		{
-			Singleton<MenuCharactersManager>.Instance.TeamMemberOnClick(memberIndex);
+			MenuCharactersManager.Instance.TeamMemberOnClick(memberIndex);
 		}
 	}
 }

@@ -21,10 +21,10 @@ namespace DalviBex.Joggernauts
 				Debug.LogError("It is not possible to get any glowtonium trophies before first getting all gold");
 				return;
 			}
-			if (!PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.hasCreatedSave)
+			if (!MenuPersistentData.Instance.SaveSlotData.hasCreatedSave)
 				return;
 
-			JoggernautsSaveStoryProgressData storyProgressData = PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.storyProgress;
+			JoggernautsSaveStoryProgressData storyProgressData = MenuPersistentData.Instance.SaveSlotData.storyProgress;
 			JoggernautsLevelSaveData[] levelSaves = storyProgressData.levelSaves;
 
 			LevelID lastLevelOfGame = needsToCompleteLastGameLevel ? LevelID.W3_0306 : LevelID.W1_0101;
@@ -37,8 +37,8 @@ namespace DalviBex.Joggernauts
 
 				Level level = JoggernautsStoryInfo.LevelLookup[levelSaves[i].identifier];
 				bool isBonusLevel = level.trophyStoryLevel;
-				PersistentSingleton<MenuPersistentData>.Instance.SetupLevelSaveDataForLevel(levelSaves[i].identifier);
-				PersistentSingleton<MenuPersistentData>.Instance.CompleteCurrentLevelSave(
+				MenuPersistentData.Instance.SetupLevelSaveDataForLevel(levelSaves[i].identifier);
+				MenuPersistentData.Instance.CompleteCurrentLevelSave(
 					 isBonusLevel && needsToCompleteOneMoreBonus	? (levelSaves[i].identifier == lastLevelOfGame ? false : true)	: false,
 					0,
 					(isBonusLevel ? (needsToGetTwoMoreGold			? (levelSaves[i].identifier == lastLevelOfGame ? false : true)	: true) : false)		? true	: false,
@@ -48,10 +48,10 @@ namespace DalviBex.Joggernauts
 					CharacterID.C_None
 				);
 			}
-			PersistentSingleton<MenuPersistentData>.Instance.SetIntroWatched();
+			MenuPersistentData.Instance.SetIntroWatched();
 			if (!needsToCompleteLastGameLevel)
 			{
-				PersistentSingleton<MenuPersistentData>.Instance.SetOutroWatched();
+				MenuPersistentData.Instance.SetOutroWatched();
 			}
 		}
 
@@ -59,10 +59,10 @@ namespace DalviBex.Joggernauts
 		{
 			if (!Debug.isDebugBuild)
 				return;
-			if (!PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.hasCreatedSave)
+			if (!MenuPersistentData.Instance.SaveSlotData.hasCreatedSave)
 				return;
 
-			JoggernautsSaveStoryProgressData storyProgressData = PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.storyProgress;
+			JoggernautsSaveStoryProgressData storyProgressData = MenuPersistentData.Instance.SaveSlotData.storyProgress;
 			JoggernautsLevelSaveData[] levelSaves = storyProgressData.levelSaves;
 
 			for (int i = 0; i < levelSaves.Length; i++)
@@ -70,8 +70,8 @@ namespace DalviBex.Joggernauts
 				Level level = JoggernautsStoryInfo.LevelLookup[levelSaves[i].identifier];
 				if (level.worldIdentifier == WorldID.World1 && level.identifier != LevelID.W1_0173)
 				{
-					PersistentSingleton<MenuPersistentData>.Instance.SetupLevelSaveDataForLevel(levelSaves[i].identifier);
-					PersistentSingleton<MenuPersistentData>.Instance.CompleteCurrentLevelSave(
+					MenuPersistentData.Instance.SetupLevelSaveDataForLevel(levelSaves[i].identifier);
+					MenuPersistentData.Instance.CompleteCurrentLevelSave(
 						false,
 						0,
 						true,
@@ -82,7 +82,7 @@ namespace DalviBex.Joggernauts
 					);
 				}
 			}
-			PersistentSingleton<MenuPersistentData>.Instance.SetIntroWatched();
+			MenuPersistentData.Instance.SetIntroWatched();
 		}
 	}
 }

@@ -65,7 +65,7 @@ namespace DalviBex.Joggernauts
 			Boolean levelHasTrophiesForCurrentStory = true;
 
 			if(!JoggernautsGameManager.JogInstance.InTeamVersusTeam) {
-				JoggernautsLevelSaveData saveData = PersistentSingleton<MenuPersistentData>.Instance.GetCurrentLevelSaveData();
+				JoggernautsLevelSaveData saveData = MenuPersistentData.Instance.GetCurrentLevelSaveData();
 
 				if(saveData != null) {
 					gotGold = saveData.didCompleteWithGoldTrophy1;
@@ -84,7 +84,7 @@ namespace DalviBex.Joggernauts
 			if(!levelHasTrophiesForCurrentStory) {
 				goldTrophies.SetActive(false);
 				goldAndSecretTrophies.SetActive(false);
-			} else if(PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasUnlockedSecretTrophies()) {
+			} else if(MenuPersistentData.Instance.CurrentSaveHasUnlockedSecretTrophies()) {
 				goldTrophies.SetActive(false);
 				goldAndSecretTrophies.SetActive(true);
 
@@ -167,7 +167,7 @@ namespace DalviBex.Joggernauts
 		{
 			yield return new WaitForEndOfFrame();
 
-			levelTitle.text = levelTitle.text.Replace("{{lev_num}}", PersistentSingleton<MenuPersistentData>.Instance.GetCurrentLevel().displayAbbr);
+			levelTitle.text = levelTitle.text.Replace("{{lev_num}}", MenuPersistentData.Instance.GetCurrentLevel().displayAbbr);
 
 			yield return null;
 		}

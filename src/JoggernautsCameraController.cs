@@ -325,7 +325,7 @@ namespace DalviBex.Joggernauts
 
 		public virtual void Shake(float intensity, float duration, float decay)
 		{
-			_shakeIntensity = intensity * PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveCameraShakeMultiplier();
+			_shakeIntensity = intensity * MenuPersistentData.Instance.CurrentSaveCameraShakeMultiplier();
 			_shakeDuration = duration;
 			_shakeDecay = decay;
 			int playersCount = _levelManager.Players.Count;

@@ -94,9 +94,9 @@ namespace DalviBex.Joggernauts
 			spawnTester.Team = Team;
 
 			// Initialize & configure things...
-			if (PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveIndex >= 0) // We're on Story Mode
+			if (MenuPersistentData.Instance.CurrentSaveIndex >= 0) // We're on Story Mode
 			{
-				JoggernautsSaveModifiersValuesData modifiersData = PersistentSingleton<MenuPersistentData>.Instance.CurrentModifiersData().GetCurrentValues();
+				JoggernautsSaveModifiersValuesData modifiersData = MenuPersistentData.Instance.CurrentModifiersData().GetCurrentValues();
 				maxLives = modifiersData.numberOfHearts;
 				JoggernautsGameManager.JogInstance.SetTimeScale(modifiersData.gameSpeed, true);
 			}
@@ -104,7 +104,7 @@ namespace DalviBex.Joggernauts
 
 			if (JoggernautsGameManager.JogInstance.InTeamVersusTeam)
 			{
-				AssignTeam(Singleton<JoggernautsTeamVsTeamManager>.Instance.GetTeamForSceneAtLoad(gameObject.scene));
+				AssignTeam(JoggernautsTeamVsTeamManager.Instance.GetTeamForSceneAtLoad(gameObject.scene));
 			}
 			else
 			{
@@ -211,7 +211,7 @@ namespace DalviBex.Joggernauts
 
 			if (!JoggernautsGameManager.JogInstance.InTeamVersusTeam)
 			{
-				TeamSession.orbsCount = PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveOrbCount();
+				TeamSession.orbsCount = MenuPersistentData.Instance.CurrentSaveOrbCount();
 			}
 
 			TeamSession.spawnCheckPointX = 0.0f;
@@ -225,15 +225,15 @@ namespace DalviBex.Joggernauts
 
 		public virtual void RegisterHandlingOnEnable()
 		{
-			PersistentSingleton<JoggernautsJoystickManager>.Instance.CurrentFailureHandler = this;
-			PersistentSingleton<JoggernautsJoystickManager>.Instance.DoAnyDelayedJoystickAsserts();
+			JoggernautsJoystickManager.Instance.CurrentFailureHandler = this;
+			JoggernautsJoystickManager.Instance.DoAnyDelayedJoystickAsserts();
 		}
 
 		public virtual void DeregisterHandlingOnDisable()
 		{
-			if (PersistentSingleton<JoggernautsJoystickManager>.Instance.CurrentFailureHandler == this)
+			if (JoggernautsJoystickManager.Instance.CurrentFailureHandler == this)
 			{
-				PersistentSingleton<JoggernautsJoystickManager>.Instance.CurrentFailureHandler = null;
+				JoggernautsJoystickManager.Instance.CurrentFailureHandler = null;
 			}
 		}
 
@@ -241,12 +241,12 @@ namespace DalviBex.Joggernauts
 		{
 			if (AttractModeManager.HasInstance)
 			{
-				PersistentSingleton<JoggernautsJoystickManager>.Instance.RegisterDelayedJoystickAssert();
+				JoggernautsJoystickManager.Instance.RegisterDelayedJoystickAssert();
 
 				if (AttractModeManager.IsAttracting)
 				{	
 					// Force exit
-					PersistentSingleton<AttractModeManager>.Instance.Exit();
+					AttractModeManager.Instance.Exit();
 				}
 			}
 			else
@@ -263,8 +263,8 @@ namespace DalviBex.Joggernauts
 
 		protected void UpdateTrophyAndCharHUD()
 		{
-			Level level = PersistentSingleton<MenuPersistentData>.Instance.GetCurrentLevel();
-			JoggernautsSaveCharacterUnlockData charData = PersistentSingleton<MenuPersistentData>.Instance.CurrentCharacterUnlockData();
+			Level level = MenuPersistentData.Instance.GetCurrentLevel();
+			JoggernautsSaveCharacterUnlockData charData = MenuPersistentData.Instance.CurrentCharacterUnlockData();
 
 			JogGUIManager.trophiesHUD.UpdateList(
 				TeamSession.goldTrophyA, TeamSession.goldTrophyB, TeamSession.secretTrophyA, TeamSession.secretTrophyB,
@@ -459,7 +459,7 @@ namespace DalviBex.Joggernauts
 
 					if (AttractModeManager.HasInstance)
 					{
-						PersistentSingleton<AttractModeManager>.Instance.SavePlayerInput(player.PlayerInput);
+						AttractModeManager.Instance.SavePlayerInput(player.PlayerInput);
 					}
 				}
 				StartCoroutine(SpawnAfterDelay(player, 0.20f * (player.pnum - 1)));
@@ -467,7 +467,7 @@ namespace DalviBex.Joggernauts
 
 			if (AttractModeManager.HasInstance)
 			{
-				PersistentSingleton<AttractModeManager>.Instance.StartPlayback();
+				AttractModeManager.Instance.StartPlayback();
 			}
 		}
 
@@ -587,7 +587,7 @@ namespace DalviBex.Joggernauts
 				Lives--;
 				if (isTutorial)
 				{
-					Singleton<TutorialCoachSpeech>.Instance.coachEmotionUnit.Express(">:[", 1f);
+					TutorialCoachSpeech.Instance.coachEmotionUnit.Express(">:[", 1f);
 				}
 				playerHealth.Kill();
 				jogPChar.Controller.DoCrashEffect();
@@ -817,11 +817,11 @@ namespace DalviBex.Joggernauts
 
 			_isLeavingOrRestartingLevel = true;
 
-			PersistentSingleton<MenuPersistentData>.Instance.UpdateLevelSaveIncrementTeamDeaths();
+			MenuPersistentData.Instance.UpdateLevelSaveIncrementTeamDeaths();
 
 			if (JoggernautsGameManager.JogInstance.InTeamVersusTeam)
 			{
-				Singleton<JoggernautsTeamVsTeamManager>.Instance.ReloadSceneForTeam(TeamIndex);
+				JoggernautsTeamVsTeamManager.Instance.ReloadSceneForTeam(TeamIndex);
                 return;
 			}
 			else
@@ -836,12 +836,12 @@ namespace DalviBex.Joggernauts
 
 			_isLeavingOrRestartingLevel = true;
 
-			switch (PersistentSingleton<MenuPersistentData>.Instance.currentMode)
+			switch (MenuPersistentData.Instance.currentMode)
 			{
 				case GameMode.Story:
 				
 				{
-					PersistentSingleton<MenuPersistentData>.Instance.QuitCurrentLevelEarly();
+					MenuPersistentData.Instance.QuitCurrentLevelEarly();
 					JoggernautsSceneManager.OpenOvermapScene();
 				}
 				break;
@@ -858,7 +858,7 @@ namespace DalviBex.Joggernauts
 			
 			_isLeavingOrRestartingLevel = true;
 
-			switch (PersistentSingleton<MenuPersistentData>.Instance.currentMode)
+			switch (MenuPersistentData.Instance.currentMode)
 			{
 				case GameMode.Story:
 				{
@@ -869,26 +869,26 @@ namespace DalviBex.Joggernauts
 					}
 
 					bool showCharacterPostlevel = TeamSession.unlockedCharacterID != CharacterID.C_None &&
-						!PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveSlotHasUnlockedCharacter(TeamSession.unlockedCharacterID);
+						!MenuPersistentData.Instance.CurrentSaveSlotHasUnlockedCharacter(TeamSession.unlockedCharacterID);
 
-					Level currentLevel = PersistentSingleton<MenuPersistentData>.Instance.GetCurrentLevel();
+					Level currentLevel = MenuPersistentData.Instance.GetCurrentLevel();
 					World currentWorld = JoggernautsStoryInfo.WorldLookup[currentLevel.worldIdentifier];
 					LevelID lastLevelInWorld = currentWorld.GetLastLevel().identifier;
 					bool isFinalLevelOfWorld = currentLevel.identifier == lastLevelInWorld;
 
 					bool showStoryLevelFinishedPostlevel = isFinalLevelOfWorld && currentWorld.identifier == WorldID.World3;
-					showStoryLevelFinishedPostlevel = showStoryLevelFinishedPostlevel && !PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasSeenOutro();
+					showStoryLevelFinishedPostlevel = showStoryLevelFinishedPostlevel && !MenuPersistentData.Instance.CurrentSaveHasSeenOutro();
 
-					bool alreadyHadWorld2 = PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasUnlockedWorld2();
-					bool alreadyHadWorld3 = PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasUnlockedWorld3();
-					bool alreadyHadAllGoldTrophies = PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasAllGoldTrophies();
-					bool alreadyHadAllSecretTrophies = PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasAllSecretTrophies();
-					bool alreadyHadAllBonusLevelsCompleted = PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasAllBonusLevelsCompleted();
+					bool alreadyHadWorld2 = MenuPersistentData.Instance.CurrentSaveHasUnlockedWorld2();
+					bool alreadyHadWorld3 = MenuPersistentData.Instance.CurrentSaveHasUnlockedWorld3();
+					bool alreadyHadAllGoldTrophies = MenuPersistentData.Instance.CurrentSaveHasAllGoldTrophies();
+					bool alreadyHadAllSecretTrophies = MenuPersistentData.Instance.CurrentSaveHasAllSecretTrophies();
+					bool alreadyHadAllBonusLevelsCompleted = MenuPersistentData.Instance.CurrentSaveHasAllBonusLevelsCompleted();
 
 					bool hadBonusCompleted = bonusCompleted;
-					bool hadAllBonusLevelsCompleted = PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasAllBonusLevelsCompleted();
+					bool hadAllBonusLevelsCompleted = MenuPersistentData.Instance.CurrentSaveHasAllBonusLevelsCompleted();
 
-					PersistentSingleton<MenuPersistentData>.Instance.CompleteCurrentLevelSave(hadBonusCompleted, TeamSession.orbsCount,
+					MenuPersistentData.Instance.CompleteCurrentLevelSave(hadBonusCompleted, TeamSession.orbsCount,
 						TeamSession.goldTrophyA, TeamSession.goldTrophyB,
 						TeamSession.secretTrophyA, TeamSession.secretTrophyB,
 						TeamSession.unlockedCharacterID);
@@ -921,7 +921,7 @@ namespace DalviBex.Joggernauts
 							}
 						}
 
-						JoggernautsSaveModifiersData modsData = PersistentSingleton<MenuPersistentData>.Instance.CurrentModifiersData();
+						JoggernautsSaveModifiersData modsData = MenuPersistentData.Instance.CurrentModifiersData();
 						JoggernautsSaveModifiersValuesData values = modsData.GetCurrentValues();
 						if (values.gameSpeed == JoggernautsSaveModifiersData.SpeedValueFromType(JogModSpeedTypes.Half))
 						{
@@ -948,24 +948,24 @@ namespace DalviBex.Joggernauts
 					}
 
 					// Category changes...
-					alreadyHadAllGoldTrophies = !alreadyHadAllGoldTrophies && PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasAllGoldTrophies();
-					alreadyHadAllSecretTrophies = !alreadyHadAllSecretTrophies && PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasAllSecretTrophies();
-					alreadyHadAllBonusLevelsCompleted = !alreadyHadAllBonusLevelsCompleted && PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasAllBonusLevelsCompleted();
+					alreadyHadAllGoldTrophies = !alreadyHadAllGoldTrophies && MenuPersistentData.Instance.CurrentSaveHasAllGoldTrophies();
+					alreadyHadAllSecretTrophies = !alreadyHadAllSecretTrophies && MenuPersistentData.Instance.CurrentSaveHasAllSecretTrophies();
+					alreadyHadAllBonusLevelsCompleted = !alreadyHadAllBonusLevelsCompleted && MenuPersistentData.Instance.CurrentSaveHasAllBonusLevelsCompleted();
 
-					bool unlockedWorld2 = !alreadyHadWorld2 && PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasUnlockedWorld2();
-					bool unlockedWorld3 = !alreadyHadWorld3 && PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasUnlockedWorld3();
+					bool unlockedWorld2 = !alreadyHadWorld2 && MenuPersistentData.Instance.CurrentSaveHasUnlockedWorld2();
+					bool unlockedWorld3 = !alreadyHadWorld3 && MenuPersistentData.Instance.CurrentSaveHasUnlockedWorld3();
 
 					if (showCharacterPostlevel || unlockedWorld2 || unlockedWorld3 || showStoryLevelFinishedPostlevel ||
 							 alreadyHadAllGoldTrophies || alreadyHadAllSecretTrophies || alreadyHadAllBonusLevelsCompleted)
 					{
-						PersistentSingleton<MenuPostlevelSceneManager>.Instance.unlockedCharacter = TeamSession.unlockedCharacterID;
+						MenuPostlevelSceneManager.Instance.unlockedCharacter = TeamSession.unlockedCharacterID;
 
 						if (showCharacterPostlevel)
 						{
 							Team.RefreshWoLChars();
 
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowCharacterUnlock = true;
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.unlockedCharacterColor = TeamSession.unlockedCharacterColor;
+							MenuPostlevelSceneManager.Instance.needsToShowCharacterUnlock = true;
+							MenuPostlevelSceneManager.Instance.unlockedCharacterColor = TeamSession.unlockedCharacterColor;
 
 							if (TeamSession.unlockedCharacterID == CharacterID.C_Fish) { Achievements.Unlock(AchName.ach_fish); }
 							else if (TeamSession.unlockedCharacterID == CharacterID.C_Gas) { Achievements.Unlock(AchName.ach_smoke); }
@@ -974,57 +974,57 @@ namespace DalviBex.Joggernauts
 							else if (TeamSession.unlockedCharacterID == CharacterID.C_EyeKart) { Achievements.Unlock(AchName.ach_eyekart); }
 							else if (TeamSession.unlockedCharacterID == CharacterID.C_CmdrVideo) { Achievements.Unlock(AchName.ach_cmdrvideo); }
 
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story240_postlevel);
+							MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story240_postlevel);
 						}
 
 						if (unlockedWorld2 || unlockedWorld3 || showStoryLevelFinishedPostlevel)
 						{
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowShipPartUnlock = true;
+							MenuPostlevelSceneManager.Instance.needsToShowShipPartUnlock = true;
 
 							if (unlockedWorld2)
 							{
-								PersistentSingleton<MenuPostlevelSceneManager>.Instance.finishedWorld = WorldID.World1;
+								MenuPostlevelSceneManager.Instance.finishedWorld = WorldID.World1;
 								Achievements.Unlock(AchName.ach_ship_flooper);
 
                                 MenuWorldSelectManager.worldMapToAnimate = WorldID.World2;
 							}
 							else if (unlockedWorld3)
 							{
-								PersistentSingleton<MenuPostlevelSceneManager>.Instance.finishedWorld = WorldID.World2;
+								MenuPostlevelSceneManager.Instance.finishedWorld = WorldID.World2;
 								Achievements.Unlock(AchName.ach_ship_gofast);
 
 								MenuWorldSelectManager.worldMapToAnimate = WorldID.World3;
 							}
 							else if (showStoryLevelFinishedPostlevel)
 							{
-								PersistentSingleton<MenuPostlevelSceneManager>.Instance.finishedWorld = WorldID.World3;
+								MenuPostlevelSceneManager.Instance.finishedWorld = WorldID.World3;
 								Achievements.Unlock(AchName.ach_ship_dingle);
 							}
 
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story240_postlevel);
+							MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story240_postlevel);
 						}
 
 						if (showStoryLevelFinishedPostlevel && !alreadyHadAllGoldTrophies && !alreadyHadAllSecretTrophies)
 						{
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story260_trophiesIncomplete);					
+							MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story260_trophiesIncomplete);					
 						}
 						else if (alreadyHadAllGoldTrophies)
 						{
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story270_trophiesAllGold);
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowGlowtoniumUnlock = true;
+							MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story270_trophiesAllGold);
+							MenuPostlevelSceneManager.Instance.needsToShowGlowtoniumUnlock = true;
 
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story240_postlevel);
+							MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story240_postlevel);
 						}
 						else if (alreadyHadAllSecretTrophies)
 						{
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story280_trophiesAllSecret);	
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Menu050_credits);						
+							MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story280_trophiesAllSecret);	
+							MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Menu050_credits);						
 						}
 
 						if (alreadyHadAllBonusLevelsCompleted)
 						{
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowAllBonusLevelsUnlock = true;							
-							PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story240_postlevel);
+							MenuPostlevelSceneManager.Instance.needsToShowAllBonusLevelsUnlock = true;							
+							MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story240_postlevel);
 						}
 
 						JoggernautsSceneManager.OpenStoryPostlevelScene();	
@@ -1046,7 +1046,7 @@ namespace DalviBex.Joggernauts
 				case GameMode.Party:
 				case GameMode.TeamVersusTeam:
 				{
-					LevelID nextLevelID = PersistentSingleton<JoggernautsDeckData>.Instance.NextLevelID();
+					LevelID nextLevelID = JoggernautsDeckData.Instance.NextLevelID();
 					JoggernautsSceneManager.NavigateToLevelWithIdentifier(nextLevelID);
 				}
 				break;

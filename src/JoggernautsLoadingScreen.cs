@@ -30,7 +30,7 @@ namespace DalviBex.Joggernauts
 		protected virtual void Start()
 		{
 			_loadingTextValue = LoadingText.text;
-            if (PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasAllShipParts())
+            if (MenuPersistentData.Instance.CurrentSaveHasAllShipParts())
             {
                 ShipImage.sprite = FixedShip;
             }

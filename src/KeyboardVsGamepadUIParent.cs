@@ -18,7 +18,7 @@ namespace DalviBex.Joggernauts
 
         public void OnEnable()
         {
-            if (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform != Platform.pc)
+            if (LocalizationAndPlatform.Instance.displayedPlatform != Platform.pc)
             {
                 return;
             }

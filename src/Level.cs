@@ -61,7 +61,7 @@ namespace DalviBex.Joggernauts
 
         public string DisplayName()
         {
-            return PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString(localizationKey);
+            return LocalizationAndPlatform.Instance.LocalizedString(localizationKey);
         }
 
     }

@@ -36,11 +36,11 @@ namespace DalviBex.Joggernauts
                 return;
             }
 
-            string localizedString = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString(localizationKey);
+            string localizedString = LocalizationAndPlatform.Instance.LocalizedString(localizationKey);
 
             if (localizedString == null)
             {
-                Debug.LogError("Un-localized key  '" + localizationKey + "' on LocalizeText component for language '" + PersistentSingleton<LocalizationAndPlatform>.Instance.displayedLocalization.ToString() + "' on " + gameObject.name);
+                Debug.LogError("Un-localized key  '" + localizationKey + "' on LocalizeText component for language '" + LocalizationAndPlatform.Instance.displayedLocalization.ToString() + "' on " + gameObject.name);
                 return;
             }
 

@@ -62,21 +62,21 @@ namespace DalviBex.Joggernauts
 
         public virtual void RegisterHandlingOnEnable()
         {
-            MoreMountains.Tools.PersistentSingleton<JoggernautsJoystickManager>.Instance.CurrentFailureHandler = (IHandlesJoystickAssertFailure)this;
+            JoggernautsJoystickManager.Instance.CurrentFailureHandler = (IHandlesJoystickAssertFailure)this;
             // This will defer the asserts until we actually network with Rewired which needs to be after the AAB restore player ids.
-            MoreMountains.Tools.PersistentSingleton<JoggernautsJoystickManager>.Instance.DoAnyDelayedJoystickAsserts();
+            JoggernautsJoystickManager.Instance.DoAnyDelayedJoystickAsserts();
         }
 
         public virtual void DeregisterHandlingOnDisable()
         {
-            if ((object)MoreMountains.Tools.PersistentSingleton<JoggernautsJoystickManager>.Instance.CurrentFailureHandler == this)
+            if ((object)JoggernautsJoystickManager.Instance.CurrentFailureHandler == this)
             {
-                MoreMountains.Tools.PersistentSingleton<JoggernautsJoystickManager>.Instance.CurrentFailureHandler = null;
+                JoggernautsJoystickManager.Instance.CurrentFailureHandler = null;
             }
         }
 
 		public virtual void HandleJoystickAssertFailure() {
-			MoreMountains.Tools.PersistentSingleton<JoggernautsJoystickManager>.Instance.RegisterDelayedJoystickAssert();
+			JoggernautsJoystickManager.Instance.RegisterDelayedJoystickAssert();
 		}
 
         #endregion

@@ -65,7 +65,7 @@ namespace DalviBex.Joggernauts
 
         protected virtual void SetupWhoCanControlMenu()
         {
-            MoreMountains.Tools.PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToAllJoysticks();
+            JoggernautsJoystickManager.Instance.GiveMenuControlToAllJoysticks();
         }
 
         protected virtual void Update()
@@ -119,7 +119,7 @@ namespace DalviBex.Joggernauts
             _currentConfirmation.SetActive(true);
             if (requestingRwPlayerId != JoggernautsJoystickManager.unassignedIndex)
             {
-                MoreMountains.Tools.PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToRewiredPlayerId(requestingRwPlayerId);
+                JoggernautsJoystickManager.Instance.GiveMenuControlToRewiredPlayerId(requestingRwPlayerId);
             }
         }
 
@@ -139,7 +139,7 @@ namespace DalviBex.Joggernauts
             yield return new WaitForEndOfFrame();
             confirmation.SetActive(state);
             _currentConfirmation = null;
-            MoreMountains.Tools.PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToAllJoysticks();
+            JoggernautsJoystickManager.Instance.GiveMenuControlToAllJoysticks();
         }
     }
 }

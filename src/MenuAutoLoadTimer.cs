@@ -25,7 +25,7 @@ namespace DalviBex.Joggernauts
 							MusicManAger.JogInstance.StopBackgroundMusic();
 							JoggernautsSceneManager.ImmediatelyGoToNonShipMenuScene(SceneName.Story210_intro);
 						}else{
-							MoreMountains.Tools.PersistentSingleton<AttractModeManager>.Instance.Enter();
+							AttractModeManager.Instance.Enter();
 						}
 						break;
 

@@ -103,17 +103,17 @@ namespace DalviBex.Joggernauts {
 			case SceneName.Story260_trophiesIncomplete:
 			case SceneName.Story270_trophiesAllGold:
 			case SceneName.Story280_trophiesAllSecret:
-				PersistentSingleton<MenuPersistentData>.Instance.SetOutroWatched();
+				MenuPersistentData.Instance.SetOutroWatched();
 				JoggernautsSceneManager.ButtonPressedStoryPostlevel();
 				return;
 			}
 			
 			SceneName destinationSceneName = SceneName.None;
 	
-			if (PersistentSingleton<MenuPersistentData>.Instance.currentMode == GameMode.Story) {
-				PersistentSingleton<MenuPersistentData>.Instance.SetIntroWatched();
+			if (MenuPersistentData.Instance.currentMode == GameMode.Story) {
+				MenuPersistentData.Instance.SetIntroWatched();
 				destinationSceneName = SceneName.Shared110_controllers;
-			} else if (PersistentSingleton<MenuPersistentData>.Instance.currentMode == GameMode.Options) {
+			} else if (MenuPersistentData.Instance.currentMode == GameMode.Options) {
 				destinationSceneName = SceneName.Menu030_modeSelect;
 			} else {
 				destinationSceneName = SceneName.Menu015_title;

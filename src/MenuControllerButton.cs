@@ -45,7 +45,7 @@ namespace DalviBex.Joggernauts {
 					offPCStart.SetActive(true);
 				}
 
-				string key = PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveKeyPairForPlayer(keyboardRwPlayerId);
+				string key = MenuPersistentData.Instance.CurrentSaveKeyPairForPlayer(keyboardRwPlayerId);
 				offLeftKey.text = key.Substring(0, 1);
 				offRightKey.text = key.Substring(1, 1);
 				onLeftKey.text = key.Substring(0, 1);

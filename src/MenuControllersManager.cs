@@ -53,13 +53,13 @@ namespace DalviBex.Joggernauts {
 		}
 
 		protected override void OnEnable() {
-			PersistentSingleton<JoggernautsJoystickManager>.Instance.BeginJoystickEnrollmentPeriod();
+			JoggernautsJoystickManager.Instance.BeginJoystickEnrollmentPeriod();
 			ReInput.ControllerPreDisconnectEvent += OnControllerPreDisconnect;
 			base.OnEnable();
 		}
 
 		protected override void OnDisable() {
-			PersistentSingleton<JoggernautsJoystickManager>.Instance.EndJoystickEnrollmentPeriod();
+			JoggernautsJoystickManager.Instance.EndJoystickEnrollmentPeriod();
 			ReInput.ControllerPreDisconnectEvent -= OnControllerPreDisconnect;
 			base.OnDisable();
 		}
@@ -103,9 +103,9 @@ namespace DalviBex.Joggernauts {
 						return;
 					}			
 				} else {
-					if (((PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.nintendoSwitch) &&
+					if (((LocalizationAndPlatform.Instance.displayedPlatform == Platform.nintendoSwitch) &&
 						   (rwPlayer.GetButton(RwAction.LeftBumper) && rwPlayer.GetButton(RwAction.RightBumper))) ||
-						((PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.pc) && rwPlayer.GetButtonDown(RwAction.Start)))
+						((LocalizationAndPlatform.Instance.displayedPlatform == Platform.pc) && rwPlayer.GetButtonDown(RwAction.Start)))
 					{
 						JoystickWantsActivation(n);
 					} else if (rwPlayer.GetButtonDown(RwAction.UIAction2)) {
@@ -160,7 +160,7 @@ namespace DalviBex.Joggernauts {
 			}
 
 			Player rwPlayer = ReInput.players.GetPlayer(rwPlayerId);
-			JoystickType joystickType = PersistentSingleton<JoggernautsJoystickManager>.Instance.JoystickTypeForRewiredPlayer(rwPlayer);
+			JoystickType joystickType = JoggernautsJoystickManager.Instance.JoystickTypeForRewiredPlayer(rwPlayer);
 			int outIndex = _team.AddMemberForJoystick(rwPlayerId, joystickType, rwPlayer.name);
 
 			if (outIndex == JoggernautsJoystickManager.unassignedIndex) {
@@ -284,7 +284,7 @@ namespace DalviBex.Joggernauts {
 		}
 
 		private void SetupFromMode() {
-			switch (PersistentSingleton<MenuPersistentData>.Instance.currentMode) {
+			switch (MenuPersistentData.Instance.currentMode) {
 			case GameMode.Story:
 				modeStoryParent.SetActive(true);
 				modePartyParent.SetActive(false);

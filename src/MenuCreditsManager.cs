@@ -6,7 +6,7 @@ namespace DalviBex.Joggernauts {
 		public override void GoBack() {
 			base.GoBack();
 			
-			if (PersistentSingleton<MenuPersistentData>.Instance.currentMode == GameMode.Story) {
+			if (MenuPersistentData.Instance.currentMode == GameMode.Story) {
 				JoggernautsSceneManager.OpenStoryPostlevelScene();
 			} else {
 				JoggernautsSceneManager.TransitionToShipMenuScene(SceneName.Menu030_modeSelect);

@@ -9,8 +9,8 @@ namespace DalviBex.Joggernauts {
 		}
 		
 		public void ButtonPressedDeck(int index) {
-			PersistentSingleton<JoggernautsDeckData>.Instance.SelectDeckIndex(index);
-			JoggernautsSceneManager.NavigateToLevelWithIdentifier(PersistentSingleton<JoggernautsDeckData>.Instance.CurrentLevelID());
+			JoggernautsDeckData.Instance.SelectDeckIndex(index);
+			JoggernautsSceneManager.NavigateToLevelWithIdentifier(JoggernautsDeckData.Instance.CurrentLevelID());
 		}
 	}
 }

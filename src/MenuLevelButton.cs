@@ -50,7 +50,7 @@ namespace DalviBex.Joggernauts {
 			}
 
 			if (MenuLevelButton.hotPotato == gameObject) {
-				Singleton<MenuOvermapManager>.Instance.ButtonPressedWithLevelID(levelIdentifier);
+				MenuOvermapManager.Instance.ButtonPressedWithLevelID(levelIdentifier);
 			} else {
 				MenuLevelButton.hotPotato = gameObject;
 			}
@@ -93,7 +93,7 @@ namespace DalviBex.Joggernauts {
 
 			return
 				(isGate && SaveData.didUnlockLevel) ||
-				(!isGate && SaveData.didUnlockLevel && PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveGoldTrophyCount() >= Level.requiredTrophies)
+				(!isGate && SaveData.didUnlockLevel && MenuPersistentData.Instance.CurrentSaveGoldTrophyCount() >= Level.requiredTrophies)
 			;
 		}
 		
@@ -101,7 +101,7 @@ namespace DalviBex.Joggernauts {
 			LoadLevelData();
 
 			return
-				(isGate && PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveGoldTrophyCount() >= Level.requiredTrophies) ||
+				(isGate && MenuPersistentData.Instance.CurrentSaveGoldTrophyCount() >= Level.requiredTrophies) ||
 				(!isGate && SaveData.didCompleteLevel)
 			;
 		}
@@ -119,7 +119,7 @@ namespace DalviBex.Joggernauts {
 				levelId = levelIdentifier;
 			}
 			
-			SaveData = PersistentSingleton<MenuPersistentData>.Instance.LevelSaveDataForLevelID(levelId);
+			SaveData = MenuPersistentData.Instance.LevelSaveDataForLevelID(levelId);
 			Level = JoggernautsStoryInfo.LevelLookup[levelId];
 		}
 		
@@ -129,9 +129,9 @@ namespace DalviBex.Joggernauts {
 		
 		public void OnSelect(BaseEventData eventData) {
 			SetupForData();
-			Singleton<MapCamera>.Instance.Moveto(mapMarker);
+			MapCamera.Instance.Moveto(mapMarker);
 			
-			Singleton<MenuOvermapManager>.Instance.ButtonSelectedWithLevelData(SaveData, this);
+			MenuOvermapManager.Instance.ButtonSelectedWithLevelData(SaveData, this);
 
 			StartCoroutine(CoHotPotato());
 		}

@@ -23,7 +23,7 @@ namespace DalviBex.Joggernauts {
 		public override void OnPopOverlaid(IManagedOverlaidMenu overlaidMenu) {
 			base.OnPopOverlaid(overlaidMenu);
 			
-			if (PersistentSingleton<MenuPersistentData>.Instance.currentMode == GameMode.Options) {
+			if (MenuPersistentData.Instance.currentMode == GameMode.Options) {
 				EventSystem.current.SetSelectedGameObject(optionsButton);
 			}
 		}
@@ -33,9 +33,9 @@ namespace DalviBex.Joggernauts {
 		}
 
 		public void ButtonPressedModeSelectStoryMode() {
-			PersistentSingleton<MenuPersistentData>.Instance.currentMode = GameMode.Story;
+			MenuPersistentData.Instance.currentMode = GameMode.Story;
 
-			if (PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.storyProgress.hasSeenIntro) {
+			if (MenuPersistentData.Instance.SaveSlotData.storyProgress.hasSeenIntro) {
 				JoggernautsSceneManager.TransitionToShipMenuScene(SceneName.Shared110_controllers);
 			} else {
 				JoggernautsSceneManager.ImmediatelyGoToNonShipMenuScene(SceneName.Story210_intro);
@@ -43,17 +43,17 @@ namespace DalviBex.Joggernauts {
 		}
 
 		public void ButtonPressedModeSelectPartyMode() {
-			PersistentSingleton<MenuPersistentData>.Instance.currentMode = GameMode.Party;
+			MenuPersistentData.Instance.currentMode = GameMode.Party;
 			JoggernautsSceneManager.TransitionToShipMenuScene(SceneName.Shared110_controllers);
 		}
 
 		public void ButtonPressedModeSelectTeamVersusTeamMode() {
-			PersistentSingleton<MenuPersistentData>.Instance.currentMode = GameMode.TeamVersusTeam;
+			MenuPersistentData.Instance.currentMode = GameMode.TeamVersusTeam;
 			JoggernautsSceneManager.TransitionToShipMenuScene(SceneName.Shared110_controllers);
 		}
 
 		public void ButtonPressedOpenOptions() {
-			PersistentSingleton<MenuPersistentData>.Instance.currentMode = GameMode.Options;
+			MenuPersistentData.Instance.currentMode = GameMode.Options;
 
 			JoggernautsSceneManager.PushOverlaidScene(SceneName.Menu040_options);
 		}

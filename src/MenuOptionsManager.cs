@@ -85,7 +85,7 @@ namespace DalviBex.Joggernauts
 		protected override void Awake()
 		{
 			base.Awake();
-			data = PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.options;
+			data = MenuPersistentData.Instance.SaveSlotData.options;
 		}
 
 		private void Start()
@@ -144,13 +144,13 @@ namespace DalviBex.Joggernauts
 			base.OnDisable();
 			if (dataIsDirty)
 			{
-				PersistentSingleton<MenuPersistentData>.Instance.SaveOptionsForCurrentSaveIndex(data);
+				MenuPersistentData.Instance.SaveOptionsForCurrentSaveIndex(data);
 			}
 		}
 
 		private void SetupButtonsFromContext()
 		{
-			if (PersistentSingleton<MenuPersistentData>.Instance.currentMode == GameMode.Options)
+			if (MenuPersistentData.Instance.currentMode == GameMode.Options)
 			{
 				creditsButtonParent.SetActive(true);
 				introButtonParent.SetActive(true);
@@ -248,8 +248,8 @@ namespace DalviBex.Joggernauts
 
 		private void SetupOutroVisible()
 		{
-			if (PersistentSingleton<MenuPersistentData>.Instance.currentMode == GameMode.Options
-				&& (PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasSeenOutro() || (Debug.isDebugBuild && this.data.milkshake > 0.75f && this.data.milkshake < 0.85f)))
+			if (MenuPersistentData.Instance.currentMode == GameMode.Options
+				&& (MenuPersistentData.Instance.CurrentSaveHasSeenOutro() || (Debug.isDebugBuild && this.data.milkshake > 0.75f && this.data.milkshake < 0.85f)))
 			{
 				this.outroButtonParent.SetActive(true);
 				this.placeholder.SetActive(false);
@@ -280,14 +280,14 @@ namespace DalviBex.Joggernauts
 			if (slider == this.musicVolumeSlider)
 			{
 				this.data.musicVolume = slider.value;
-				PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.options.musicVolume = slider.value;
-				PersistentSingleton<MenuPersistentData>.Instance.SetFMODVolumesBasedOnSaveSlotData();
+				MenuPersistentData.Instance.SaveSlotData.options.musicVolume = slider.value;
+				MenuPersistentData.Instance.SetFMODVolumesBasedOnSaveSlotData();
 			}
 			else if (slider == this.sfxVolumeSlider)
 			{
 				this.data.sfxVolume = slider.value;
-				PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.options.sfxVolume = slider.value;
-				PersistentSingleton<MenuPersistentData>.Instance.SetFMODVolumesBasedOnSaveSlotData();
+				MenuPersistentData.Instance.SaveSlotData.options.sfxVolume = slider.value;
+				MenuPersistentData.Instance.SetFMODVolumesBasedOnSaveSlotData();
 				RuntimeManager.PlayOneShot(sfxVolumeChange);
 			}
 			else if (slider == this.screenshakeSlider)
@@ -475,7 +475,7 @@ namespace DalviBex.Joggernauts
 			if (JoggernautsGameManager.JogInstance.InALevel)
 			{
 				_isExiting = true;
-				Singleton<MenuPause>.Instance.OptionsScreenWantsClose();
+				MenuPause.Instance.OptionsScreenWantsClose();
 			}
 			else
 			{
@@ -492,8 +492,8 @@ namespace DalviBex.Joggernauts
 		{
 			Debug.Log("resetting all options.");
 			JoggernautsGraphics.Reset();
-			PersistentSingleton<MenuPersistentData>.Instance.ResetCurrentSaveSlotOptions();
-			data = PersistentSingleton<MenuPersistentData>.Instance.SaveSlotData.options;
+			MenuPersistentData.Instance.ResetCurrentSaveSlotOptions();
+			data = MenuPersistentData.Instance.SaveSlotData.options;
 			SetupFromOptions();
 			HideConfirmation(confirmDefaultsCanvas);
 		}
@@ -511,31 +511,31 @@ namespace DalviBex.Joggernauts
 		
 		public void ButtonPressedOutro()
 		{
-			PersistentSingleton<MenuPostlevelSceneManager>.Instance.SetupForCurrentSaveSlotOutro();
+			MenuPostlevelSceneManager.Instance.SetupForCurrentSaveSlotOutro();
 			JoggernautsSceneManager.OpenStoryPostlevelScene();
 		}
 
 		public void ButtonPressedOpenPostlevelScene()
 		{
-			PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story240_postlevel);
+			MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story240_postlevel);
 			JoggernautsSceneManager.OpenStoryPostlevelScene();
 		}
 
 		public void ButtonPressedOpenPostlevelTrophies1()
 		{
-			PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story260_trophiesIncomplete);
+			MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story260_trophiesIncomplete);
 			JoggernautsSceneManager.OpenStoryPostlevelScene();
 		}
 
 		public void ButtonPressedOpenPostlevelTrophies2()
 		{
-			PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story270_trophiesAllGold);
+			MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story270_trophiesAllGold);
 			JoggernautsSceneManager.OpenStoryPostlevelScene();
 		}
 
 		public void ButtonPressedOpenPostlevelTrophies3()
 		{
-			PersistentSingleton<MenuPostlevelSceneManager>.Instance.AddPostlevelScene(SceneName.Story280_trophiesAllSecret);
+			MenuPostlevelSceneManager.Instance.AddPostlevelScene(SceneName.Story280_trophiesAllSecret);
 			JoggernautsSceneManager.OpenStoryPostlevelScene();
 		}
 	}

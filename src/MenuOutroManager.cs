@@ -8,7 +8,7 @@ namespace DalviBex.Joggernauts
 	{
 		private void Start()
 		{
-			PersistentSingleton<MenuPersistentData>.Instance.SetOutroWatched();
+			MenuPersistentData.Instance.SetOutroWatched();
 		}
 
 		public override void HandleJoystickAssertFailure()

@@ -296,7 +296,7 @@ namespace DalviBex.Joggernauts
                     string localizeKey = "need_trophies_001";
                     if(levelButton.Level.worldIdentifier == WorldID.World2) localizeKey = "need_trophies_002";
                     else if(levelButton.Level.worldIdentifier == WorldID.World3) localizeKey = "need_trophies_003";
-                    string localized = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString(localizeKey);
+                    string localized = LocalizationAndPlatform.Instance.LocalizedString(localizeKey);
                     localized = localized.Replace("{{num_trophies}}", levelButton.Level.requiredTrophies.ToString());
                     CoachManager.Instance.OverlaySayManualShow(localized);
                     return true;// If a message was shown, don't hide overlay
@@ -308,54 +308,54 @@ namespace DalviBex.Joggernauts
                     MenuPersistentData.Instance.SetHasSeenModifiersCoachTip();
                     MenuPersistentData.Instance.SetWhetherNeedsModifiersAlert(true);
                     string[] coachStrings = new string[] {
-                        PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_flavor_003"),
-                        PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_modifiers_tip01"),
-                        PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_modifiers_tip02")
+                        LocalizationAndPlatform.Instance.LocalizedString("coach_flavor_003"),
+                        LocalizationAndPlatform.Instance.LocalizedString("coach_modifiers_tip01"),
+                        LocalizationAndPlatform.Instance.LocalizedString("coach_modifiers_tip02")
                     };
                     CoachManager.Instance.OverlaySayBlocking(coachStrings);
                     return true;// If a message was shown, don't hide overlay
                 }
                 // New pod -- Easter egg has to come before regular new pod messages.
                 if(levelButton.levelIdentifier == LevelID.W1_01P1 && !levelButton.IsCompleted()) {
-                    string coachAltEaterEgg = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_new_pod_001");
+                    string coachAltEaterEgg = LocalizationAndPlatform.Instance.LocalizedString("coach_new_pod_001");
                     CoachManager.Instance.OverlaySayManualShow(coachAltEaterEgg);
                     return true;// If a message was shown, don't hide overlay
                 }
                 if(levelButton.levelIdentifier == LevelID.W1_01P2 && !levelButton.IsCompleted()) {
-                    string coachPodText = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_new_pod_002");
+                    string coachPodText = LocalizationAndPlatform.Instance.LocalizedString("coach_new_pod_002");
                     CoachManager.Instance.OverlaySayManualShow(coachPodText);
                     return true;// If a message was shown, don't hide overlay
                 }
                 if(levelButton.levelIdentifier == LevelID.W2_02P3  && !levelButton.IsCompleted()) {
-                    string coachFlavorText = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_flavor_008");
+                    string coachFlavorText = LocalizationAndPlatform.Instance.LocalizedString("coach_flavor_008");
                     CoachManager.Instance.OverlaySayManualShow(coachFlavorText);
                     return true;// If a message was shown, don't hide overlay
                 }
                 // World Info
                 if(levelButton.levelIdentifier == LevelID.W1_0100  && !levelButton.IsCompleted()) {
-                    string coachWorldInfo = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_world1_info");
+                    string coachWorldInfo = LocalizationAndPlatform.Instance.LocalizedString("coach_world1_info");
                     CoachManager.Instance.OverlaySayManualShow(coachWorldInfo);
                     return true;// If a message was shown, don't hide overlay
                 }
                 if(levelButton.levelIdentifier == LevelID.W2_0201  && !levelButton.IsCompleted()) {
-                    string coachWorldInfo = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_world2_info");
+                    string coachWorldInfo = LocalizationAndPlatform.Instance.LocalizedString("coach_world2_info");
                     CoachManager.Instance.OverlaySayManualShow(coachWorldInfo);
                     return true;// If a message was shown, don't hide overlay
                 }
                 if(levelButton.levelIdentifier == LevelID.W3_0301  && !levelButton.IsCompleted()) {
-                    string coachWorldInfo = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_world3_info");
+                    string coachWorldInfo = LocalizationAndPlatform.Instance.LocalizedString("coach_world3_info");
                     CoachManager.Instance.OverlaySayManualShow(coachWorldInfo);
                     return true;// If a message was shown, don't hide overlay
                 }
                 if(levelButton.levelIdentifier == LevelID.W3_0306  && !levelButton.IsCompleted()) {
-                    string coachTrophyList = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_trophymenu_start01");
+                    string coachTrophyList = LocalizationAndPlatform.Instance.LocalizedString("coach_trophymenu_start01");
                     CoachManager.Instance.OverlaySayManualShow(coachTrophyList);
                     return true;// If a message was shown, don't hide overlay
                 }
                 // All Trophies Joke
                 if(MenuPersistentData.Instance.CurrentSaveNeedsHalfTrophiesJoke()) {
                     MenuPersistentData.Instance.SetHasSeenHalfTrophiesJoke();
-                    string coachJokeText = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("coach_trophymenu_allgold");
+                    string coachJokeText = LocalizationAndPlatform.Instance.LocalizedString("coach_trophymenu_allgold");
                     CoachManager.Instance.OverlaySayManualShow(coachJokeText);
                     return true;// If a message was shown, don't hide overlay
                 }

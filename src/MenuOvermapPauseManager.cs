@@ -29,7 +29,7 @@ namespace DalviBex.Joggernauts {
 
             JoystickType menuPlayerJoyType = JoystickType.ProOrPC; // This object defaults to the ProOrPC controls for developer error catching and for multiplayer menus
             if(JoggernautsJoystickManager.HasMenuRewired) {
-                menuPlayerJoyType = PersistentSingleton<JoggernautsJoystickManager>.Instance.JoystickTypeForMenuPlayer();
+                menuPlayerJoyType = JoggernautsJoystickManager.Instance.JoystickTypeForMenuPlayer();
                 if(!team.IsSinglePlayer) {
                     JoggernautsTeamMember member = team.MemberWithRwPlayerId(JoggernautsJoystickManager.MenuRewiredPlayerId);
                     if(member == null) member = team.MemberAtIndex(0);

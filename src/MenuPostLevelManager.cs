@@ -15,39 +15,39 @@ namespace DalviBex.Joggernauts {
             postLevelAnimator.ResetTrigger("UnlockCharacter");
             postLevelAnimator.ResetTrigger("UnlockShipPart");
             postLevelAnimator.ResetTrigger("UnlockGlowtonium");
-            if (PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowCharacterUnlock) {
-                              postLevelAnimator.SetInteger("Color", (int)PersistentSingleton<MenuPostlevelSceneManager>.Instance.unlockedCharacterColor);
+            if (MenuPostlevelSceneManager.Instance.needsToShowCharacterUnlock) {
+                              postLevelAnimator.SetInteger("Color", (int)MenuPostlevelSceneManager.Instance.unlockedCharacterColor);
 
-                switch (PersistentSingleton<MenuPostlevelSceneManager>.Instance.unlockedCharacter) {
+                switch (MenuPostlevelSceneManager.Instance.unlockedCharacter) {
                     case CharacterID.C_Fish:
                         postLevelAnimator.SetTrigger("Fish");
-                        unlockedName.text = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("character_name_fish");
+                        unlockedName.text = LocalizationAndPlatform.Instance.LocalizedString("character_name_fish");
                         break;
                     case CharacterID.C_Gas:                        
                         postLevelAnimator.SetTrigger("Fog");
-                        unlockedName.text = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("character_name_smoke");
+                        unlockedName.text = LocalizationAndPlatform.Instance.LocalizedString("character_name_smoke");
                         break;
                     case CharacterID.C_Visor:
                         postLevelAnimator.SetTrigger("Visor");
-                        unlockedName.text = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("character_name_visor");
+                        unlockedName.text = LocalizationAndPlatform.Instance.LocalizedString("character_name_visor");
                         break;
                     case CharacterID.C_EyeKart:
                         postLevelAnimator.SetTrigger("EyeKart");
-                        unlockedName.text = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("character_name_eyekart");
+                        unlockedName.text = LocalizationAndPlatform.Instance.LocalizedString("character_name_eyekart");
                         break;
                     case CharacterID.C_Whale:
                         postLevelAnimator.SetTrigger("Whale");
-                        unlockedName.text = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("character_name_whale");
+                        unlockedName.text = LocalizationAndPlatform.Instance.LocalizedString("character_name_whale");
                         break;
                     case CharacterID.C_CmdrVideo:
                         postLevelAnimator.SetTrigger("CmdrVideo");
-                        unlockedName.text = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString("character_name_cmdrvideo");
+                        unlockedName.text = LocalizationAndPlatform.Instance.LocalizedString("character_name_cmdrvideo");
                         break;
                 }
-                PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowCharacterUnlock = false;
-            } else if (PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowShipPartUnlock) {
+                MenuPostlevelSceneManager.Instance.needsToShowCharacterUnlock = false;
+            } else if (MenuPostlevelSceneManager.Instance.needsToShowShipPartUnlock) {
                 postLevelAnimator.SetTrigger("UnlockShipPart");
-                switch (PersistentSingleton<MenuPostlevelSceneManager>.Instance.finishedWorld) {
+                switch (MenuPostlevelSceneManager.Instance.finishedWorld) {
                     case WorldID.World1:
                         postLevelAnimator.SetTrigger("Deflooper");
                         Debug.Log("unlcked ship part. Deflooper");
@@ -61,12 +61,12 @@ namespace DalviBex.Joggernauts {
                         Debug.Log("unlcked ship part. Dingleorb");
                         break;
                 }
-                PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowShipPartUnlock = false;
-            }else if (PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowGlowtoniumUnlock) {
-                PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowGlowtoniumUnlock = false;
+                MenuPostlevelSceneManager.Instance.needsToShowShipPartUnlock = false;
+            }else if (MenuPostlevelSceneManager.Instance.needsToShowGlowtoniumUnlock) {
+                MenuPostlevelSceneManager.Instance.needsToShowGlowtoniumUnlock = false;
                 postLevelAnimator.SetTrigger("UnlockGlowtonium");
-            }else if (PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowAllBonusLevelsUnlock) {
-                PersistentSingleton<MenuPostlevelSceneManager>.Instance.needsToShowAllBonusLevelsUnlock = false;
+            }else if (MenuPostlevelSceneManager.Instance.needsToShowAllBonusLevelsUnlock) {
+                MenuPostlevelSceneManager.Instance.needsToShowAllBonusLevelsUnlock = false;
                 postLevelAnimator.SetTrigger("UnlockPizza");
             }
         }

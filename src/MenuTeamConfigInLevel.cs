@@ -121,7 +121,7 @@ namespace DalviBex.Joggernauts
             waitingPanel.SetActive(false);
 
             JoggernautsGameManager.JogInstance.SetNonUserPause(PauseType.Controllers, true);
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToAllJoysticks();
+            JoggernautsJoystickManager.Instance.GiveMenuControlToAllJoysticks();
 
             SetupFromMode();
             _team = JoggernautsGameManager.JogInstance.GetTeamAtIndex(0);
@@ -130,7 +130,7 @@ namespace DalviBex.Joggernauts
             changeTeamTitle.SetActive(!_isShowingDisconnect);
             disconnectTitle.SetActive(_isShowingDisconnect);
 
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.BeginJoystickEnrollmentPeriod();
+            JoggernautsJoystickManager.Instance.BeginJoystickEnrollmentPeriod();
             Rewired.ReInput.ControllerPreDisconnectEvent += OnControllerPreDisconnect;
 
             SetupControllerButtons();
@@ -140,7 +140,7 @@ namespace DalviBex.Joggernauts
         {
             JoggernautsGameManager.JogInstance.SetNonUserPause(PauseType.Controllers, false);
 
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.EndJoystickEnrollmentPeriod();
+            JoggernautsJoystickManager.Instance.EndJoystickEnrollmentPeriod();
             Rewired.ReInput.ControllerPreDisconnectEvent -= OnControllerPreDisconnect;
         }
 
@@ -223,14 +223,14 @@ namespace DalviBex.Joggernauts
                 }else {
                     bool pauseButtonPressed = rwPlayer.GetButtonDown(RwActionContinue);
                     bool alternatePauseButtonPressed = false;
-                    if (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.nintendoSwitch)
+                    if (LocalizationAndPlatform.Instance.displayedPlatform == Platform.nintendoSwitch)
                     {
                         if (rwPlayer.GetButtonDown(RwActionStart))
                         {
                             alternatePauseButtonPressed = true;
                         }
                     }
-                    else if (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.pc)
+                    else if (LocalizationAndPlatform.Instance.displayedPlatform == Platform.pc)
                     {
                         if (rwPlayer.GetButtonDown(RwActionPause))
                         {
@@ -264,8 +264,8 @@ namespace DalviBex.Joggernauts
                         continue;
                     }
                     if (
-                        (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.nintendoSwitch && rwPlayer.GetButton(RwActionJoinLeft) && rwPlayer.GetButton(RwActionJoinRight))
-                        || (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.pc                    && rwPlayer.GetButtonDown(RwActionStart))
+                        (LocalizationAndPlatform.Instance.displayedPlatform == Platform.nintendoSwitch && rwPlayer.GetButton(RwActionJoinLeft) && rwPlayer.GetButton(RwActionJoinRight))
+                        || (LocalizationAndPlatform.Instance.displayedPlatform == Platform.pc                    && rwPlayer.GetButtonDown(RwActionStart))
                     )
                     {
                         JoystickWantsActivation(rwPlayerId);
@@ -283,7 +283,7 @@ namespace DalviBex.Joggernauts
 
         protected void SetupFromMode()
         {
-            switch (PersistentSingleton<MenuPersistentData>.Instance.currentMode)
+            switch (MenuPersistentData.Instance.currentMode)
             {
                 case GameMode.Story:
                     _controllerButtons = controllerButtonsFourUp;
@@ -348,7 +348,7 @@ namespace DalviBex.Joggernauts
             }
 
             Rewired.Player rwPlayer = Rewired.ReInput.players.GetPlayer(rwPlayerId);
-            JoystickType joystickOrKeyboard = PersistentSingleton<JoggernautsJoystickManager>.Instance.JoystickTypeForRewiredPlayer(rwPlayer);
+            JoystickType joystickOrKeyboard = JoggernautsJoystickManager.Instance.JoystickTypeForRewiredPlayer(rwPlayer);
             int indexAdded = _team.AddMemberForJoystick(rwPlayerId, joystickOrKeyboard, rwPlayer.name);
             if (indexAdded == JoggernautsJoystickManager.unassignedIndex)
             {
@@ -398,7 +398,7 @@ namespace DalviBex.Joggernauts
             _confirmQuitPanelOpen = true;
             confirmQuitPanel.SetActive(true);
             EventSystem.current.SetSelectedGameObject(confirmQuitCancelButton);
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToRewiredPlayerId(rwPlayerId);
+            JoggernautsJoystickManager.Instance.GiveMenuControlToRewiredPlayerId(rwPlayerId);
         }
 
         protected bool MemberWantsContinue(JoggernautsTeamMember member)
@@ -440,13 +440,13 @@ namespace DalviBex.Joggernauts
                 _confirmRestartPanelOpen = true;
                 confirmRestartPanel.SetActive(true);
                 EventSystem.current.SetSelectedGameObject(confirmRestartCancelButton);
-                PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToRewiredPlayerId(member.rewiredPlayerId);
+                JoggernautsJoystickManager.Instance.GiveMenuControlToRewiredPlayerId(member.rewiredPlayerId);
                 return false;
             }
 
             if (JoggernautsGameManager.JogInstance.InUserPause())
             {
-                PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToRewiredPlayerId(member.rewiredPlayerId);
+                JoggernautsJoystickManager.Instance.GiveMenuControlToRewiredPlayerId(member.rewiredPlayerId);
             }
 
             ActuallyContinueFromScreen();
@@ -463,14 +463,14 @@ namespace DalviBex.Joggernauts
             _confirmRestartPanelWantsCancel = true;
             confirmRestartPanel.SetActive(false);
             EventSystem.current.SetSelectedGameObject(null);
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToAllJoysticks();
+            JoggernautsJoystickManager.Instance.GiveMenuControlToAllJoysticks();
         }
 
         public void ButtonPressedRestartConfirm()
         {
             confirmRestartPanel.SetActive(false);
             EventSystem.current.SetSelectedGameObject(null);
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToAllJoysticks();
+            JoggernautsJoystickManager.Instance.GiveMenuControlToAllJoysticks();
             ActuallyContinueFromScreen(true);
         }
 
@@ -479,17 +479,17 @@ namespace DalviBex.Joggernauts
             _confirmQuitPanelWantsCancel = true;
             confirmQuitPanel.SetActive(false);
             EventSystem.current.SetSelectedGameObject(null);
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToAllJoysticks();
+            JoggernautsJoystickManager.Instance.GiveMenuControlToAllJoysticks();
         }
 
         public void ButtonPressedQuitConfirm()
         {
             _team.FinalizeJoystickMemberAssignments(false);
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.RemapInputForPlayMode();
+            JoggernautsJoystickManager.Instance.RemapInputForPlayMode();
 
             confirmQuitPanel.SetActive(false);
             EventSystem.current.SetSelectedGameObject(null);
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.GiveMenuControlToAllJoysticks();
+            JoggernautsJoystickManager.Instance.GiveMenuControlToAllJoysticks();
 
             JoggernautsLevelManager levelManager = JoggernautsLevelManager.GetInstanceForTeam(_team);
             levelManager.QuitLevelBeforeComplete();
@@ -500,7 +500,7 @@ namespace DalviBex.Joggernauts
         protected void ActuallyContinueFromScreen(bool restart = false)
         {
             _team.FinalizeJoystickMemberAssignments(true);
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.RemapInputForPlayMode();
+            JoggernautsJoystickManager.Instance.RemapInputForPlayMode();
 
             MenuPersistentData.MenuSFXPlayButtonSelectionPressed();
 

@@ -14,8 +14,8 @@ namespace DalviBex.Joggernauts
         protected override bool HandlePlayerInput(Player rwPlayer)
         {
             if (
-                (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.nintendoSwitch && rwPlayer.GetButton(RwActionJoinLeft) && rwPlayer.GetButton(RwActionJoinRight))
-                || (PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform == Platform.pc && rwPlayer.GetButtonDown(RwActionStart))
+                (LocalizationAndPlatform.Instance.displayedPlatform == Platform.nintendoSwitch && rwPlayer.GetButton(RwActionJoinLeft) && rwPlayer.GetButton(RwActionJoinRight))
+                || (LocalizationAndPlatform.Instance.displayedPlatform == Platform.pc && rwPlayer.GetButtonDown(RwActionStart))
             )
             {
                 ButtonPressedMenuTitleStart();
@@ -29,19 +29,19 @@ namespace DalviBex.Joggernauts
         {
             if (AttractModeManager.HasInstance)
             {
-                PersistentSingleton<AttractModeManager>.Instance._ClearAttractModeOnTitleLoad();
+                AttractModeManager.Instance._ClearAttractModeOnTitleLoad();
             }
 
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.BeginJoystickEnrollmentPeriod();
+            JoggernautsJoystickManager.Instance.BeginJoystickEnrollmentPeriod();
 
-            PersistentSingleton<MenuPersistentData>.Instance.currentMode = GameMode.None;
+            MenuPersistentData.Instance.currentMode = GameMode.None;
 
             base.OnEnable();
         }
 
         protected override void OnDisable()
         {
-            PersistentSingleton<JoggernautsJoystickManager>.Instance.EndJoystickEnrollmentPeriod();
+            JoggernautsJoystickManager.Instance.EndJoystickEnrollmentPeriod();
 
             base.OnDisable();
         }

@@ -25,11 +25,11 @@ namespace DalviBex.Joggernauts
 
         public void SetupForLevelSaveData(Level level, MenuTrophiesManager manager)
         {
-            JoggernautsLevelSaveData saveData = PersistentSingleton<MenuPersistentData>.Instance.LevelSaveDataForLevelID(level.identifier);
+            JoggernautsLevelSaveData saveData = MenuPersistentData.Instance.LevelSaveDataForLevelID(level.identifier);
             ShowEverything(true);
 
             levelAbbr.text = level.displayAbbr;
-            if (saveData.didUnlockLevel && level.requiredTrophies <= PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveGoldTrophyCount())
+            if (saveData.didUnlockLevel && level.requiredTrophies <= MenuPersistentData.Instance.CurrentSaveGoldTrophyCount())
             {
                 levelName.text = level.DisplayName();
                 levelName.color = Color.white;
@@ -62,7 +62,7 @@ namespace DalviBex.Joggernauts
                 trophyGold2.SetNativeSize();
             }
 
-            if (PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveHasUnlockedSecretTrophies())
+            if (MenuPersistentData.Instance.CurrentSaveHasUnlockedSecretTrophies())
             {
                 trophyPlatinum1.gameObject.SetActive(true);
                 trophyPlatinum2.gameObject.SetActive(true);

@@ -22,7 +22,7 @@ namespace DalviBex.Joggernauts
 
             for (int i = 0; i < childrenActiveFor.Length; i++)
             {
-                if (childrenActiveFor[i] == PersistentSingleton<LocalizationAndPlatform>.Instance.displayedPlatform)
+                if (childrenActiveFor[i] == LocalizationAndPlatform.Instance.displayedPlatform)
                 {
                     if (childrenActiveFor[i] == Platform.pc && gameObject.GetComponent< KeyboardVsGamepadUIParent>() != null)
                     {

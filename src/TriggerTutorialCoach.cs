@@ -146,8 +146,8 @@ namespace DalviBex.Joggernauts
 				// The single-player key is used only when the team is single-player and that key
 				// is non-empty.
 				string key = _lm.Team.IsSinglePlayer && !String.IsNullOrEmpty(lznKeySinglePlayer) ? lznKeySinglePlayer : lznKeyMultiplayer;
-				bubble = PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString(key);
-				bubble = bubble.Replace("{{color}}", PersistentSingleton<LocalizationAndPlatform>.Instance.LocalizedString(_lznColors[_colorCoded.PNumInternal]));
+				bubble = LocalizationAndPlatform.Instance.LocalizedString(key);
+				bubble = bubble.Replace("{{color}}", LocalizationAndPlatform.Instance.LocalizedString(_lznColors[_colorCoded.PNumInternal]));
 			}
 			
 			// A blank line separates speech lines, so "A\n\nB" gives two lines, and empty pieces
@@ -187,11 +187,11 @@ namespace DalviBex.Joggernauts
 				{
 					if (_lm.Team.IsSinglePlayer)
 					{
-						scKeys = PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveSinglePlayerKeys().Substring(1, 1);
+						scKeys = MenuPersistentData.Instance.CurrentSaveSinglePlayerKeys().Substring(1, 1);
 					}
 					else
 					{
-						string kp = PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveKeyPairForPlayer(jmtm.rewiredPlayerId);
+						string kp = MenuPersistentData.Instance.CurrentSaveKeyPairForPlayer(jmtm.rewiredPlayerId);
 						scKeys = kp.Substring(1, 1);
 					}
 				}

@@ -49,7 +49,7 @@ namespace DalviBex.Joggernauts
 				JoggernautsTeamMember member = team.MemberAtIndex(i);
 				if (member.joystickType == JoystickType.Keyboard)
 				{
-					string memberKeys = isSinglePlayer ? PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveSinglePlayerKeys() : PersistentSingleton<MenuPersistentData>.Instance.CurrentSaveKeyPairForPlayer(member.rewiredPlayerId);
+					string memberKeys = isSinglePlayer ? MenuPersistentData.Instance.CurrentSaveSinglePlayerKeys() : MenuPersistentData.Instance.CurrentSaveKeyPairForPlayer(member.rewiredPlayerId);
 					keys = (keys == null ? "" : keys + " ") + memberKeys.Substring(0, 1);
 				}
 			}
