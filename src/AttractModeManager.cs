@@ -246,10 +246,10 @@ namespace DalviBex.Joggernauts
                 Player p = ReInput.players.AllPlayers[i];
                 // Leaves on a fresh press of any of three actions, or while two other actions are
                 // held together.
-                if (p.GetButtonDown(8)
-                    || p.GetButtonDown(1)
-                    || p.GetButtonDown(6)
-                    || (p.GetButton(21) && p.GetButton(22)))
+                if (p.GetButtonDown(RwAction.UICancel)
+                    || p.GetButtonDown(RwAction.Jump)
+                    || p.GetButtonDown(RwAction.Start)
+                    || (p.GetButton(RwAction.LeftBumper) && p.GetButton(RwAction.RightBumper)))
                 {
                     Exit();
                     // Stops after the first match so Exit runs only once per frame.

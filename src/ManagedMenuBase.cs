@@ -91,7 +91,7 @@ namespace DalviBex.Joggernauts
         #endregion
 
         protected virtual bool HandlePlayerInput(Player rwPlayer){
-            if (rwPlayer.GetButtonDown(8)) {
+            if (rwPlayer.GetButtonDown(RwAction.UICancel)) {
                 JoggernautsSceneManager.MenuWantsBack();
                 return false;
             }

@@ -14,15 +14,6 @@ namespace DalviBex.Joggernauts
 
     public class MenuCharactersManager : ManagedMenu<MenuCharactersManager>, IHandlesJoystickAssertFailure
     {
-        // Rewired action ids used by this menu
-        private const int ACTION_AXIS_X = 4;
-        private const int ACTION_AXIS_Y = 5;
-        private const int ACTION_CONFIRM = 7;
-        private const int ACTION_CANCEL = 8;
-        private const int ACTION_COLOR_CYCLE = 19;
-        private const int ACTION_LEFT_SHOULDER = 21;
-        private const int ACTION_RIGHT_SHOULDER = 22;
-
         public GameObject twoPlayerConveyor;
         public GameObject fourPlayerConveyor;
 
@@ -195,8 +186,8 @@ namespace DalviBex.Joggernauts
 
                 if (p.controllers.joystickCount == 0)   // Individual keyboard controls
                 {
-                    if ((p.GetButtonDown(ACTION_LEFT_SHOULDER) && p.GetButton(ACTION_RIGHT_SHOULDER)) || 
-                        (p.GetButtonDown(ACTION_RIGHT_SHOULDER) && p.GetButton(ACTION_LEFT_SHOULDER)))
+                    if ((p.GetButtonDown(RwAction.LeftBumper) && p.GetButton(RwAction.RightBumper)) || 
+                        (p.GetButtonDown(RwAction.RightBumper) && p.GetButton(RwAction.LeftBumper)))
                     {
                         int teamIndex = _team.RewiredPlayerIDToMemberIndex(jIndex);
                         if(teamIndex != JoggernautsJoystickManager.unassignedIndex)
@@ -207,18 +198,18 @@ namespace DalviBex.Joggernauts
                                 JoystickIndexWantsConfirmOrContinue(jIndex, false);
                         }
                     }
-                    else if (p.GetButtonDown(ACTION_LEFT_SHOULDER))
+                    else if (p.GetButtonDown(RwAction.LeftBumper))
                         JoystickIndexWantsPrev(jIndex);
-                    else if (p.GetButtonDown(ACTION_RIGHT_SHOULDER))
+                    else if (p.GetButtonDown(RwAction.RightBumper))
                         JoystickIndexWantsNext(jIndex);
                     else
                     {
-                        if (p.GetButtonDown(ACTION_CANCEL))
+                        if (p.GetButtonDown(RwAction.UICancel))
                         {
                             DoGoBack();
                             return;
                         }
-                        if (p.GetButtonDown(ACTION_CONFIRM) && AllConfirmed())
+                        if (p.GetButtonDown(RwAction.UISubmit) && AllConfirmed())
                         {
                             DoContinue();
                             return;
@@ -228,27 +219,27 @@ namespace DalviBex.Joggernauts
                     // The system player also gets the global keyboard controls
                     if(p == ReInput.players.SystemPlayer)
                     {
-                        if (p.GetButtonDown(ACTION_AXIS_X))
+                        if (p.GetButtonDown(RwAction.UIHorizontal))
                         {
                             JoystickIndexWantsRight(jIndex);
                             return;
                         }
-                        if (p.GetNegativeButtonDown(ACTION_AXIS_X))
+                        if (p.GetNegativeButtonDown(RwAction.UIHorizontal))
                         {
                             JoystickIndexWantsLeft(jIndex);
                             return;
                         }
-                        if (p.GetButtonDown(ACTION_AXIS_Y))
+                        if (p.GetButtonDown(RwAction.UIVertical))
                         {
                             JoystickIndexWantsUp(jIndex);
                             return;
                         }
-                        if (p.GetNegativeButtonDown(ACTION_AXIS_Y))
+                        if (p.GetNegativeButtonDown(RwAction.UIVertical))
                         {
                             JoystickIndexWantsDown(jIndex);
                             return;
                         }
-                        if (p.GetButtonDown(ACTION_CONFIRM))
+                        if (p.GetButtonDown(RwAction.UISubmit))
                         {
                             JoystickIndexWantsConfirmOrContinue(jIndex);
                             return;
@@ -258,26 +249,26 @@ namespace DalviBex.Joggernauts
                 else
                 {
                     // Global gamepad controls relying on rewired's default mapping
-                    if (p.GetButtonDown(ACTION_AXIS_X))
+                    if (p.GetButtonDown(RwAction.UIHorizontal))
                         JoystickIndexWantsRight(jIndex);
-                    else if (p.GetNegativeButtonDown(ACTION_AXIS_X))
+                    else if (p.GetNegativeButtonDown(RwAction.UIHorizontal))
                         JoystickIndexWantsLeft(jIndex);
 
-                    if (p.GetButtonDown(ACTION_AXIS_Y))
+                    if (p.GetButtonDown(RwAction.UIVertical))
                         JoystickIndexWantsUp(jIndex);
-                    else if (p.GetNegativeButtonDown(ACTION_AXIS_Y))
+                    else if (p.GetNegativeButtonDown(RwAction.UIVertical))
                         JoystickIndexWantsDown(jIndex);
 
                     // single player wants to cycle back and forth in the start menu with a select and start key
                     if (_team.IsSinglePlayer)
                     {
-                        if (p.GetButtonDown(ACTION_RIGHT_SHOULDER))
+                        if (p.GetButtonDown(RwAction.RightBumper))
                         {
                             int teamMemberIndex = _team.RewiredPlayerIDToMemberIndex(jIndex);
                             TeamMemberIndexWantsColorCycle(teamMemberIndex);
                         }
 
-                        if (p.GetButtonDown(ACTION_LEFT_SHOULDER))
+                        if (p.GetButtonDown(RwAction.LeftBumper))
                         {
                             int teamMemberIndex = _team.RewiredPlayerIDToMemberIndex(jIndex) + 1; // +1 alternate
                             TeamMemberIndexWantsColorCycle(teamMemberIndex);
@@ -286,20 +277,20 @@ namespace DalviBex.Joggernauts
                     // If multiple players, only cycle team member's own character's color
                     else
                     {
-                        if (p.GetButtonDown(ACTION_COLOR_CYCLE))
+                        if (p.GetButtonDown(RwAction.UIAction2))
                         {
                             int teamMemberIndex = _team.RewiredPlayerIDToMemberIndex(jIndex);
                             TeamMemberIndexWantsColorCycle(teamMemberIndex);
                         }
                     }
 
-                    if (p.GetButtonDown(ACTION_CANCEL))
+                    if (p.GetButtonDown(RwAction.UICancel))
                     {
                         // Possible the joystick index just selected exitApp so somebody loses any ability to control the menu
                         if (!JoystickIndexWantsCancel(jIndex))
                             return;
                     }
-                    else if (p.GetButtonDown(ACTION_CONFIRM))
+                    else if (p.GetButtonDown(RwAction.UISubmit))
                     {
                         // User Ok can return false to stop control
                         if (!JoystickIndexWantsConfirmOrContinue(jIndex))

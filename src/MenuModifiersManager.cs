@@ -14,10 +14,6 @@ namespace DalviBex.Joggernauts
             OverallType = 0, Hearts, Checkpoints, Speed, None
         }
 
-        private const int ActionCloseAndSave = 7;
-        private const int ActionResetDefaults = 19;
-        private const int ActionTabSelection = 4;
-
         private TypeOfModifier modifierSelected;
 
         [Header ("Refs")]
@@ -86,18 +82,18 @@ namespace DalviBex.Joggernauts
             }
             
             // check to save, reset, or navigate left/right.
-            if (rwPlayer.GetButtonDown (ActionCloseAndSave)) {
+            if (rwPlayer.GetButtonDown (RwAction.UISubmit)) {
                 CloseAndSavePressed(rwPlayer.id);
                 return false;
             }
 
-            if (rwPlayer.GetButtonDown (ActionResetDefaults)) {
+            if (rwPlayer.GetButtonDown (RwAction.UIAction2)) {
                 ResetToDefaultsPressed (rwPlayer.id);
                 return false;
             }
 
-            bool goNext = rwPlayer.GetButtonDown (ActionTabSelection);
-            bool goPrev = rwPlayer.GetNegativeButtonDown (ActionTabSelection);
+            bool goNext = rwPlayer.GetButtonDown (RwAction.UIHorizontal);
+            bool goPrev = rwPlayer.GetNegativeButtonDown (RwAction.UIHorizontal);
             
             if (goNext || goPrev) {
                 HandleLeftOrRightPressed (goNext, goPrev);

@@ -117,12 +117,12 @@ namespace DalviBex.Joggernauts
 			{
 				return false;
 			}
-			if (rwPlayer.GetButtonDown(19))
+			if (rwPlayer.GetButtonDown(RwAction.UIAction2))
             {
             	ResetAllOptions(rwPlayer.id);
             	return false;
             }
-            else if (rwPlayer.GetButtonDown(7))
+            else if (rwPlayer.GetButtonDown(RwAction.UISubmit))
             {
             	CloseOptions();
             	return false;
@@ -130,7 +130,7 @@ namespace DalviBex.Joggernauts
             if (Debug.isDebugBuild)
             {
             	if (Input.GetKeyDown("9")
-            	|| rwPlayer.GetButtonDown(20))
+            	|| rwPlayer.GetButtonDown(RwAction.UIAction3))
             	{
             		DebugCheats.MajorlyRigSaveSlot(true, true, false, true);
             		return false;

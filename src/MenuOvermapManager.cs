@@ -128,7 +128,7 @@ namespace DalviBex.Joggernauts
         // MARK: - IPlayerInputHandler
         protected override bool HandlePlayerInput(Player rwPlayer) {
 			if(CoachManager.Instance.BlockingCoaching) {
-				if(rwPlayer.GetButtonDown(7) || rwPlayer.GetButtonDown(8)) {
+				if(rwPlayer.GetButtonDown(RwAction.UISubmit) || rwPlayer.GetButtonDown(RwAction.UICancel)) {
 					CoachManager.Instance.AdvanceBlockingOverlay();
 					return false;
 				}
@@ -142,16 +142,16 @@ namespace DalviBex.Joggernauts
 				// Don't let base menu buttons trigger in submenus.
 				return false;
 			}
-			if(rwPlayer.GetButtonDown(6)) { // Input: Y / Triangle
+			if(rwPlayer.GetButtonDown(RwAction.Start)) { // Input: Y / Triangle
 				NavigateToOvermapMenu(rwPlayer.id);
 				return false;
 			}
-			if(rwPlayer.GetButtonDown(19)) { // Input: L / L / Select
+			if(rwPlayer.GetButtonDown(RwAction.UIAction2)) { // Input: L / L / Select
 				SetupForMapScrolling(rwPlayer.id);
 				return false;
 			}
 			// Button: Modifiers
-			if(rwPlayer.GetButtonDown(20) && currentState == State.Normal) { // Input: R / R / Options
+			if(rwPlayer.GetButtonDown(RwAction.UIAction3) && currentState == State.Normal) { // Input: R / R / Options
 				ButtonPressedModifiersButton();
 				return false;
 			}

@@ -36,14 +36,14 @@ namespace DalviBex.Joggernauts {
         public void ButtonPressedScrollLeft()  {_scrollSpeed.x = -1f;}
 
         private void ScrollMapVertical(Player rwPlayer) {
-            float rightYAxisValue = rwPlayer.GetAxis(5);
+            float rightYAxisValue = rwPlayer.GetAxis(RwAction.UIVertical);
             if(rightYAxisValue > 0.05f || rightYAxisValue < -0.05f) {
                 _scrollSpeed.y =  rightYAxisValue * 0.5f;
             }
         }
         
         private void ScrollMapHorizontal(Player rwPlayer) {
-            float rightXAxisValue = rwPlayer.GetAxis(4);
+            float rightXAxisValue = rwPlayer.GetAxis(RwAction.UIHorizontal);
             if(rightXAxisValue > 0.05f || rightXAxisValue < -0.05f) {
                 _scrollSpeed.x = rightXAxisValue * 0.5f;
             }

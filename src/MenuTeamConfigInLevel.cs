@@ -37,14 +37,6 @@ namespace DalviBex.Joggernauts
         [FMODUnity.EventRef]
         public string controllerDropSFX;
 
-        // Rewired action ids
-        private const int RwActionStart = 6;
-        private const int RwActionContinue = 7;
-        private const int RwActionDrop = 19;
-        private const int RwActionPause = 20;
-        private const int RwActionJoinLeft = 21;
-        private const int RwActionJoinRight = 22;
-
         protected bool _warningPanelOpen;
 
         protected bool _confirmRestartPanelOpen;
@@ -198,9 +190,9 @@ namespace DalviBex.Joggernauts
 
                 if (rwPlayer.controllers.joystickCount == 0) {
                     if (
-                        (rwPlayer.GetButtonDown(RwActionJoinLeft) && rwPlayer.GetButton(RwActionJoinRight))
-				        || (rwPlayer.GetButtonDown(RwActionJoinRight) && rwPlayer.GetButton(RwActionJoinLeft))
-                        || (rwPlayer.id == 0 && rwPlayer.GetButtonDown(RwActionStart))
+                        (rwPlayer.GetButtonDown(RwAction.LeftBumper) && rwPlayer.GetButton(RwAction.RightBumper))
+				        || (rwPlayer.GetButtonDown(RwAction.RightBumper) && rwPlayer.GetButton(RwAction.LeftBumper))
+                        || (rwPlayer.id == 0 && rwPlayer.GetButtonDown(RwAction.Start))
                     )
                     {
                         if (_team.RewiredPlayerIDToMemberIndex(rwPlayerId) == JoggernautsJoystickManager.unassignedIndex)
@@ -212,7 +204,7 @@ namespace DalviBex.Joggernauts
                             JoystickWantsDeactivation(rwPlayerId);
                         }
                     }
-                    else if (rwPlayer.GetButtonDown(RwActionContinue))
+                    else if (rwPlayer.GetButtonDown(RwAction.UISubmit))
                     {
                         if (!MemberWantsContinue(_team.MemberWithRwPlayerId(rwPlayerId)))
                         {
@@ -221,18 +213,18 @@ namespace DalviBex.Joggernauts
                     }
 
                 }else {
-                    bool pauseButtonPressed = rwPlayer.GetButtonDown(RwActionContinue);
+                    bool pauseButtonPressed = rwPlayer.GetButtonDown(RwAction.UISubmit);
                     bool alternatePauseButtonPressed = false;
                     if (LocalizationAndPlatform.Instance.displayedPlatform == Platform.nintendoSwitch)
                     {
-                        if (rwPlayer.GetButtonDown(RwActionStart))
+                        if (rwPlayer.GetButtonDown(RwAction.Start))
                         {
                             alternatePauseButtonPressed = true;
                         }
                     }
                     else if (LocalizationAndPlatform.Instance.displayedPlatform == Platform.pc)
                     {
-                        if (rwPlayer.GetButtonDown(RwActionPause))
+                        if (rwPlayer.GetButtonDown(RwAction.UIAction3))
                         {
                             alternatePauseButtonPressed = true;
                         }
@@ -264,13 +256,13 @@ namespace DalviBex.Joggernauts
                         continue;
                     }
                     if (
-                        (LocalizationAndPlatform.Instance.displayedPlatform == Platform.nintendoSwitch && rwPlayer.GetButton(RwActionJoinLeft) && rwPlayer.GetButton(RwActionJoinRight))
-                        || (LocalizationAndPlatform.Instance.displayedPlatform == Platform.pc                    && rwPlayer.GetButtonDown(RwActionStart))
+                        (LocalizationAndPlatform.Instance.displayedPlatform == Platform.nintendoSwitch && rwPlayer.GetButton(RwAction.LeftBumper) && rwPlayer.GetButton(RwAction.RightBumper))
+                        || (LocalizationAndPlatform.Instance.displayedPlatform == Platform.pc                    && rwPlayer.GetButtonDown(RwAction.Start))
                     )
                     {
                         JoystickWantsActivation(rwPlayerId);
                     }
-                    else if (rwPlayer.GetButtonDown(RwActionDrop))
+                    else if (rwPlayer.GetButtonDown(RwAction.UIAction2))
                     {
                         JoystickWantsDeactivation(rwPlayerId);
                     }

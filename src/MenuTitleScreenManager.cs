@@ -6,16 +6,11 @@ namespace DalviBex.Joggernauts
 {
     public class MenuTitleScreenManager : ManagedMenu<MenuTitleScreenManager>, IHandlesJoystickAssertFailure, IManagedMenu
     {
-        // Rewired action ids
-        private const int RwActionStart = 6;
-        private const int RwActionJoinLeft = 21;
-        private const int RwActionJoinRight = 22;
-
         protected override bool HandlePlayerInput(Player rwPlayer)
         {
             if (
-                (LocalizationAndPlatform.Instance.displayedPlatform == Platform.nintendoSwitch && rwPlayer.GetButton(RwActionJoinLeft) && rwPlayer.GetButton(RwActionJoinRight))
-                || (LocalizationAndPlatform.Instance.displayedPlatform == Platform.pc && rwPlayer.GetButtonDown(RwActionStart))
+                (LocalizationAndPlatform.Instance.displayedPlatform == Platform.nintendoSwitch && rwPlayer.GetButton(RwAction.LeftBumper) && rwPlayer.GetButton(RwAction.RightBumper))
+                || (LocalizationAndPlatform.Instance.displayedPlatform == Platform.pc && rwPlayer.GetButtonDown(RwAction.Start))
             )
             {
                 ButtonPressedMenuTitleStart();

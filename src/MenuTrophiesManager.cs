@@ -14,9 +14,6 @@ namespace DalviBex.Joggernauts
         public MenuTrophiesRow[] rows;
         public GameObject backButton;
 
-        // Rewired action id
-        private const int RwActionSteerHorizontal = 4;
-
         private int _worldIndex;
 
         protected override void Awake()
@@ -41,7 +38,7 @@ namespace DalviBex.Joggernauts
                 return false;
             }
 
-            if (rwPlayer.GetButtonDown(RwActionSteerHorizontal))
+            if (rwPlayer.GetButtonDown(RwAction.UIHorizontal))
             {
                 _worldIndex++;
                 if (_worldIndex > JoggernautsStoryInfo.NumberOfWorlds - 1)
@@ -53,7 +50,7 @@ namespace DalviBex.Joggernauts
                 ShowTrophyListForTrophyIndex();
                 return false;
             }
-            if (rwPlayer.GetNegativeButtonDown(RwActionSteerHorizontal))
+            if (rwPlayer.GetNegativeButtonDown(RwAction.UIHorizontal))
             {
                 _worldIndex--;
                 if (_worldIndex < 0)

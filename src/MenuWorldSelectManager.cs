@@ -108,7 +108,7 @@ namespace DalviBex.Joggernauts
 				return false;
 			}
 			
-			if (rwPlayer.GetButtonDown(19))
+			if (rwPlayer.GetButtonDown(RwAction.UIAction2))
 			{
 				GoToTrophiesScreen();
 				return false;

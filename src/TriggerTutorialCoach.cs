@@ -80,7 +80,7 @@ namespace DalviBex.Joggernauts
 					for (int i = 0; i < ReInput.players.playerCount; i++)
 					{
 						Player p = ReInput.players.GetPlayer(i);
-						if (p.GetButtonDown(7))
+						if (p.GetButtonDown(RwAction.UISubmit))
 							done = true;
 					}
 				}
