@@ -168,145 +168,145 @@ namespace DalviBex.Joggernauts
 
 		private void SetupFromOptions()
 		{
-			this.musicVolumeSlider.value = this.data.musicVolume;
-            this.sfxVolumeSlider.value = this.data.sfxVolume;
-			this.screenshakeSlider.value = this.data.screenshake;
-			this.milkshakeSlider.value = this.data.milkshake;
-			this.rumbleOnToggle.isOn = this.data.wantsRumble;
-			this.rumbleOffToggle.isOn = !this.data.wantsRumble;
+			musicVolumeSlider.value = data.musicVolume;
+            sfxVolumeSlider.value = data.sfxVolume;
+			screenshakeSlider.value = data.screenshake;
+			milkshakeSlider.value = data.milkshake;
+			rumbleOnToggle.isOn = data.wantsRumble;
+			rumbleOffToggle.isOn = !data.wantsRumble;
 			int antiAliasing = JoggernautsGraphics.GetAntiAliasing();
-			this.antiAliasing4xToggle.isOn = (antiAliasing == 4);
-			this.antiAliasing2xToggle.isOn = (antiAliasing == 2);
-			this.antiAliasingOffToggle.isOn = (antiAliasing == 0);
+			antiAliasing4xToggle.isOn = (antiAliasing == 4);
+			antiAliasing2xToggle.isOn = (antiAliasing == 2);
+			antiAliasingOffToggle.isOn = (antiAliasing == 0);
 			for (int i = 0; i < Screen.resolutions.Length; i++)
 			{
 				Resolution resolution = Screen.resolutions[i];
 				if (resolution.width == Screen.width)
 				{
-					this._realResolutionsIndex = i;
+					_realResolutionsIndex = i;
 					break;
 				}
 			}
-			this._lastResolutionPickerIndex = 0;
-			this.ResolutionPickerChange(0);
-			this.SetupExplicitNavigation();
+			_lastResolutionPickerIndex = 0;
+			ResolutionPickerChange(0);
+			SetupExplicitNavigation();
 		}
 
 		private void SetupExplicitNavigation()
 		{
-			UnityEngine.UI.Navigation navigation = this.sfxVolumeSlider.navigation;
-			UnityEngine.UI.Navigation navigation2 = this.screenshakeSlider.navigation;
-			navigation.mode = UnityEngine.UI.Navigation.Mode.Explicit;
-			navigation2.mode = UnityEngine.UI.Navigation.Mode.Explicit;
+			Navigation sfxNavigation = sfxVolumeSlider.navigation;
+			Navigation screenshakeNavigation = screenshakeSlider.navigation;
+			sfxNavigation.mode = Navigation.Mode.Explicit;
+			screenshakeNavigation.mode = Navigation.Mode.Explicit;
 			if (data.wantsRumble)
 			{
-				navigation.selectOnDown = this.rumbleOnToggle;
-				navigation2.selectOnUp = this.rumbleOnToggle;
+				sfxNavigation.selectOnDown = rumbleOnToggle;
+				screenshakeNavigation.selectOnUp = rumbleOnToggle;
 			}
 			else
 			{
-				navigation.selectOnDown = this.rumbleOffToggle;
-				navigation2.selectOnUp = this.rumbleOffToggle;
+				sfxNavigation.selectOnDown = rumbleOffToggle;
+				screenshakeNavigation.selectOnUp = rumbleOffToggle;
 			}
-			navigation.selectOnUp = this.musicVolumeSlider;
-			navigation2.selectOnDown = this.milkshakeSlider;
-			this.sfxVolumeSlider.navigation = navigation;
-			this.screenshakeSlider.navigation = navigation2;
-			UnityEngine.UI.Navigation navigation3 = this.milkshakeSlider.navigation;
-			UnityEngine.UI.Navigation navigation4 = this.creditsButton.navigation;
-			UnityEngine.UI.Navigation navigation5 = this.antiAliasing4xToggle.navigation;
-			UnityEngine.UI.Navigation navigation6 = this.antiAliasing2xToggle.navigation;
-			UnityEngine.UI.Navigation navigation7 = this.antiAliasingOffToggle.navigation;
-			UnityEngine.UI.Navigation navigation8 = this.resolution0Toggle.navigation;
-			UnityEngine.UI.Navigation navigation9 = this.resolution1Toggle.navigation;
-			UnityEngine.UI.Navigation navigation10 = this.resolution2Toggle.navigation;
-			navigation3.mode = UnityEngine.UI.Navigation.Mode.Explicit;
-			navigation4.mode = UnityEngine.UI.Navigation.Mode.Explicit;
-			navigation5.mode = UnityEngine.UI.Navigation.Mode.Explicit;
-			navigation6.mode = UnityEngine.UI.Navigation.Mode.Explicit;
-			navigation7.mode = UnityEngine.UI.Navigation.Mode.Explicit;
-			navigation8.mode = UnityEngine.UI.Navigation.Mode.Explicit;
-			navigation9.mode = UnityEngine.UI.Navigation.Mode.Explicit;
-			navigation10.mode = UnityEngine.UI.Navigation.Mode.Explicit;
-			navigation3.selectOnDown = this.GetLastResolutionToggle();
-			navigation5.selectOnUp = this.GetLastResolutionToggle();
-			navigation6.selectOnUp = this.GetLastResolutionToggle();
-			navigation7.selectOnUp = this.GetLastResolutionToggle();
-			navigation8.selectOnDown = this.GetLastAntiAliasingToggle();
-			navigation9.selectOnDown = this.GetLastAntiAliasingToggle();
-			navigation10.selectOnDown = this.GetLastAntiAliasingToggle();
-			navigation4.selectOnUp = this.GetLastAntiAliasingToggle();
-			this.milkshakeSlider.navigation = navigation3;
-			this.antiAliasing4xToggle.navigation = navigation5;
-			this.antiAliasing2xToggle.navigation = navigation6;
-			this.antiAliasingOffToggle.navigation = navigation7;
-			this.resolution0Toggle.navigation = navigation8;
-			this.resolution1Toggle.navigation = navigation9;
-			this.resolution2Toggle.navigation = navigation10;
-			this.creditsButton.navigation = navigation4;
+			sfxNavigation.selectOnUp = musicVolumeSlider;
+			screenshakeNavigation.selectOnDown = milkshakeSlider;
+			sfxVolumeSlider.navigation = sfxNavigation;
+			screenshakeSlider.navigation = screenshakeNavigation;
+			Navigation milkshakeNavigation = milkshakeSlider.navigation;
+			Navigation creditsNavigation = creditsButton.navigation;
+			Navigation antiAliasing4xNavigation = antiAliasing4xToggle.navigation;
+			Navigation antiAliasing2xNavigation = antiAliasing2xToggle.navigation;
+			Navigation antiAliasingOffNavigation = antiAliasingOffToggle.navigation;
+			Navigation resolution0Navigation = resolution0Toggle.navigation;
+			Navigation resolution1Navigation = resolution1Toggle.navigation;
+			Navigation resolution2Navigation = resolution2Toggle.navigation;
+			milkshakeNavigation.mode = Navigation.Mode.Explicit;
+			creditsNavigation.mode = Navigation.Mode.Explicit;
+			antiAliasing4xNavigation.mode = Navigation.Mode.Explicit;
+			antiAliasing2xNavigation.mode = Navigation.Mode.Explicit;
+			antiAliasingOffNavigation.mode = Navigation.Mode.Explicit;
+			resolution0Navigation.mode = Navigation.Mode.Explicit;
+			resolution1Navigation.mode = Navigation.Mode.Explicit;
+			resolution2Navigation.mode = Navigation.Mode.Explicit;
+			milkshakeNavigation.selectOnDown = GetLastResolutionToggle();
+			antiAliasing4xNavigation.selectOnUp = GetLastResolutionToggle();
+			antiAliasing2xNavigation.selectOnUp = GetLastResolutionToggle();
+			antiAliasingOffNavigation.selectOnUp = GetLastResolutionToggle();
+			resolution0Navigation.selectOnDown = GetLastAntiAliasingToggle();
+			resolution1Navigation.selectOnDown = GetLastAntiAliasingToggle();
+			resolution2Navigation.selectOnDown = GetLastAntiAliasingToggle();
+			creditsNavigation.selectOnUp = GetLastAntiAliasingToggle();
+			milkshakeSlider.navigation = milkshakeNavigation;
+			antiAliasing4xToggle.navigation = antiAliasing4xNavigation;
+			antiAliasing2xToggle.navigation = antiAliasing2xNavigation;
+			antiAliasingOffToggle.navigation = antiAliasingOffNavigation;
+			resolution0Toggle.navigation = resolution0Navigation;
+			resolution1Toggle.navigation = resolution1Navigation;
+			resolution2Toggle.navigation = resolution2Navigation;
+			creditsButton.navigation = creditsNavigation;
 		}
 
 		private void SetupOutroVisible()
 		{
 			if (MenuPersistentData.Instance.currentMode == GameMode.Options
-				&& (MenuPersistentData.Instance.CurrentSaveHasSeenOutro() || (Debug.isDebugBuild && this.data.milkshake > 0.75f && this.data.milkshake < 0.85f)))
+				&& (MenuPersistentData.Instance.CurrentSaveHasSeenOutro() || (Debug.isDebugBuild && data.milkshake > 0.75f && data.milkshake < 0.85f)))
 			{
-				this.outroButtonParent.SetActive(true);
-				this.placeholder.SetActive(false);
+				outroButtonParent.SetActive(true);
+				placeholder.SetActive(false);
 			}
 			else
 			{
-				this.outroButtonParent.SetActive(false);
-				this.placeholder.SetActive(true);
+				outroButtonParent.SetActive(false);
+				placeholder.SetActive(true);
 			}
 			if (Debug.isDebugBuild)
 			{
-				if (this.data.milkshake > 0.25f && this.data.milkshake < 0.35f)
+				if (data.milkshake > 0.25f && data.milkshake < 0.35f)
 				{
-					this.postlevelButtonsParent.SetActive(true);
-					this.outroButtonParent.SetActive(true);
-					this.placeholder.SetActive(false);
+					postlevelButtonsParent.SetActive(true);
+					outroButtonParent.SetActive(true);
+					placeholder.SetActive(false);
 				}
 				else
 				{
-					this.postlevelButtonsParent.SetActive(false);
+					postlevelButtonsParent.SetActive(false);
 				}
 			}
 		}
 
 		public void SliderValueChanged(Slider slider)
 		{
-			this.dataIsDirty = true;
-			if (slider == this.musicVolumeSlider)
+			dataIsDirty = true;
+			if (slider == musicVolumeSlider)
 			{
-				this.data.musicVolume = slider.value;
+				data.musicVolume = slider.value;
 				MenuPersistentData.Instance.SaveSlotData.options.musicVolume = slider.value;
 				MenuPersistentData.Instance.SetFMODVolumesBasedOnSaveSlotData();
 			}
-			else if (slider == this.sfxVolumeSlider)
+			else if (slider == sfxVolumeSlider)
 			{
-				this.data.sfxVolume = slider.value;
+				data.sfxVolume = slider.value;
 				MenuPersistentData.Instance.SaveSlotData.options.sfxVolume = slider.value;
 				MenuPersistentData.Instance.SetFMODVolumesBasedOnSaveSlotData();
 				RuntimeManager.PlayOneShot(sfxVolumeChange);
 			}
-			else if (slider == this.screenshakeSlider)
+			else if (slider == screenshakeSlider)
             {
-            	this.data.screenshake = slider.value;
+            	data.screenshake = slider.value;
             }
-            else if (slider == this.milkshakeSlider)
+            else if (slider == milkshakeSlider)
             {
-            	this.data.milkshake = slider.value;
+            	data.milkshake = slider.value;
             }
 		}
 
 		public void SetRumbleOn()
 		{
-			this.dataIsDirty = true;
-			this.data.wantsRumble = true;
-			this.SetupExplicitNavigation();
-			this.rumbleToggleOnDeselectedText.color = this.toggleOffColorSelected;
-			this.rumbleToggleOffDeselectedText.color = this.toggleOffColorSelected;
+			dataIsDirty = true;
+			data.wantsRumble = true;
+			SetupExplicitNavigation();
+			rumbleToggleOnDeselectedText.color = toggleOffColorSelected;
+			rumbleToggleOffDeselectedText.color = toggleOffColorSelected;
 			for (int i = 0; i < ReInput.players.playerCount; i++)
 			{
 				Player rwPlayer = ReInput.players.GetPlayer(i);
@@ -317,40 +317,40 @@ namespace DalviBex.Joggernauts
 
 		public void SetRumbleOff()
 		{
-			this.dataIsDirty = true;
-			this.data.wantsRumble = false;
-			this.SetupExplicitNavigation();
-			this.rumbleToggleOnDeselectedText.color = this.toggleOffColorSelected;
-			this.rumbleToggleOffDeselectedText.color = this.toggleOffColorSelected;
+			dataIsDirty = true;
+			data.wantsRumble = false;
+			SetupExplicitNavigation();
+			rumbleToggleOnDeselectedText.color = toggleOffColorSelected;
+			rumbleToggleOffDeselectedText.color = toggleOffColorSelected;
 		}
 
 		public void SetRumbleDeselected()
 		{
-			this.rumbleToggleOnDeselectedText.color = this.toggleOffColorDeselected;
-			this.rumbleToggleOffDeselectedText.color = this.toggleOffColorDeselected;
+			rumbleToggleOnDeselectedText.color = toggleOffColorDeselected;
+			rumbleToggleOffDeselectedText.color = toggleOffColorDeselected;
 		}
 
 		public void SetResolution(int index)
 		{
-			this.ResolutionPickerChange(index);
-			JoggernautsGraphics.SetResolutionWidth(Screen.resolutions[this._realResolutionsIndex].width);
+			ResolutionPickerChange(index);
+			JoggernautsGraphics.SetResolutionWidth(Screen.resolutions[_realResolutionsIndex].width);
 			JoggernautsGraphics.ApplyResolution();
-			this.SetupExplicitNavigation();
-			this.resolutionToggle0DeselectedText.color = this.toggleOffColorSelected;
-			this.resolutionToggle1DeselectedText.color = this.toggleOffColorSelected;
-			this.resolutionToggle2DeselectedText.color = this.toggleOffColorSelected;
+			SetupExplicitNavigation();
+			resolutionToggle0DeselectedText.color = toggleOffColorSelected;
+			resolutionToggle1DeselectedText.color = toggleOffColorSelected;
+			resolutionToggle2DeselectedText.color = toggleOffColorSelected;
 		}
 
 		public void SetResolutionDeselected()
 		{
-			this.resolutionToggle0DeselectedText.color = this.toggleOffColorDeselected;
-			this.resolutionToggle1DeselectedText.color = this.toggleOffColorDeselected;
-			this.resolutionToggle2DeselectedText.color = this.toggleOffColorDeselected;
+			resolutionToggle0DeselectedText.color = toggleOffColorDeselected;
+			resolutionToggle1DeselectedText.color = toggleOffColorDeselected;
+			resolutionToggle2DeselectedText.color = toggleOffColorDeselected;
 		}
 
 		private void ResolutionPickerChange(int index)
 		{
-			if (this._lastResolutionPickerIndex == 0)
+			if (_lastResolutionPickerIndex == 0)
 			{
 				if (index == 1)
 				{
@@ -361,7 +361,7 @@ namespace DalviBex.Joggernauts
 					_realResolutionsIndex--;
 				}
 			}
-			else if (this._lastResolutionPickerIndex == 1)
+			else if (_lastResolutionPickerIndex == 1)
 			{
 				if (index == 2)
 				{
@@ -372,7 +372,7 @@ namespace DalviBex.Joggernauts
 					_realResolutionsIndex--;
 				}
 			}
-			else if (this._lastResolutionPickerIndex == 2)
+			else if (_lastResolutionPickerIndex == 2)
 			{
 				if (index == 0)
 				{
@@ -383,59 +383,56 @@ namespace DalviBex.Joggernauts
 					_realResolutionsIndex--;
 				}
 			}
-			if (this._realResolutionsIndex < 0)
+			if (_realResolutionsIndex < 0)
 			{
-				this._realResolutionsIndex = Screen.resolutions.Length - 1;
+				_realResolutionsIndex = Screen.resolutions.Length - 1;
 			}
-			else if (this._realResolutionsIndex >= Screen.resolutions.Length)
+			else if (_realResolutionsIndex >= Screen.resolutions.Length)
 			{
-				this._realResolutionsIndex = 0;
+				_realResolutionsIndex = 0;
 			}
-			this._lastResolutionPickerIndex = index;
-			this.resolution0Toggle.isOn = (this._lastResolutionPickerIndex == 0);
-			this.resolution1Toggle.isOn = (this._lastResolutionPickerIndex == 1);
-			this.resolution2Toggle.isOn = (this._lastResolutionPickerIndex == 2);
-			this.resolution0Toggle.GetComponent<RectTransform>().anchoredPosition = new Vector3((this._lastResolutionPickerIndex != 0) ? 400f : 0f, 0f, 0f);
-			this.resolution1Toggle.GetComponent<RectTransform>().anchoredPosition = new Vector3((this._lastResolutionPickerIndex != 1) ? 400f : 0f, 0f, 0f);
-			this.resolution2Toggle.GetComponent<RectTransform>().anchoredPosition = new Vector3((this._lastResolutionPickerIndex != 2) ? 400f : 0f, 0f, 0f);
-			Text[] componentsInChildren = this.GetLastResolutionToggle().GetComponentsInChildren<Text>();
-			Text[] array = componentsInChildren;
-			for (int i = 0; i < array.Length; i++)
+			_lastResolutionPickerIndex = index;
+			resolution0Toggle.isOn = (_lastResolutionPickerIndex == 0);
+			resolution1Toggle.isOn = (_lastResolutionPickerIndex == 1);
+			resolution2Toggle.isOn = (_lastResolutionPickerIndex == 2);
+			resolution0Toggle.GetComponent<RectTransform>().anchoredPosition = new Vector3((_lastResolutionPickerIndex != 0) ? 400f : 0f, 0f, 0f);
+			resolution1Toggle.GetComponent<RectTransform>().anchoredPosition = new Vector3((_lastResolutionPickerIndex != 1) ? 400f : 0f, 0f, 0f);
+			resolution2Toggle.GetComponent<RectTransform>().anchoredPosition = new Vector3((_lastResolutionPickerIndex != 2) ? 400f : 0f, 0f, 0f);
+			foreach (Text label in GetLastResolutionToggle().GetComponentsInChildren<Text>())
 			{
-				Text obj = array[i];
-				Resolution resolution = Screen.resolutions[this._realResolutionsIndex];
-				obj.text = resolution.width + "x" + resolution.height;
+				Resolution resolution = Screen.resolutions[_realResolutionsIndex];
+				label.text = resolution.width + "x" + resolution.height;
 			}
 		}
 
 		private Toggle GetLastResolutionToggle()
 		{
-			if (this._lastResolutionPickerIndex == 0)
+			if (_lastResolutionPickerIndex == 0)
 			{
-				return this.resolution0Toggle;
+				return resolution0Toggle;
 			}
-			if (this._lastResolutionPickerIndex == 1)
+			if (_lastResolutionPickerIndex == 1)
 			{
-				return this.resolution1Toggle;
+				return resolution1Toggle;
 			}
-			return this.resolution2Toggle;
+			return resolution2Toggle;
 		}
 
 		public void SetAntiAliasing(int value)
 		{
 			JoggernautsGraphics.SetAntiAliasing(value);
 			JoggernautsGraphics.ApplyAntiAliasing();
-			this.SetupExplicitNavigation();
-			this.antiAliasingToggle4xDeselectedText.color = this.toggleOffColorSelected;
-			this.antiAliasingToggle2xDeselectedText.color = this.toggleOffColorSelected;
-			this.antiAliasingToggleOffDeselectedText.color = this.toggleOffColorSelected;
+			SetupExplicitNavigation();
+			antiAliasingToggle4xDeselectedText.color = toggleOffColorSelected;
+			antiAliasingToggle2xDeselectedText.color = toggleOffColorSelected;
+			antiAliasingToggleOffDeselectedText.color = toggleOffColorSelected;
 		}
 
 		public void SetAntiAliasingDeselected()
 		{
-			this.antiAliasingToggle4xDeselectedText.color = this.toggleOffColorDeselected;
-			this.antiAliasingToggle2xDeselectedText.color = this.toggleOffColorDeselected;
-			this.antiAliasingToggleOffDeselectedText.color = this.toggleOffColorDeselected;
+			antiAliasingToggle4xDeselectedText.color = toggleOffColorDeselected;
+			antiAliasingToggle2xDeselectedText.color = toggleOffColorDeselected;
+			antiAliasingToggleOffDeselectedText.color = toggleOffColorDeselected;
 		}
 
 		private Toggle GetLastAntiAliasingToggle()
@@ -443,13 +440,13 @@ namespace DalviBex.Joggernauts
 			int antiAliasing = JoggernautsGraphics.GetAntiAliasing();
 			if (antiAliasing == 4)
 			{
-				return this.antiAliasing4xToggle;
+				return antiAliasing4xToggle;
 			}
 			if (antiAliasing == 2)
 			{
-				return this.antiAliasing2xToggle;
+				return antiAliasing2xToggle;
 			}
-			return this.antiAliasingOffToggle;
+			return antiAliasingOffToggle;
 		}
 
 		public void MilkshakeSliderDeselected()
