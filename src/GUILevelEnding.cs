@@ -57,10 +57,10 @@ namespace DalviBex.Joggernauts
 
 		protected virtual void DetermineEnding(ShowLevelEnd fmodSource)
 		{
-			Boolean gotGold = false;
-			Boolean alreadyGotEitherGoldButNotBoth = false;
-			Boolean alreadyGotBothGolds = false;
-			Boolean alreadyGotBothSecrets = false;
+			Boolean alreadyGotGoldA = false;
+			Boolean alreadyGotGoldB = false;
+			Boolean alreadyGotSecretA = false;
+			Boolean alreadyGotSecretB = false;
 
 			Boolean levelHasTrophiesForCurrentStory = true;
 
@@ -68,11 +68,11 @@ namespace DalviBex.Joggernauts
 				JoggernautsLevelSaveData saveData = MenuPersistentData.Instance.GetCurrentLevelSaveData();
 
 				if(saveData != null) {
-					gotGold = saveData.didCompleteWithGoldTrophy1;
-					alreadyGotEitherGoldButNotBoth = saveData.didCompleteWithGoldTrophy2;
+					alreadyGotGoldA = saveData.didCompleteWithGoldTrophy1;
+					alreadyGotGoldB = saveData.didCompleteWithGoldTrophy2;
 
-					alreadyGotBothGolds = saveData.didCompleteWithSecretTrophy1;
-					alreadyGotBothSecrets = saveData.didCompleteWithSecretTrophy2;
+					alreadyGotSecretA = saveData.didCompleteWithSecretTrophy1;
+					alreadyGotSecretB = saveData.didCompleteWithSecretTrophy2;
 
 					Level level = JoggernautsStoryInfo.LevelLookup[saveData.identifier];
 					levelHasTrophiesForCurrentStory = level.trophyStoryLevel;
@@ -93,10 +93,10 @@ namespace DalviBex.Joggernauts
 				Image secretA = goldAndSecretTrophies.transform.Find("SecretA-Empty").GetComponent<Image>();
 				Image secretB = goldAndSecretTrophies.transform.Find("SecretB-Empty").GetComponent<Image>();
 
-				SetTrophy(goldA, currentSession.goldTrophyA, gotGold, goldASprite);
-				SetTrophy(goldB, currentSession.goldTrophyB, alreadyGotEitherGoldButNotBoth, goldBSprite);
-				SetTrophy(secretA, currentSession.secretTrophyA, alreadyGotBothGolds, secretASprite);
-				SetTrophy(secretB, currentSession.secretTrophyB, alreadyGotBothSecrets, secretBSprite);
+				SetTrophy(goldA, currentSession.goldTrophyA, alreadyGotGoldA, goldASprite);
+				SetTrophy(goldB, currentSession.goldTrophyB, alreadyGotGoldB, goldBSprite);
+				SetTrophy(secretA, currentSession.secretTrophyA, alreadyGotSecretA, secretASprite);
+				SetTrophy(secretB, currentSession.secretTrophyB, alreadyGotSecretB, secretBSprite);
 			} else {
 				goldTrophies.SetActive(true);
 				goldAndSecretTrophies.SetActive(false);
@@ -104,8 +104,8 @@ namespace DalviBex.Joggernauts
 				Image goldA = goldTrophies.transform.Find("GoldA-Empty").GetComponent<Image>();
 				Image goldB = goldTrophies.transform.Find("GoldB-Empty").GetComponent<Image>();
 
-				SetTrophy(goldA, currentSession.goldTrophyA, gotGold, goldASprite);
-				SetTrophy(goldB,currentSession.goldTrophyB, alreadyGotEitherGoldButNotBoth, goldBSprite);
+				SetTrophy(goldA, currentSession.goldTrophyA, alreadyGotGoldA, goldASprite);
+				SetTrophy(goldB,currentSession.goldTrophyB, alreadyGotGoldB, goldBSprite);
 			}
 
 			Boolean gotNormal, gotSecret, gotFitSession;

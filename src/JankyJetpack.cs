@@ -85,9 +85,8 @@ namespace DalviBex.Joggernauts
 
         protected override void HandleInput()
         {
-            var c = ((JoggernautsPlayableCharacter)_character);
-            var _inputManager = c.PlayerInput;
-            if (_inputManager == null)
+            var playerInput = ((JoggernautsPlayableCharacter)_character).PlayerInput;
+            if (playerInput == null)
             {
                 return;
             }
@@ -95,12 +94,12 @@ namespace DalviBex.Joggernauts
             // Holding jump calls JetpackStart every frame, and JetpackStart itself refuses while
             // grounded or while a normal jump is still available. Releasing jump calls
             // JetpackStop.
-            if (_inputManager.GetJump())
+            if (playerInput.GetJump())
             {
                 JetpackStart();
             }
 
-            if (!_inputManager.GetJump())
+            if (!playerInput.GetJump())
             {
                 JetpackStop();
             }

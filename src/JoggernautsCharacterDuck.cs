@@ -36,15 +36,14 @@ namespace DalviBex.Joggernauts
         /// </summary>
         protected override void HandleInput()
         {
-            var c = ((JoggernautsPlayableCharacter)_character);
-            var _inputManager = c.PlayerInput;
-            if (_inputManager == null)
+            var playerInput = ((JoggernautsPlayableCharacter)_character).PlayerInput;
+            if (playerInput == null)
             {
                 return;
             }
 
             // Only entering is handled here. Leaving is handled in CheckExitCrouch.
-            if (_inputManager.GetDuckAxis() < _threshold)
+            if (playerInput.GetDuckAxis() < _threshold)
             {
                 DuckStart();
             }
@@ -107,9 +106,8 @@ namespace DalviBex.Joggernauts
         /// </summary>
         protected override void CheckExitCrouch()
         {
-            var c = ((JoggernautsPlayableCharacter)_character);
-            var _inputManager = c.PlayerInput;
-            if (_inputManager == null)
+            var playerInput = ((JoggernautsPlayableCharacter)_character).PlayerInput;
+            if (playerInput == null)
             {
                 return;
             }
@@ -118,7 +116,7 @@ namespace DalviBex.Joggernauts
             if ((_movement.CurrentState == CharacterStates.MovementStates.Crouching) || (_movement.CurrentState == CharacterStates.MovementStates.Crawling))
             {
                 // if the character is not grounded, or if we've released the crouch button, we stop crouching
-                if (!_controller.State.IsGrounded || (_inputManager.GetDuckAxis() >= _threshold))
+                if (!_controller.State.IsGrounded || (playerInput.GetDuckAxis() >= _threshold))
                 {
                     // If the full-size collider would not fit, the character stays crouched, and
                     // the check repeats on the next frame until the space clears.

@@ -66,21 +66,20 @@ namespace DalviBex.Joggernauts
 
         protected override void HandleInput()
         {
-            var c = ((JoggernautsPlayableCharacter)_character);
-            var _inputManager = c.PlayerInput;
-            if (_inputManager == null)
+            var playerInput = ((JoggernautsPlayableCharacter)_character).PlayerInput;
+            if (playerInput == null)
             {
                 return;
             }
 
             // if the player presses the jump button
-            if (_inputManager.GetJumpDown())
+            if (playerInput.GetJumpDown())
             {
                 JumpStart();
             }
 
             // if the player releases the jump button
-            if (!_inputManager.GetJump())
+            if (!playerInput.GetJump())
             {
                 JumpStop();
             }

@@ -21,8 +21,8 @@ namespace DalviBex.Joggernauts
         protected override void HandleInput()
         {
             var c = ((JoggernautsPlayableCharacter)_character);
-            var _inputManager = c.PlayerInput;
-            if (_inputManager == null)
+            var playerInput = c.PlayerInput;
+            if (playerInput == null)
             {
                 return;
             }
@@ -39,20 +39,20 @@ namespace DalviBex.Joggernauts
                 return;
             }
             else if (!JoggernautsJoystickManager.SystemPauseUnpausePressed()
-                && (_inputManager.GetPauseDown()
-                    || (JoggernautsGameManager.JogInstance.Paused && _inputManager.Rewired.GetButtonDown("UICancel"))
-                    || (JoggernautsGameManager.JogInstance.Paused && _inputManager.Rewired.GetButtonDown("Start"))))
+                && (playerInput.GetPauseDown()
+                    || (JoggernautsGameManager.JogInstance.Paused && playerInput.Rewired.GetButtonDown("UICancel"))
+                    || (JoggernautsGameManager.JogInstance.Paused && playerInput.Rewired.GetButtonDown("Start"))))
             {
                 if (!JoggernautsGameManager.JogInstance.Paused)
                 {
                     // Before pausing, this player takes menu control. While paused, control stays
                     // where it is.
-                    JoggernautsJoystickManager.Instance.GiveMenuControlToRewiredPlayerId(_inputManager.Rewired.id);
+                    JoggernautsJoystickManager.Instance.GiveMenuControlToRewiredPlayerId(playerInput.Rewired.id);
                 }
 
                 // While paused, another player's press returns here, so only the player who paused
                 // can unpause.
-                if (JoggernautsJoystickManager.MenuRewiredPlayerId != _inputManager.Rewired.id)
+                if (JoggernautsJoystickManager.MenuRewiredPlayerId != playerInput.Rewired.id)
                 {
                     return;
                 }

@@ -40,12 +40,12 @@ namespace DalviBex.Joggernauts
 			}
 
 			var idealResFound = false;
-			var applyResolutionWidth = Screen.resolutions[0];
+			var applyResolution = Screen.resolutions[0];
 
 			for (var i = 0; i < Screen.resolutions.Length; i++) {
 				if (Screen.resolutions[i].width == prefsWidth) {
 					idealResFound = true;
-					applyResolutionWidth = Screen.resolutions[i];
+					applyResolution = Screen.resolutions[i];
 					break;
 				}
 			}
@@ -58,15 +58,15 @@ namespace DalviBex.Joggernauts
 					var newDelta = System.Math.Abs(prefsWidth - Screen.resolutions[i].width);
 
 					if (System.Math.Min(newDelta, minDelta) == newDelta) {
-						applyResolutionWidth = Screen.resolutions[i];
+						applyResolution = Screen.resolutions[i];
 						minDelta = newDelta;
 					}
 				}
 			}
 
-			SetResolutionWidth (applyResolutionWidth.width);
+			SetResolutionWidth (applyResolution.width);
 
-			Screen.SetResolution(applyResolutionWidth.width, applyResolutionWidth.height, Screen.fullScreen);
+			Screen.SetResolution(applyResolution.width, applyResolution.height, Screen.fullScreen);
 			var aspectForcers = FindObjectsOfType<Force_16_9_Aspect>();
 			if ((aspectForcers != null) && (aspectForcers.Length > 0)) {
 				aspectForcers[0].ReForceAllAspects(aspectForcers);

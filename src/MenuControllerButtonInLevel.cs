@@ -13,8 +13,8 @@ namespace DalviBex.Joggernauts {
 			base.SetupForConfirmedState(isFilled, keyboardRwPlayerId);
 			
 			if (!isFilled) {
-				Color t = new Color32(102, 102, 102, 255);
-				SetOffStateColor(isAdditionalPlayer ? t : Color.white);
+				Color additionalPlayerColor = new Color32(102, 102, 102, 255);
+				SetOffStateColor(isAdditionalPlayer ? additionalPlayerColor : Color.white);
 			}
 		}
 

@@ -304,9 +304,9 @@ namespace DalviBex.Joggernauts {
 
         // this is the coach alert for modifiers
         public bool CurrentSaveNeedsModifiersCoachTip() {
-            var newlyUnlockedWorld3 = SaveSlotData.storyProgress.GetSaveDataForLevel(LevelID.W1_0111);
+            var plainsLevelSaveData = SaveSlotData.storyProgress.GetSaveDataForLevel(LevelID.W1_0111);
 
-            return newlyUnlockedWorld3.didCompleteLevel  && !SaveSlotData.storyProgress.hasSeenCoachModifiersTip;
+            return plainsLevelSaveData.didCompleteLevel  && !SaveSlotData.storyProgress.hasSeenCoachModifiersTip;
         }
 
         public void SetHasSeenModifiersCoachTip() {

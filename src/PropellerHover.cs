@@ -56,14 +56,14 @@ namespace DalviBex.Joggernauts
 			if (hover && _needsStartPosAssignmentIn == -1)
 			{
 				float time = hoverInUnscaledTime ? Time.unscaledTime : Time.time;
-                Vector3 v = new Vector3(0, Mathf.Cos(speed * time) * amount, 0);
+                Vector3 hoverOffset = new Vector3(0, Mathf.Cos(speed * time) * amount, 0);
                 if (hoverLocal)
 				{
-					transform.localPosition = _startPos + v;
+					transform.localPosition = _startPos + hoverOffset;
 				}
 				else
 				{
-                    transform.position = _startPos + v;
+                    transform.position = _startPos + hoverOffset;
 				}
 			}
 		}

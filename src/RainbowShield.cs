@@ -49,8 +49,7 @@ namespace DalviBex.Joggernauts
             // Drop comes first, so the ambient loop stops and the backpack is reported as None
             // before the slot is cleared.
             Drop();
-            var c = ((JoggernautsPlayableCharacter)_character);
-            c.SlotPickup(null);
+            ((JoggernautsPlayableCharacter)_character).SlotPickup(null);
 
             return true;
         }
