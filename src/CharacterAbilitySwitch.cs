@@ -57,10 +57,6 @@ namespace DalviBex.Joggernauts {
 		public string switchedBackwardsRumble = "switched-backwards";
 		public string cannotSwitchRumble = "cannot-switch";
 
-		public CharacterAbilitySwitch()
-        {
-		}
-
 		/// <summary>
 		/// On Awake(), we instantiate our particle effects and grab the character.
 		/// </summary>

@@ -157,8 +157,7 @@ namespace DalviBex.Joggernauts
 
             // Example: direction 1, MovementSpeed 5.714 and SpeedFactor 1 give a force of 5.714.
             // This force is set again every frame, which replaces any other horizontal force.
-            float movementFactor = _horizontalDirection * MovementSpeed * _controller.Parameters.SpeedFactor;
-            float horizontalMovementForce = movementFactor;
+            float horizontalMovementForce = _horizontalDirection * MovementSpeed * _controller.Parameters.SpeedFactor;
             _controller.SetHorizontalForce(horizontalMovementForce);
         }
 
@@ -228,7 +227,7 @@ namespace DalviBex.Joggernauts
             MMAnimator.UpdateAnimatorFloat(_animator, "Speed", Mathf.Abs(_horizontalDirection), _character._animatorParameters);
             // Walking is reported as false while the character is dead, even if the movement state
             // is still Walking.
-            MMAnimator.UpdateAnimatorBool(_animator, "Walking", (_movement.CurrentState == CharacterStates.MovementStates.Walking) && !(_condition.CurrentState == CharacterStates.CharacterConditions.Dead), _character._animatorParameters);
+            MMAnimator.UpdateAnimatorBool(_animator, "Walking", (_movement.CurrentState == CharacterStates.MovementStates.Walking) && _condition.CurrentState != CharacterStates.CharacterConditions.Dead, _character._animatorParameters);
 
             // Crummy timed animation blinks
             if (_willBlinkAt > 0)

@@ -14,7 +14,7 @@ namespace DalviBex.Joggernauts
 		public TextMeshProUGUI coachText;
 		public GameObject blockMouse;
 		public GameObject continueBtn;
-		public UnityEngine.UI.Image coachHead;
+		public Image coachHead;
 		public Sprite coachHeadDefault;
 		
 		[FMODUnity.EventRef]

@@ -228,7 +228,7 @@ namespace DalviBex.Joggernauts
 
 			if (numTargets > 0)
 			{
-				_averagePosition /= (float) numTargets;
+				_averagePosition /= numTargets;
 				_didMoveThisFrame = true;
 			}
 			else

@@ -84,9 +84,7 @@ namespace DalviBex.Joggernauts
 		}
 
 		public static void ApplyAntiAliasing() {
-			var value = GetAntiAliasing();
-
-			QualitySettings.antiAliasing = value;
+			QualitySettings.antiAliasing = GetAntiAliasing();
 		}
 	}
 }

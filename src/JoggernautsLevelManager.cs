@@ -88,7 +88,7 @@ namespace DalviBex.Joggernauts
 			LevelPnumIsPresent = new bool[5];
 
 			// Add our own spawn tester
-			spawnTester = (JoggernautsPlayableCharacter)Instantiate(spawnTester, new Vector3(0, 0), Quaternion.identity, transform);
+			spawnTester = Instantiate(spawnTester, new Vector3(0, 0), Quaternion.identity, transform);
 			spawnTester.IsTester = true;
 			spawnTester.LevelManager = this;
 			spawnTester.Team = Team;
@@ -257,8 +257,7 @@ namespace DalviBex.Joggernauts
 
 		protected virtual void StartBgMusic()
 		{
-			string levelMusic = backgroundMusicEvent;
-			MusicManAger.JogInstance.StartBackgroundMusicEvent(levelMusic);
+			MusicManAger.JogInstance.StartBackgroundMusicEvent(backgroundMusicEvent);
 		}
 
 		protected void UpdateTrophyAndCharHUD()
@@ -378,7 +377,7 @@ namespace DalviBex.Joggernauts
 			foreach (Character prefab in PlayerPrefabs)
 			{
 				// we instantiate the player
-				Character newPlayer = (Character)Instantiate(prefab, new Vector3(0, 0), Quaternion.identity, transform);
+				Character newPlayer = Instantiate(prefab, new Vector3(0, 0), Quaternion.identity, transform);
 				newPlayer.name = prefab.name;
 				Players.Add(newPlayer);
 
@@ -721,7 +720,7 @@ namespace DalviBex.Joggernauts
 			player.Controller.Sprite.color = new Color(0,0,0,0);
 
 			player.Freeze();
-			JoggernautsPlayableCharacter newPlayer = (JoggernautsPlayableCharacter)Instantiate(prefab, new Vector3(0, 0), Quaternion.identity, transform);
+			JoggernautsPlayableCharacter newPlayer = Instantiate(prefab, new Vector3(0, 0), Quaternion.identity, transform);
 			newPlayer.name = prefab.name;
 
 			SetupInstantiatedPlayableCharacter(newPlayer, player.pnum, player.PlayerID);
@@ -885,10 +884,9 @@ namespace DalviBex.Joggernauts
 					bool alreadyHadAllSecretTrophies = MenuPersistentData.Instance.CurrentSaveHasAllSecretTrophies();
 					bool alreadyHadAllBonusLevelsCompleted = MenuPersistentData.Instance.CurrentSaveHasAllBonusLevelsCompleted();
 
-					bool hadBonusCompleted = bonusCompleted;
 					bool hadAllBonusLevelsCompleted = MenuPersistentData.Instance.CurrentSaveHasAllBonusLevelsCompleted();
 
-					MenuPersistentData.Instance.CompleteCurrentLevelSave(hadBonusCompleted, TeamSession.orbsCount,
+					MenuPersistentData.Instance.CompleteCurrentLevelSave(bonusCompleted, TeamSession.orbsCount,
 						TeamSession.goldTrophyA, TeamSession.goldTrophyB,
 						TeamSession.secretTrophyA, TeamSession.secretTrophyB,
 						TeamSession.unlockedCharacterID);
@@ -1089,7 +1087,7 @@ namespace DalviBex.Joggernauts
 
 		protected override IEnumerator GotoLevelCo(string levelName) { yield return null; }
 
-		public override void SetCurrentCheckpoint(MoreMountains.CorgiEngine.CheckPoint newCheckPoint) { }
+		public override void SetCurrentCheckpoint(CheckPoint newCheckPoint) { }
 		protected override void CheckpointAssignment() { }
 		public override void FreezeCharacters() 
 		{

@@ -88,7 +88,7 @@ namespace DalviBex.Joggernauts
 		}
 
 		public void SetPreviousType() {
-			if (this.currentType == 0) {
+			if (this.currentType == JoggernautsModifierType.Easier) {
 				this.currentType = JoggernautsModifierType.Zachmode;
 			} else {
 				this.currentType -= 1;
@@ -189,7 +189,7 @@ namespace DalviBex.Joggernauts
 				return false;
 			if (this.checkpoints != otherData.checkpoints)
 				return false;
-			if (!object.Equals ((object)this.gameSpeed, (object)otherData.gameSpeed))
+			if (!object.Equals (this.gameSpeed, otherData.gameSpeed))
 				return false;
 			if (this.tinyJoggers != otherData.tinyJoggers)
 				return false;

@@ -12,7 +12,7 @@ namespace DalviBex.Joggernauts
 	{
 		/*  PUBLIC VARIABLES ***/
 
-		[MoreMountains.Tools.Information("WORLDS WILL BE OVERWRITTEN -- The worlds and their levels are defined in code, but the data is serializable so it can be edited in play mode. We could choose to stop defining it in code and do it in the editor, too, if we wanted.", MoreMountains.Tools.InformationAttribute.InformationType.Warning, true)]
+		[Information("WORLDS WILL BE OVERWRITTEN -- The worlds and their levels are defined in code, but the data is serializable so it can be edited in play mode. We could choose to stop defining it in code and do it in the editor, too, if we wanted.", InformationAttribute.InformationType.Warning, true)]
 		public bool heyListen = true;
 		public World[] worlds;
 

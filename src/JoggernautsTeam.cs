@@ -499,7 +499,7 @@ namespace DalviBex.Joggernauts
 				IsSinglePlayer = true;
 
 				// add a second member for the single device for singleplayer
-				AddMemberForJoystick(-1, teamMembers[0].joystickType, teamMembers[0].rewiredPlayerInputName);
+				AddMemberForJoystick(JoggernautsJoystickManager.unassignedIndex, teamMembers[0].joystickType, teamMembers[0].rewiredPlayerInputName);
 				if(inLevel && LastFinalizedCopy != null) {
 					// use our last finalize character preferences and correct our playable character with the right prefab
 					if(teamMembers[0].character != LastFinalizedCopy.teamMembers[0].character 

@@ -43,7 +43,7 @@ namespace DalviBex.Joggernauts
             if (JoggernautsSceneManager.CurrentMenu != null) {
                 Debug.LogError("Setting CurrentMenu when it is not null");
             }
-            JoggernautsSceneManager.CurrentMenu = (IManagedMenu)this;
+            JoggernautsSceneManager.CurrentMenu = this;
 
             RegisterHandlingOnEnable();
         }
@@ -62,7 +62,7 @@ namespace DalviBex.Joggernauts
 
         public virtual void RegisterHandlingOnEnable()
         {
-            JoggernautsJoystickManager.Instance.CurrentFailureHandler = (IHandlesJoystickAssertFailure)this;
+            JoggernautsJoystickManager.Instance.CurrentFailureHandler = this;
             // This will defer the asserts until we actually network with Rewired which needs to be after the AAB restore player ids.
             JoggernautsJoystickManager.Instance.DoAnyDelayedJoystickAsserts();
         }

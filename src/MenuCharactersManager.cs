@@ -455,7 +455,7 @@ namespace DalviBex.Joggernauts
         private JoggernautsCharacter PrefabInstanceForMemberAndPosition(JoggernautsTeamMember member, Vector3 position)
         {
             JoggernautsCharacter prefab = buttonsByCharacter[member.character].playableCharacterPrefab;
-            JoggernautsCharacter instance = Instantiate(prefab, position, Quaternion.identity) as JoggernautsCharacter;
+            JoggernautsCharacter instance = Instantiate(prefab, position, Quaternion.identity);
             instance.transform.SetParent(MenuPersistentData.Instance.transform);
             instance.transform.localScale = new Vector3(1.4f, 1.4f, 1.4f);      // Make them a bit bigger for the menu
             instance.pnum = (uint)member.color;                     // Will be refreshed to the correct values immediately afterwards.

@@ -49,7 +49,7 @@ namespace DalviBex.Joggernauts {
 
 		public override void GoBack() {
 			base.GoBack();
-			JoystickWantsBack(-1);
+			JoystickWantsBack(JoggernautsJoystickManager.unassignedIndex);
 		}
 
 		protected override void OnEnable() {

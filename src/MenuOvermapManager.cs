@@ -364,7 +364,7 @@ namespace DalviBex.Joggernauts
         }
 
         public void ButtonPressedWithLevelID(LevelID levelID) {
-            UnityEngine.Debug.Log("ButtonPressedWithLevelID " + levelID);
+            Debug.Log("ButtonPressedWithLevelID " + levelID);
             if(levelID != LevelID.None) {
                 MenuPersistentData.Instance.SetupLevelSaveDataForLevel(levelID);
                 JoggernautsJoystickManager.Instance.RestoreAllControllerInput();

@@ -245,9 +245,7 @@ namespace DalviBex.Joggernauts {
         private int levelSaveCurrentRunTeamDeaths = 0;
 
         public JoggernautsLevelSaveData LevelSaveDataForLevelID(LevelID level) {
-            var data = FullSaveFile.slots[_currentSaveIndex].storyProgress.GetSaveDataForLevel(level);
-            
-            return data;
+            return FullSaveFile.slots[_currentSaveIndex].storyProgress.GetSaveDataForLevel(level);
         }
 
         public void SetupLevelSaveDataForLevel(LevelID level) {

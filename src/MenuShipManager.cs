@@ -66,7 +66,7 @@ namespace DalviBex.Joggernauts
                 hideShip.color = new Color(hideShip.color.r, hideShip.color.g, hideShip.color.b, 1f);
                 hideShip.gameObject.SetActive(hide);
             } else {
-                StartCoroutine(MoreMountains.Tools.MMFade.FadeImage(hideShip, 0.1f, Color.clear));
+                StartCoroutine(MMFade.FadeImage(hideShip, 0.1f, Color.clear));
             }
         }
 

@@ -123,7 +123,7 @@ namespace DalviBex.Joggernauts
             disconnectTitle.SetActive(_isShowingDisconnect);
 
             JoggernautsJoystickManager.Instance.BeginJoystickEnrollmentPeriod();
-            Rewired.ReInput.ControllerPreDisconnectEvent += OnControllerPreDisconnect;
+            ReInput.ControllerPreDisconnectEvent += OnControllerPreDisconnect;
 
             SetupControllerButtons();
         }
@@ -133,10 +133,10 @@ namespace DalviBex.Joggernauts
             JoggernautsGameManager.JogInstance.SetNonUserPause(PauseType.Controllers, false);
 
             JoggernautsJoystickManager.Instance.EndJoystickEnrollmentPeriod();
-            Rewired.ReInput.ControllerPreDisconnectEvent -= OnControllerPreDisconnect;
+            ReInput.ControllerPreDisconnectEvent -= OnControllerPreDisconnect;
         }
 
-        private void OnControllerPreDisconnect(Rewired.ControllerStatusChangedEventArgs args)
+        private void OnControllerPreDisconnect(ControllerStatusChangedEventArgs args)
         {
             JoggernautsTeamMember member = _team.MemberWithRwJoystickId(args.controllerId);
             if (member != null)
@@ -186,7 +186,7 @@ namespace DalviBex.Joggernauts
 
             for (int rwPlayerId = 0; rwPlayerId < ReInput.players.playerCount; rwPlayerId++)
             {
-                Player rwPlayer = Rewired.ReInput.players.GetPlayer(rwPlayerId);
+                Player rwPlayer = ReInput.players.GetPlayer(rwPlayerId);
 
                 if (rwPlayer.controllers.joystickCount == 0) {
                     if (
@@ -339,7 +339,7 @@ namespace DalviBex.Joggernauts
                 return;
             }
 
-            Rewired.Player rwPlayer = Rewired.ReInput.players.GetPlayer(rwPlayerId);
+            Player rwPlayer = ReInput.players.GetPlayer(rwPlayerId);
             JoystickType joystickOrKeyboard = JoggernautsJoystickManager.Instance.JoystickTypeForRewiredPlayer(rwPlayer);
             int indexAdded = _team.AddMemberForJoystick(rwPlayerId, joystickOrKeyboard, rwPlayer.name);
             if (indexAdded == JoggernautsJoystickManager.unassignedIndex)

@@ -45,7 +45,7 @@ namespace DalviBex.Joggernauts
             _team = _playerCharacter.Team;
             _rightHandPnum = (uint)_team.FirstPlayerColorForSinglePlayer();
 
-            Replay = global::Rewired.ReInput.players.GetPlayer( 7 + (int)_playerCharacter.pnum );
+            Replay = ReInput.players.GetPlayer( 7 + (int)_playerCharacter.pnum );
         }
 
         /// <summary>

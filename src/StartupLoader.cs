@@ -133,8 +133,7 @@ namespace DalviBex.Joggernauts
         private byte[] LoadFromFileWithFs(string filePath)
         {
             // assets are loaded from bytes
-            byte[] bytes = File.ReadAllBytes(filePath);
-            return bytes;
+            return File.ReadAllBytes(filePath);
         }
     }
 }

@@ -21,8 +21,7 @@ namespace DalviBex.Joggernauts
 			IStat stat;
 			if(stats.TryGetValue(statName, out stat))
 			{
-				IntStat s = (IntStat)stat;
-				return s.value;
+				return ((IntStat)stat).value;
 			}
 			return null;
 		}

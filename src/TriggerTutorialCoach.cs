@@ -111,8 +111,7 @@ namespace DalviBex.Joggernauts
 					}
 					else if (freeze)
 					{
-						TutorialWithCoachHandler tuch = ((TutorialWithCoachHandler)TutorialHandler.JogInstance);
-						tuch.freezeSnapshotHack.SetActive(false);
+						((TutorialWithCoachHandler)TutorialHandler.JogInstance).freezeSnapshotHack.SetActive(false);
 						JoggernautsGameManager.JogInstance.SetNonUserPause(PauseType.Coach, false);
 					}
 				}
@@ -162,8 +161,7 @@ namespace DalviBex.Joggernauts
 			// soon as the pause begins.
 			if (freeze)
 			{
-				TutorialWithCoachHandler tuch = ((TutorialWithCoachHandler)TutorialHandler.JogInstance);
-				tuch.freezeSnapshotHack.SetActive(true);
+				((TutorialWithCoachHandler)TutorialHandler.JogInstance).freezeSnapshotHack.SetActive(true);
 				JoggernautsGameManager.JogInstance.SetNonUserPause(PauseType.Coach, true);
 			}
 		}
@@ -191,8 +189,7 @@ namespace DalviBex.Joggernauts
 					}
 					else
 					{
-						string kp = MenuPersistentData.Instance.CurrentSaveKeyPairForPlayer(jmtm.rewiredPlayerId);
-						scKeys = kp.Substring(1, 1);
+						scKeys = MenuPersistentData.Instance.CurrentSaveKeyPairForPlayer(jmtm.rewiredPlayerId).Substring(1, 1);
 					}
 				}
 				
